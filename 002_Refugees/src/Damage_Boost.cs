@@ -1,0 +1,68 @@
+using Refugees.Game.Entities;
+using Refugees.EditorAttributes;
+using FastSerialization;
+
+using PT = Refugees.Game.PROPERTIES;
+using TextBattle = Refugees.Game.TextBattle;
+
+using Refugees.Common.Strings;
+
+[HelpWindowItem("Passive Item's skills", "Boosts damage")]
+public class Damage_Boost : Item_Passive_Action
+{
+    [EditInEditor] public string[] weaponIDs { get; set; }
+
+    /// <summary>
+    /// Acts only when asked for damage. An empty or null weaponIDs list applies the boost with no
+    /// filter.
+    /// </summary>
+    public override void Apply<T>(Item item, PawnsGroup group, string type, ref T value)
+    {
+        if (type != PT.DAMAGE_ID)
+            return;
+
+        bool enough = false;
+        if(weaponIDs == null || weaponIDs.Length == 0)
+        {
+            enough = true;
+        }
+        else
+        {
+            foreach (string weaponID in weaponIDs)
+            {
+                if (weaponID == type)
+                {
+                    enough = true;
+                    break;
+                }
+            }
+        }
+
+        if(!enough)
+        {
+            return;
+        }
+
+        int damage_boost = item.properties.GetPropertyValue<int>(PT.DAMAGE_ID);
+
+        TextBattle.DamageInfo DamageInfo = cast_obj<TextBattle.DamageInfo>(value);
+        // The bonus is a percentage of the hit's crit damage, added to base damage. For example,
+        // crit 40 with boost 25 adds 10.
+        DamageInfo.hit.damage += (int)((float)DamageInfo.hit.critDamage / 100f * damage_boost);
+
+        value = cast_obj<T>(DamageInfo);
+    }
+
+    public override void OnSerialize(SMAP map)
+    {
+        base.OnSerialize(map);
+        // Saved under the same key that OnDeserialize reads back.
+        map["weaponIDs"] = weaponIDs.ToFS_SerializationList<string>();
+    }
+
+    public override void OnDeserialize(SMAP map)
+    {
+        base.OnDeserialize(map);
+        weaponIDs = (string[])map.GetObjAs<FS_SerializationList<string>>("weaponIDs");
+    }
+}

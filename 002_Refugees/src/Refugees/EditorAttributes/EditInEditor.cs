@@ -1,0 +1,16 @@
+using System;
+
+namespace Refugees.EditorAttributes
+{
+    /// <summary>
+    /// Marks members the in-house editor may change.
+    /// </summary>
+    [System.AttributeUsage(System.AttributeTargets.Class | System.AttributeTargets.Property,
+       AllowMultiple = false)]
+    public class EditInEditor : Attribute
+    {
+        public EditInEditor()
+        {
+        }
+    }
+}

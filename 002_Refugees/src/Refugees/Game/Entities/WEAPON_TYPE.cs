@@ -1,0 +1,13 @@
+using UnityEngine;
+
+namespace Refugees.Game.Entities
+{
+    /// <summary>
+    /// Weapon kinds; appending members keeps the integer values of existing ones.
+    /// </summary>
+    public enum WEAPON_TYPE
+    {
+        FIREARM,
+        HANDHELD
+    }
+}

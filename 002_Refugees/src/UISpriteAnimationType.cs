@@ -1,0 +1,5 @@
+public enum UISpriteAnimationType : int
+{
+    once = 0,
+    loop = 1
+}
