@@ -55,10 +55,10 @@ namespace FastSerialization.Binary
         private sealed class MapTypesBinder : SerializationBinder
         {
             /// <summary>
-            /// The default string comparer's concrete type, which Dictionary serializes alongside
-            /// its entries.
+            /// The type the default string comparer is written as when Dictionary serializes it
+            /// alongside its entries; on .NET 10 the comparer's own type is a different one.
             /// </summary>
-            private static readonly Type comparerType = EqualityComparer<string>.Default.GetType();
+            private static readonly Type comparerType = Type.GetType("System.Collections.Generic.GenericEqualityComparer`1[[System.String]]");
 
             public override Type BindToType(string assemblyName, string typeName)
             {
