@@ -1,0 +1,173 @@
+// Stand-in for the Unity engine API: the host's entry point (not Unity API; the game never calls it).
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+    /// <summary>
+    /// What the engine does for a built game: paths, start-up methods, the first scene, frames, and the player's input.
+    /// Input (a key, a typed line, a click) is queued and each queued item takes one frame; keys go up the frame after.
+    /// </summary>
+    public static class EngineHost
+    {
+        class HostInput
+        {
+            public KeyCode[] Keys = new KeyCode[0];
+            public KeyCode EventKey;
+            public string Text;
+            public GameObject Click;
+        }
+
+        /// <summary>Seconds of (unscaled) time per frame.</summary>
+        public static float FrameTime = 1f / 60f;
+        static readonly Queue<HostInput> s_Input = new Queue<HostInput>();
+        static bool s_ShutDown;
+
+        public static bool QuitRequested { get { return Application.s_QuitRequested; } }
+
+        public static void SetPaths(string resourcesDir, string dataPath, string persistentDataPath)
+        {
+            Resources.s_Root = resourcesDir;
+            Application.dataPath = dataPath;
+            Application.persistentDataPath = persistentDataPath;
+        }
+
+        public static void SetSystemLanguage(SystemLanguage language) { Application.systemLanguage = language; }
+
+        /// <summary>Calls the assembly's static [RuntimeInitializeOnLoadMethod] methods of that load type.</summary>
+        public static void RunInitializeMethods(Assembly assembly, RuntimeInitializeLoadType loadType)
+        {
+            foreach (Type t in assembly.GetTypes())
+                foreach (MethodInfo m in t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    var a = m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>();
+                    if (a == null || a.loadType != loadType || m.GetParameters().Length != 0) continue;
+                    try { m.Invoke(null, null); }
+                    catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
+                }
+        }
+
+        /// <summary>The build's scene list, for SceneManager.LoadScene(index) and Scene.buildIndex.</summary>
+        public static void SetSceneNames(params string[] names) { SceneManager.s_Names.Clear(); SceneManager.s_Names.AddRange(names); }
+
+        /// <summary>Loads a scene at once (the first scene, before any frame runs).</summary>
+        public static void LoadScene(string name) { SceneManager.LoadNow(name, LoadSceneMode.Single); }
+
+        public static void PressKey(KeyCode key) { s_Input.Enqueue(new HostInput { Keys = new[] { key }, EventKey = key }); }
+
+        /// <summary>The line goes into the IMGUI text field, then Return is pressed (as a key and as a KeyDown event).</summary>
+        public static void TypeLine(string text) { s_Input.Enqueue(new HostInput { Keys = new[] { KeyCode.Return }, EventKey = KeyCode.Return, Text = text }); }
+
+        /// <summary>
+        /// Clicks the active object of that name (the newest one if several; "A/B" paths work): in the next frame the left
+        /// mouse button goes down and its pointer down, up and click handlers run (Button raises onClick). False if none.
+        /// </summary>
+        public static bool Click(string name)
+        {
+            GameObject target = null;
+            foreach (GameObject go in Engine.LiveObjects)
+                if (Object.IsAlive(go) && go.activeInHierarchy && Engine.MatchesPath(go, name)) target = go;
+            if (target == null) return false;
+            s_Input.Enqueue(new HostInput { Keys = new[] { KeyCode.Mouse0 }, Click = target });
+            return true;
+        }
+
+        /// <summary>Runs frames for that many seconds of unscaled time (stops early on Application.Quit).</summary>
+        public static void Wait(float seconds)
+        {
+            for (int i = 0, n = Math.Max(1, (int)Math.Ceiling(seconds / FrameTime - 1e-4)); i < n && !s_ShutDown; i++) RunFrame();
+        }
+
+        /// <summary>One frame: Start, Update, coroutines, LateUpdate, OnGUI, end-of-frame coroutines, destruction, scene load.</summary>
+        public static void RunFrame()
+        {
+            if (s_ShutDown) return;
+            Time.Advance(FrameTime);
+            HostInput input = null;
+            if (s_Input.Count > 0 && !Array.Exists(s_Input.Peek().Keys, Input.GetKey)) input = s_Input.Dequeue();
+            Input.BeginFrame(input != null ? input.Keys : new KeyCode[0]);
+
+            foreach (MonoBehaviour mb in Engine.Behaviours.ToArray())
+                if (Running(mb) && !mb.m_Started) { mb.m_Started = true; Engine.Send(mb, "Start"); }
+            if (input?.Click != null) Click(input.Click);
+            Send("Update");
+            Coroutines.Resume(false);
+            Send("LateUpdate");
+            Engine.ProcessDestroys();
+
+            GUIInput.PendingText = input?.Text;
+            RunGUI(EventType.Layout, KeyCode.None);
+            if (input != null && input.EventKey != KeyCode.None) RunGUI(EventType.KeyDown, input.EventKey);
+            RunGUI(EventType.Repaint, KeyCode.None);
+            GUIInput.PendingText = null;
+
+            Coroutines.Resume(true);
+            Engine.ProcessDestroys();
+            SceneManager.LoadPending();
+            if (Application.s_QuitRequested) Shutdown();
+        }
+
+        /// <summary>OnApplicationQuit to every behaviour, then everything is destroyed (OnDisable, OnDestroy).</summary>
+        public static void Shutdown()
+        {
+            if (s_ShutDown) return;
+            s_ShutDown = true;
+            foreach (MonoBehaviour mb in Engine.Behaviours.ToArray())
+                if (Object.IsAlive(mb) && mb.m_Awoken) Engine.Send(mb, "OnApplicationQuit");
+            foreach (GameObject go in Engine.LiveObjects.ToArray())
+                if (Object.IsAlive(go) && go.transform.parent == null) Engine.DestroyNow(go);
+        }
+
+        static bool Running(MonoBehaviour mb) { return Object.IsAlive(mb) && mb.m_Enabled && mb.m_GameObject.activeInHierarchy; }
+
+        static void Send(string message)
+        {
+            foreach (MonoBehaviour mb in Engine.Behaviours.ToArray())
+                if (mb.m_Started && Running(mb)) Engine.Send(mb, message);
+        }
+
+        static void RunGUI(EventType type, KeyCode key)
+        {
+            var e = new Event { type = type, keyCode = key };
+            foreach (MonoBehaviour mb in Engine.Behaviours.ToArray())
+                if (mb.m_Started && Running(mb) && Engine.HasMessage(mb, "OnGUI"))
+                {
+                    Event.current = e;
+                    Engine.Send(mb, "OnGUI");
+                }
+            Event.current = null;
+        }
+
+        static void Click(GameObject go)
+        {
+            if (!Object.IsAlive(go) || !go.activeInHierarchy) return;
+            Vector3 p = go.transform.position;
+            Input.mousePosition = p;
+            var data = new PointerEventData(EventSystem.current) { position = p, pointerPress = go, pointerEnter = go };
+            Execute<IPointerDownHandler>(go, h => h.OnPointerDown(data));
+            Execute<IPointerUpHandler>(go, h => h.OnPointerUp(data));
+            Execute<IPointerClickHandler>(go, h => h.OnPointerClick(data));
+        }
+
+        /// <summary>Like the event system: the first object up from go that has such a handler gets the call, on each of them.</summary>
+        static void Execute<T>(GameObject go, Action<T> call)
+        {
+            for (Transform t = go.transform; t != null; t = t.parent)
+            {
+                var handlers = new List<T>();
+                foreach (Component c in t.gameObject.GetComponents<Component>())
+                    if (c is T h && (!(c is Behaviour b) || b.isActiveAndEnabled)) handlers.Add(h);
+                if (handlers.Count == 0) continue;
+                foreach (T h in handlers)
+                {
+                    try { call(h); }
+                    catch (Exception e) { Debug.LogException(e); }
+                }
+                return;
+            }
+        }
+    }
+}

@@ -1,0 +1,60 @@
+// Stand-in for the Unity engine API (UnityEngine.EventSystems): event system, input modules and raycaster bases; no raycasting.
+using System.Collections.Generic;
+
+namespace UnityEngine.EventSystems
+{
+    public abstract class UIBehaviour : MonoBehaviour
+    {
+        protected virtual void Awake() { }
+        protected virtual void OnEnable() { }
+        protected virtual void Start() { }
+        protected virtual void OnDisable() { }
+        public virtual bool IsActive() { return isActiveAndEnabled; }
+    }
+
+    public class EventSystem : UIBehaviour
+    {
+        static readonly List<EventSystem> s_Systems = new List<EventSystem>();
+
+        /// <summary>The first enabled event system.</summary>
+        public static EventSystem current { get { return s_Systems.Count > 0 ? s_Systems[0] : null; } }
+
+        protected override void OnEnable() { base.OnEnable(); s_Systems.Add(this); }
+        protected override void OnDisable() { s_Systems.Remove(this); base.OnDisable(); }
+
+        /// <summary>True when the mouse pointer's last event data has an object under it.</summary>
+        public bool IsPointerOverGameObject()
+        {
+            BaseInputModule module = GetComponent<BaseInputModule>();
+            return module != null && module.IsPointerOverGameObject(-1);
+        }
+    }
+
+    [RequireComponent(typeof(EventSystem))]
+    public abstract class BaseInputModule : UIBehaviour
+    {
+        public virtual bool IsPointerOverGameObject(int pointerId) { return false; }
+    }
+
+    public abstract class PointerInputModule : BaseInputModule
+    {
+        protected Dictionary<int, PointerEventData> m_PointerData = new Dictionary<int, PointerEventData>();
+
+        protected PointerEventData GetLastPointerEventData(int id)
+        {
+            PointerEventData data;
+            m_PointerData.TryGetValue(id, out data);
+            return data;
+        }
+
+        public override bool IsPointerOverGameObject(int pointerId)
+        {
+            PointerEventData data = GetLastPointerEventData(pointerId);
+            return data != null && data.pointerEnter != null;
+        }
+    }
+
+    public class StandaloneInputModule : PointerInputModule { }
+
+    public abstract class BaseRaycaster : UIBehaviour { }
+}
