@@ -1,6 +1,5 @@
 using Refugees.Camera;
 using Refugees.Common.Abstract;
-using Refugees.Common.ResourcesLibrary;
 using Refugees.EditorAttributes;
 using Refugees.Common.Events;
 using Refugees.Common.Types;

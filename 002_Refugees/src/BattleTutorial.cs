@@ -1,10 +1,8 @@
-using Refugees.Buildings;
 using Refugees.Common;
 using Refugees.Game;
 using Refugees.Game.TextBattle;
 using Refugees.Game.UI;
 using Refugees.UI;
-using Toolbox;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;

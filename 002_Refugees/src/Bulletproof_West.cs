@@ -4,7 +4,6 @@ using Refugees.EditorAttributes;
 using PT = Refugees.Game.PROPERTIES;
 using EVENTS = Refugees.Game.EVENTS;
 using TAGS = Refugees.Game.TAGS;
-using STATES = Refugees.Game.STATES;
 
 [HelpWindowItem("Passive Item's skills", "Decreases recevied damdage")]
 public class Bulletproof_West : Item_Passive_Action

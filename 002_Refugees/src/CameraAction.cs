@@ -1,8 +1,6 @@
 using Refugees.Camera;
 using Refugees.Common.Abstract;
-using Refugees.Common.ResourcesLibrary;
 using Refugees.EditorAttributes;
-using Refugees.Tutorial;
 using Refugees.Common.Types;
 using FastSerialization;
 using UnityEngine;

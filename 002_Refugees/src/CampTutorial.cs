@@ -1,9 +1,7 @@
-using Refugees.Buildings;
 using Refugees.Common;
 using Refugees.Game;
 using Refugees.Game.UI;
 using Refugees.UI;
-using Toolbox;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

@@ -1,7 +1,6 @@
 using Refugees.Common.Abstract;
 using Refugees.EditorAttributes;
 using Refugees.Common.Events;
-using Refugees.Localization;
 using UnityEngine;
 
 /// <summary>

@@ -3,7 +3,6 @@ using System.Text;
 using Refugees.Entities;
 using Refugees.Game;
 using Refugees.Game.Entities;
-using Refugees.Scripts.Events;
 using UnityEngine;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using FastSerialization;
 using Refugees.Camera;
 using Refugees.Common.Abstract;
-using Refugees.Common.ResourcesLibrary;
 using Refugees.EditorAttributes;
 using Refugees.Common.Events;
 using Refugees.Common.Types;

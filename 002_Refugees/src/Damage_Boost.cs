@@ -5,7 +5,6 @@ using FastSerialization;
 using PT = Refugees.Game.PROPERTIES;
 using TextBattle = Refugees.Game.TextBattle;
 
-using Refugees.Common.Strings;
 
 [HelpWindowItem("Passive Item's skills", "Boosts damage")]
 public class Damage_Boost : Item_Passive_Action

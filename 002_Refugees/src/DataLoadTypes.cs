@@ -13,6 +13,7 @@ public enum DATA_LOAD_TYPE : int
 /// </summary>
 public enum TILE_TYPE : int
 {
+    NONE = 0x00,
     UNWALKBALE = 2,
     SLOW = 4,
     NORMAL = 0x08

@@ -36,7 +36,7 @@ public class DaysRule : Rule, IListener
                 List<PawnsGroup> groups = EntityManager.GetAllInstance<PawnsGroup>();
                 foreach (PawnsGroup group in groups)
                 {
-                    group.OnNewDay();
+                    group.OnNewDay(null);
                 }
 
                 MessageSystem.Notify(EVENT_GROUPS.UI_EVENT_GROUP, EVENTS.UI_REFRESH);

@@ -5,7 +5,6 @@ using UnityEngine;
 using Refugees.Common;
 using Refugees.EditorAttributes;
 using Refugees.Game.Entities;
-using Refugees.Game.Events;
 
 /// <summary>
 /// Logs a property's buffer id together with its current value, then completes.

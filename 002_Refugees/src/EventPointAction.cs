@@ -8,9 +8,6 @@ using Refugees.Common;
 using Refugees.Common.Abstract;
 using UnityEngine;
 using Refugees.Game.UI;
-using Refugees.Blueprints;
-using Refugees.Quests;
-using Refugees.Cheats;
 using Refugees.EditorAttributes;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using Refugees.Common.Text;
 
 using Refugees.Game;
 using Refugees.Game.Entities;

@@ -1,4 +1,5 @@
 using Refugees;
+using Game = Refugees.Game;
 using Refugees.Common.Abstract;
 using Refugees.Common.Events;
 using Refugees.Common.Types;

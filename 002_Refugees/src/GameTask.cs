@@ -6,7 +6,6 @@ using FastSerialization;
 
 using Refugees.Util;
 using Refugees.Common;
-using Refugees.Common.Actions;
 using Refugees.EditorAttributes;
 
 /// <summary>

@@ -6,7 +6,6 @@ using FastSerialization;
 
 using Refugees.Util;
 using Refugees.Common;
-using Refugees.Common.Actions;
 
 /// <summary>
 /// A list of game tasks in insertion order. It is saved and restored as one serialized list.

@@ -1,6 +1,7 @@
 using System;
 using FastSerialization;
 using Refugees;
+using Common = Refugees.Common;
 using Refugees.Common.Types;
 using Refugees.EditorAttributes;
 using Refugees.Entities;
@@ -108,7 +109,7 @@ public class GeneratePawnsGroupAction : HighwayAction
         }
         
         // The generated inventory replaces whatever inventory the generator gave the group.
-        GridInventory inventory = Game.Entities.PlayerItemsGenerator.GenerateInventory(
+        GridInventory inventory = Refugees.Game.Entities.PlayerItemsGenerator.GenerateInventory(
             (ushort) difficultyOffset.Value, 10, 3, 5
         );
 

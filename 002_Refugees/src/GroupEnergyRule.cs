@@ -7,7 +7,6 @@ using Refugees.Game.Entities;
 using Refugees.Game.Controllers;
 using Refugees.Config;
 using Refugees.Pathfinding;
-using Refugees.Battle;
 
 public class GroupEnergyRule : Rule, IListener
 {

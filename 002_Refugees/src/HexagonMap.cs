@@ -1,5 +1,4 @@
 using Refugees;
-using Refugees.Common.Exceptions;
 using Refugees.Common.Types;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Refugees.Common.Types;
+using Range = Refugees.Common.Types.Range;
 using Refugees.Game;
 
 public static class LocationsUtility

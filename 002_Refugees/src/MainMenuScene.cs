@@ -8,6 +8,7 @@ using UnityEngine.Events;
 using Refugees.Util;
 using Refugees.Game;
 using Refugees.Game.Entities;
+using Refugees.Common.Types;
 
 /// <summary>
 /// Main menu. Handles button callbacks, keyboard selection, the intro logos and two-click

@@ -5,7 +5,6 @@ using Refugees.EditorAttributes;
 using PT = Refugees.Game.PROPERTIES;
 using EVENTS = Refugees.Game.EVENTS;
 using TAGS = Refugees.Game.TAGS;
-using STATES = Refugees.Game.STATES;
 
 [HelpWindowItem("Passive Item's skills", "Decreases group's stress every move")]
 public class New_Day_Stress : Item_Passive_Action

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.IO;
 using FastSerialization;
 using FastSerialization.SM;
-using Refugees.Core.Serializable;
 using Refugees.Data;
 using Refugees.Util;
 

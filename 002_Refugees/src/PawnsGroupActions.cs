@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using ActionsHighway;
 using FastSerialization;
 using Refugees;
+using Common = Refugees.Common;
 using Refugees.Common.Events;
 using Refugees.Common.Types;
 using Refugees.EditorAttributes;
@@ -97,28 +97,6 @@ public class AddPawnToGroup : HighwayAction
         pawnInstanceID = (SStringProperty) map["pawnInstanceID"];
         groupInstanceID = (SStringProperty) map["groupInstanceID"];
     }
-}
-
-/// <summary>
-/// Every "take" entry pairs with an "add" entry; the names are stored as strings, so renaming one
-/// breaks saved actions.
-/// </summary>
-public enum PawnsGroupActionType
-{
-    addHealth,
-    takeHealth,
-
-    addHunger,
-    takeHunger,
-
-    addStress,
-    takeStress,
-    
-    addCurrency,
-    takeCurrency,
-    
-    addEnergy,
-    takeEnergy,
 }
 
 public class PawnsGroupAttributeAction : HighwayAction

@@ -327,7 +327,7 @@ public class WellFedPerk : Perk
         // pass, so every other hunger change is dropped.
         if ((attempt++) % attemptThreshold == 0)
         {
-            info.amount = 0;
+            info.amount.SetValue(0);
         }
     }
 

@@ -19,7 +19,7 @@ public class PlayerActions : HighwayAction
     public override void Invoke()
     {
         base.Invoke();
-        if(actionType == PLAYER_ACTIONS.OPEN_INVENTORY)
+        if(actionType == PLAYER_ACTIONS.openInventory)
         {
             OpenInventory();
         }

@@ -10,7 +10,6 @@ using Refugees.Common.Abstract;
 using Refugees.Game.Controllers;
 using Refugees.Game.Entities;
 using Refugees.Common.Events;
-using Refugees.FastSerialization;
 
 public class PlayerHUD : MonoBehaviour, IListener  , UIScene<PlayerHUD>{
 

@@ -4,11 +4,8 @@ using Refugees.Game.Entities;
 using Refugees.Game;
 using Refugees.UI;
 using UnityEngine.UI;
-using Refugees.Game.Events;
-using Refugees.Game.Event;
-using Refugees.Game.States;
-using Refugees.Game.Data;
 using Refugees.Common.Types;
+using Refugees.Sound;
 
 /// <summary>
 /// Window over the player group's inventories: one card and one grid per member slot, plus the

@@ -1,12 +1,9 @@
-using ActionsHighway;
 using Refugees.Common.Abstract;
 using Refugees.Common.Events;
 using Refugees.Common.Types;
 using Refugees.EditorAttributes;
 using Refugees.Game;
 using Refugees.Game.Entities;
-using Refugees.Game.UI.PlayerHUDPanels;
-using Refugees.UI.PlayerHUDPanels;
 using UnityEngine;
 
 public class PlayerSetRestMode : HighwayAction, IListener

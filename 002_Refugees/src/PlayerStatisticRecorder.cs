@@ -1,6 +1,4 @@
 using Refugees.Common.Events;
-using Refugees.Common.Make;
-using Refugees.Common.Worlds;
 
 using Refugees.Game;
 public class PlayerStatisticRecorder : Statistic.StatisticRecorder, Refugees.Common.Abstract.IListener

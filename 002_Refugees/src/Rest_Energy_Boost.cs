@@ -1,7 +1,6 @@
 using Refugees.Game;
 using Refugees.Game.Entities;
 using Refugees.EditorAttributes;
-using TEXT = Refugees.Game.TEXT;
 using EVENTS = Refugees.Game.EVENTS;
 
 [HelpWindowItem("Passive Item's skills", "Increases incoming energy and stress value while resting")]

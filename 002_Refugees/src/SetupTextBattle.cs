@@ -159,7 +159,7 @@ public class SetupTextBattle : HighwayAction
             stream.Position = 0;
 
             SMAP data = new SMAP();
-            FS_Serializer serializer = new SM.SM_Serializer(data, stream);
+            FS_Serializer serializer = new FastSerialization.SM.SM_Serializer(data, stream);
             serializer.Read();
             serializer.Close();
 

@@ -4,9 +4,9 @@ using System.Collections.Generic;
 using Refugees.Common;
 using Refugees.Common.Types;
 using Refugees.Common.Events;
+using Refugees.Game;
 using Refugees.Game.UI;
 using Refugees.Game.Entities;
-using Refugees.Game.Log;
 using Refugees.EditorAttributes;
 
 using FastSerialization;

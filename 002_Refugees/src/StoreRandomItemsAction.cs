@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections.Generic;
 using FastSerialization;
 using Refugees.EditorAttributes;
 using Refugees.Common.Types;

@@ -5,7 +5,6 @@ using Refugees.Common.Events;
 using Refugees.Common.Types;
 using Refugees.Game;
 using Refugees.Game.Entities;
-using Refugees.Trigs;
 using Refugees.Game.Controllers;
 using Refugees.Config;
 

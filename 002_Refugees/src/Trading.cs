@@ -1,5 +1,4 @@
 using Refugees.Config;
-using Refugees.Common.Strings;
 using Refugees.Util;
 using Refugees.Game.Entities;
 

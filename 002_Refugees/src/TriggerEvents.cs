@@ -31,7 +31,7 @@ public class GameTriggerEvent : TriggerEvent, IListener
             return;
         // Only the one target event fires the command; other events in the group are ignored.
         if(ev == targetEvent)
-            invokeCmd();
+            invokeCmd.Invoke();
     }
 
     public override void OnSerialize(SMAP map) {
@@ -63,7 +63,7 @@ public class MessageSystemEvent : TriggerEvent, IListener
 
     public void OnNotify(EventID ev) {
         if (ev == targetEvent && invokeCmd != null)
-            invokeCmd();
+            invokeCmd.Invoke();
     }
 
     public override void OnSerialize(SMAP map) {
@@ -114,7 +114,7 @@ public class PawnsGroupEvent : TriggerEvent, IObserver<PawnsGroup, Properties>
         // Unlike the other triggers, this one calls invokeCmd without a null check, so a command
         // must be assigned before the trigger is activated.
         if (ev == targetEvent)
-            invokeCmd();
+            invokeCmd.Invoke();
     }
 
     public override void Deactivate() {
@@ -155,7 +155,7 @@ public class WorldEvent : TriggerEvent, IListener
 
     public void OnNotify(EventID ev) {
         if (ev == targetEvent)
-            invokeCmd();
+            invokeCmd.Invoke();
     }
 }
 

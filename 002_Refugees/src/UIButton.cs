@@ -1,10 +1,8 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Events;
 using Refugees.Common.Events;
 using Refugees.Common.Helpers;
-using Refugees.ObjectModel;
 using System.Collections.Generic;
 using Refugees.Game;
 using Refugees.EditorAttributes;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Refugees.Game.Entities;
-using Refugees.Map.Quests;
 
 /// <summary>
 /// Panel of character buttons that collects up to maxPawnsSelected pawns, and reports every change

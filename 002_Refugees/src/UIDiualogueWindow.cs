@@ -5,8 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Refugees.Dialogue;
 using Refugees.Game.Entities;
-using Refugees.Game.Interfaces;
-using Refugees.Quests;
 using Refugees.Data;
 using Refugees.Sound;
 using Refugees.UI;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Refugees.Common.Types;
 using Refugees.Util;
-using Refugees.GUIEvents;
 using FastSerialization;
 using Refugees.Game;
 

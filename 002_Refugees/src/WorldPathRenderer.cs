@@ -30,7 +30,7 @@ public class WorldPathRenderer : MonoBehaviour {
 	private Mesh pathStartMesh;
 	private Mesh pathEndMesh;
 	private Mesh pathPointMesh;
-	private Refugees.Pathfinding.Path lastPath = null;
+	private Refugees.Pathfinding.Path lastPath = default(Refugees.Pathfinding.Path);
 
 	private static Color _fog_overlay_color = new Color(1, 0, 0, 1);
 

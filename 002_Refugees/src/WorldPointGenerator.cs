@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Refugees.Common.Strings;
 using Refugees.Config;
 using Refugees.Util;
 using Refugees.Game.Entities;

@@ -13,7 +13,6 @@ using Refugees.Game;
 using Refugees.Game.Entities;
 using Refugees.Common.Types;
 using Refugees.Common.Events;
-using Refugees.Common.Actions;
 
 /// <summary>
 /// Turns event points on the world map into loot, trade or quest encounters, creating one map mark
@@ -55,7 +54,7 @@ public class WorldPointsRule : Rule, IListener
 		if(lootGen == null)
 		{
 			string t = string.Empty;
-			m.GetString("loot_points", out t);
+			m.GetString("loot_points", ref t);
 			string[] triggers = t.SplitAndTrimBegingAndEnd(new char[] { ',' }, new char[] { ' ' });
 			lootGen = new TriggersGenerator(false, triggers);
 		}
@@ -63,7 +62,7 @@ public class WorldPointsRule : Rule, IListener
 		if(tradeGen == null)
 		{
 			string t = string.Empty;
-			m.GetString("trade_points", out t);
+			m.GetString("trade_points", ref t);
 			string[] triggers = t.SplitAndTrimBegingAndEnd(new char[] { ',' }, new char[] { ' ' });
 			tradeGen = new TriggersGenerator(false, triggers);
 		}
@@ -71,7 +70,7 @@ public class WorldPointsRule : Rule, IListener
 		if(questGen == null)
 		{
 			string t = string.Empty;
-			m.GetString("quest_points", out t);
+			m.GetString("quest_points", ref t);
 			string[] triggers = t.SplitAndTrimBegingAndEnd(new char[] { ',' }, new char[] { ' ' });
 			// Only the quest generator is built with true, unlike loot and trade.
 			questGen = new TriggersGenerator(true, triggers);
@@ -250,7 +249,7 @@ public class WorldPointsRule : Rule, IListener
 		}
 
 		MapMarksRenderer renderer = MapMarksRenderer.instance;
-		MarkRenderer markRenderer = renderer.GetRenderer(mark);
+		MapMarkRenderer markRenderer = renderer.GetRenderer(mark);
 		markRenderer.UpdateMark();
 
 		// Recorded last, so an early return above leaves the point unopened and it can be tried
@@ -327,8 +326,8 @@ public class WorldPointsRule : Rule, IListener
 			MapMark mark = new MapMark();
 			mark.location = point.location;
 			mark.showInfo = true;
-			mark.info = "?".MakeLocalizedText();
-			mark.sprite = SSPrite.GetResourcesSprite("Sprites/Marks/question_icon");
+			mark.info = new LText("?");
+			mark.sprite = new SSPrite("Sprites/Marks/question_icon");
 
 			if(point.active)
 			{

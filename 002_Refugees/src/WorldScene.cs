@@ -4,7 +4,6 @@ using FastSerialization;
 
 using Refugees.Config;
 using Refugees.Common;
-using Refugees.Common.Actions;
 using Refugees.Util;
 using Refugees.Game;
 using Refugees.Game.Entities;

@@ -1,7 +1,6 @@
 using Refugees.Common.Types;
 using Refugees.EditorAttributes;
 using Refugees.Game.Entities;
-using Refugees.Game.Events;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

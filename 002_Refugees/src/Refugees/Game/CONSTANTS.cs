@@ -1,4 +1,3 @@
-using UnityEngine.SocialPlatforms;
 using Refugees.Common.Types;
 using Refugees.Data;
 using Refugees.EditorAttributes;

@@ -1,11 +1,8 @@
 using Refugees.Game.Entities;
-using Refugees.Game.World;
 using Refugees.Util;
 using Refugees.Common.Types;
-using Refugees.Common.Collections;
 using UnityEngine;
 using Refugees.Config;
-using Refugees.Game.Events;
 using System.Collections.Generic;
 
 namespace Refugees.Game {

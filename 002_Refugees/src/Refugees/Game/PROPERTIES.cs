@@ -1,10 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-using Refugees.Core.Reflection.Attributes;
 using Refugees.EditorAttributes;
-using Refugees.Core.Entities;
-using Refugees.Core.Reflection;
 using Refugees.Common.Events;
 using Refugees.Common.Types;
 

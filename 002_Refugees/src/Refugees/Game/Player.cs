@@ -1,7 +1,6 @@
 using UnityEngine;
 using FastSerialization;
 using Refugees.Game.Entities;
-using Refugees.Game.QuestSystem;
 
 namespace Refugees.Game {
 	/// <summary>

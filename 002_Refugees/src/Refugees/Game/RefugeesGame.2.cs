@@ -16,6 +16,7 @@ namespace Refugees.Game
         /// <summary>
         /// Ingame
         /// </summary>
+        NONE = 0x00,
         WORLD = 0x01,
         PAUSE = 0x02,
         MAIN_MENU = 0x03

@@ -178,7 +178,7 @@ namespace Refugees.Game
             // then read config file, otherwise use default settings
             ConfigMap configMap = null;
             // A missing or unreadable user config keeps the defaults set above.
-            if (ConfigIO.Read(PATHES.GetConfigPath(), out configMap) == ConfigIO.CONFIG_IO_STATE.DONE)
+            if (ConfigIO.Read(PATHES.GetConfigPath(), ref configMap) == ConfigIO.MESSAGE.SUCCESS)
             {
                 CONFIG_LOADER.SetConfig(configMap);
             }
@@ -416,7 +416,7 @@ namespace Refugees.Game
             }
             catch (Exception ex)
             {
-                Debug.Log(ex);
+                UnityEngine.Debug.Log(ex);
                 return false;
             }
 

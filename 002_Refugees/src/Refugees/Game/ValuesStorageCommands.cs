@@ -445,7 +445,7 @@ namespace Refugees.Game
                     return default(IntVector2);
                 }
 
-                List<IntVector2> ret = LocationsUtility.FindAtDistance(startIVec, new Range(minDist, maxDist), RefugeesGame.GetWorld().map.tiles, TILE_TYPE.NONE);
+                List<IntVector2> ret = LocationsUtility.FindAtDistance(startIVec, new Refugees.Common.Types.Range(minDist, maxDist), RefugeesGame.GetWorld().map.tiles, TILE_TYPE.NONE);
 
                 // Arguments after the first three are extra positions to avoid; ones that do not
                 // parse as an IntVector2 are skipped.

@@ -1,6 +1,4 @@
-using Extensions;
 using Refugees.Common.Abstract;
-using Refugees.Common.Properties;
 using Refugees.Common.Types;
 using UnityEngine;
 using Refugees.Game.Entities;

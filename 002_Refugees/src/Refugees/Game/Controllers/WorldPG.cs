@@ -255,7 +255,7 @@ namespace Refugees.Game.Controllers
             }
 
             this.target.listeners.Notify(this.target, null, EVENTS.PAWNS_GROUP_MOVED);
-            this.target.OnGroupMoved();
+            this.target.OnGroupMoved(null);
 
             MessageSystem.Notify(EVENT_GROUPS.WORLD_EVENT_GROUP, EVENTS.MAP_UPDATE);
             MessageSystem.Notify(EVENT_GROUPS.WORLD_EVENT_GROUP, EVENTS.PAWNS_GROUP_MOVED);

@@ -2,7 +2,6 @@ using Refugees.Common.Abstract;
 using Refugees.Game.Entities;
 using System.Collections.Generic;
 using UnityEngine;
-using Extensions;
 using Refugees.UI;
 using Refugees.Common.Events;
 using Refugees.Util;

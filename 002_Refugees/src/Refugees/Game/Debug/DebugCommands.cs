@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Text;
-using ActionsHighwayAPI;
 using Refugees.EditorAttributes;
 using Refugees.Common;
 using Refugees.Common.Events;
@@ -333,7 +332,7 @@ help - to print this text
                 switch (cmd)
                 {
                     case "box":
-                        UINotificationWindow.InitNotification(str, "Help", "Ok");
+                        UINotificationWindow.InitNotification(str, "Help", "Ok", null);
                         break;
                 }
             } else
@@ -363,7 +362,7 @@ help - to print this text
                 switch (cmd)
                 {
                     case "box":
-                        UINotificationWindow.InitNotification(str, "Triggers", "Ok"); 
+                        UINotificationWindow.InitNotification(str, "Triggers", "Ok", null); 
                         break;
                 }
             }

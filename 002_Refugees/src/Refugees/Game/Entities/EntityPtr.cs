@@ -88,6 +88,11 @@ namespace Refugees.Game.Entities
             return ptr.GetValue();
         }
 
+        public static implicit operator EntityPtr<T>(T entity)
+        {
+            return entity == null ? new EntityPtr<T>() : new EntityPtr<T> { instanceID = entity.InstanceID, dataID = entity.dataID };
+        }
+
         public static implicit operator bool(EntityPtr<T> ptr)
         {
             return ptr.GetValue() != null;

@@ -1,7 +1,6 @@
 using Refugees.Common.Types;
 using Refugees.EditorAttributes;
 using Refugees.Entities;
-using Refugees.Localization;
 using FastSerialization;
 using System;
 using System.Linq;

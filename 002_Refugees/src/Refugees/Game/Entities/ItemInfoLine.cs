@@ -1,6 +1,5 @@
 using FastSerialization;
 using Refugees.EditorAttributes;
-using Refugees.Localization;
 
 namespace Refugees.Game.Entities
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Xml;
 using Refugees.Common.Types;
-using Refugees.Game.Events;
 using UnityEngine;
 
 namespace Refugees.Game.Entities

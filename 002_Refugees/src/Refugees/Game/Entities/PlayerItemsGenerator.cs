@@ -1,11 +1,9 @@
 using Refugees.Entities;
 using Refugees.Common.Types;
-using Refugees.Common.Strings;
 using Refugees.Config;
 using Refugees.Util;
 using System.Collections.Generic;
 
-using LinqScripts;
 
 namespace Refugees.Game.Entities
 {

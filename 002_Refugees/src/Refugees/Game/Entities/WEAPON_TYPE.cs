@@ -8,6 +8,7 @@ namespace Refugees.Game.Entities
     public enum WEAPON_TYPE
     {
         FIREARM,
-        HANDHELD
+        HANDHELD,
+        RANGED
     }
 }

@@ -1,4 +1,3 @@
-using Refugees.Common.Strings;
 using Refugees.Common;
 
 using System;

@@ -4,7 +4,7 @@ namespace Refugees.Game.Rendering
 {
 	[ExecuteInEditMode]
 	public class CameraOverlayRenderer : PostProcessEffect{
-		public Camera targetCamera;
+		public UnityEngine.Camera targetCamera;
 		public Material material;
 
 		public RenderTexture renderTexture;
@@ -15,7 +15,7 @@ namespace Refugees.Game.Rendering
 		{
 			if( targetCamera == null )
 			{
-				targetCamera = Camera.main;
+				targetCamera = UnityEngine.Camera.main;
 			}
 		}
 

@@ -4,7 +4,6 @@ using Refugees.Common.Types;
 using Refugees.Game;
 using Refugees.Game.Controllers;
 using Refugees.Game.Entities;
-using Refugees.Trigs;
 using System.Collections.Generic;
 
 namespace Refugees.Game.Rules

@@ -12,6 +12,7 @@ namespace Refugees.Game.TextBattle
     {
         HIDE,
         BRUTEFORCE,
-        STEALTH
+        STEALTH,
+        COWARDICE
     }
 }

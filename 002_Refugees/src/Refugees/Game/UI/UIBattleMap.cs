@@ -311,7 +311,7 @@ namespace Refugees.Game.UI
                 }
                 else
                 {
-                    cardsB[i].UpdateCard(runner.controllers_b[i]);
+                    cardsB[i].UpdateCard(runner.controllers_b[i], null);
                     cardsMap.Add(cardsB[i], runner.controllers_b[i]);
                 }
             }
@@ -543,7 +543,7 @@ namespace Refugees.Game.UI
                 BattlepawnController _con = cardsA[i].controller;
                 if (_con != null)
                 {
-                    cardsA[i].UpdateCard(_con);
+                    cardsA[i].UpdateCard(_con, cardsA[i].callback);
 
                     if(!isBattleRunning)
                     {  
@@ -568,7 +568,7 @@ namespace Refugees.Game.UI
                     BattlepawnController _con = cardsB[i].controller;
                     if (_con != null)
                     {
-                        cardsB[i].UpdateCard(_con);
+                        cardsB[i].UpdateCard(_con, null);
                     }
                 }
 
@@ -851,7 +851,7 @@ namespace Refugees.Game.UI
                 if(cardsA[i].gameObject.activeInHierarchy)
                 {
                     cardsA[i].avatar.avatar.materialForRendering.SetFloat("_BWAmount", 0.0f);
-                    cardsA[i].UpdateCard(cardsA[i].controller);
+                    cardsA[i].UpdateCard(cardsA[i].controller, null);
                 }
 
             }
