@@ -214,6 +214,7 @@ namespace Refugees.Game
 
             CoroutinesInvoker.Init();
             ActionsHighway.Init();
+            InitDebugGUI();
 
             // make some sound
             SoundController.Init();
