@@ -81,7 +81,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Dropdown : Selectable
+    public class Dropdown : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class OptionData
@@ -116,6 +116,33 @@ namespace UnityEngine.UI
         public void AddOptions(List<OptionData> options) { m_Options.AddRange(options); RefreshShownValue(); }
         // Would show the chosen option's caption; nothing is drawn.
         public void RefreshShownValue() { }
+
+        /// <summary>Like the engine: a click opens the child "Dropdown List" with an object "Item i: caption" per option.</summary>
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (!IsActive() || !IsInteractable() || transform.Find("Dropdown List") != null) return;
+            var list = new GameObject("Dropdown List");
+            list.transform.SetParent(transform, false);
+            for (int i = 0; i < m_Options.Count; i++)
+            {
+                var item = new GameObject("Item " + i + ": " + m_Options[i].text);
+                item.transform.SetParent(list.transform, false);
+                item.AddComponent<DropdownItem>().m_Index = i;
+            }
+        }
+
+        /// <summary>Clicking an item chooses its option and closes the list.</summary>
+        public class DropdownItem : MonoBehaviour, IPointerClickHandler
+        {
+            internal int m_Index;
+
+            public void OnPointerClick(PointerEventData eventData)
+            {
+                Dropdown dropdown = GetComponentInParent<Dropdown>();
+                dropdown.value = m_Index;
+                Destroy(transform.parent.gameObject);
+            }
+        }
     }
 
     public class Scrollbar : Selectable

@@ -97,8 +97,6 @@ namespace Refugees.EditorAttributes
 					{
 						AllAttributes.Add(descriptorAttr.TargetList, new List<HelpWindowItemAttribute>());
 					}
-					
-					AllAttributes[descriptorAttr.TargetList].Add(descriptorAttr);
 				}
 			}
 

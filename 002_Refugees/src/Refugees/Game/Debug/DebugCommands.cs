@@ -32,7 +32,7 @@ load %name - loads from the save file, if name is not set then it will load from
 fast_dialogue true - dialogue's text prints immediatly
 fast_dialogue false - dialogue's text prints as usual
 
-trigger %name %action - pass trigger's name as first argument and for the second pass one of the action types
+trigger %action %name - pass one of the action types as first argument and trigger's name as the second
     activate,
     invoke,
     activate_new,
@@ -337,7 +337,7 @@ help - to print this text
                 }
             } else
             {
-                RDEBUG.LOG(str);
+                RDEBUG.LOG("{0}", str);
             }
         });
 

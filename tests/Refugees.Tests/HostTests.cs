@@ -1,0 +1,43 @@
+using System;
+using System.IO;
+using System.Text.RegularExpressions;
+using Refugees.Host;
+using Xunit;
+
+namespace Refugees.Tests
+{
+    /// <summary>The host's start and its console lines, through the game's own debug console.</summary>
+    public class HostTests
+    {
+        /// <summary>What the host prints for one line of input.</summary>
+        static string Play(string line)
+        {
+            GameFixture.Boot();
+            TextWriter saved = Console.Out;
+            var output = new StringWriter();
+            Console.SetOut(output);
+            try { Program.Play(line); }
+            finally { Console.SetOut(saved); }
+            return output.ToString();
+        }
+
+        [Fact]
+        public void HelpPrintsTheGamesHelpTextOnce()
+        {
+            string output = Play("help");
+
+            Assert.Contains("user: \"help\"", output);
+            Assert.Contains("COMMANDS", output);
+            Assert.Single(Regex.Matches(output, "help - to print this text"));
+        }
+
+        [Fact]
+        public void UnknownCommandIsOnlyEchoed()
+        {
+            string output = Play("nosuchcmd");
+
+            Assert.Contains("user: \"nosuchcmd\"", output);
+            Assert.DoesNotContain("Exception", output);
+        }
+    }
+}
