@@ -47,7 +47,7 @@ namespace FastSerialization
                     {
                         // A stored name equal to T's full name, or no name at all, creates T
                         // directly. Otherwise the named type must derive from T.
-                        if (itemMap.name != null && itemMap.name != typeof(T).FullName)
+                        if (!string.IsNullOrEmpty(itemMap.name) && itemMap.name != typeof(T).FullName)
                         {
                             string type = itemMap.name;
                             Type t = FS_Utility.ConstructType(type);

@@ -904,7 +904,7 @@ public class PlayerHUD : MonoBehaviour, IListener  , UIScene<PlayerHUD>{
                 target.m_actions.Remove(pauseMoveAction);
                 target.m_actions.Add(continueMoveAction);
                 target.ShowActions();
-            } else if (! (target.m_wpgController.behaviourComponent as WPGPlayerBehaviour).GetSelectedPath() || (target.m_wpgController.behaviourComponent as WPGPlayerBehaviour).GetSelectedPath().GetLastPoint() == target.m_wpgController.groupComponent.currentTile) {
+            } else if (target.m_wpgController != null && (!(target.m_wpgController.behaviourComponent as WPGPlayerBehaviour).GetSelectedPath() || (target.m_wpgController.behaviourComponent as WPGPlayerBehaviour).GetSelectedPath().GetLastPoint() == target.m_wpgController.groupComponent.currentTile)) {
                 target.m_actions.Remove(continueMoveAction);
                 target.ShowActions();                
             }

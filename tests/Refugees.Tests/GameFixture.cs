@@ -1,6 +1,11 @@
 using System;
 using System.IO;
+using System.Reflection;
+using Refugees.Game;
 using Refugees.Host;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit.Sdk;
 
 namespace Refugees.Tests
 {
@@ -21,5 +26,24 @@ namespace Refugees.Tests
             PersistentPath = Path.Combine(Path.GetTempPath(), "refugees_tests_" + Guid.NewGuid().ToString("N"));
             Program.Boot(PersistentPath);
         }
+
+        /// <summary>Brings a booted game back to where the host's start leaves it: the main menu, no game, nothing queued.</summary>
+        public static void BackToMainMenu()
+        {
+            if (!s_booted) return;
+            RefugeesGame.Reset();
+            ActionsHighway.UnlockQueue();
+            Time.timeScale = 1f;
+            SceneManager.LoadScene("MainMenu");
+            EngineHost.Wait(0.5f);
+            for (int i = 0; i < 100 && !ActionsHighway.IsEmpty(); i++) EngineHost.Wait(0.1f);
+        }
+    }
+
+    /// <summary>Each test of the class starts from the main menu, whatever the test before it left.</summary>
+    [AttributeUsage(AttributeTargets.Class)]
+    public class FromMainMenuAttribute : BeforeAfterTestAttribute
+    {
+        public override void Before(MethodInfo methodUnderTest) { GameFixture.BackToMainMenu(); }
     }
 }
