@@ -131,6 +131,7 @@ public class ConditionAction : HighwayAction
 	{
 		base.OnSerialize(map);
 		map["conditions"] = FS_Utility.ToFS_SerializationList(conditions);
+		map.Bools["or"] = or;
 		map["trueActions"] = FS_Utility.ToFS_SerializationList(trueActions);
 		map["falseActions"] = FS_Utility.ToFS_SerializationList(falseActions);
 	}
@@ -139,6 +140,7 @@ public class ConditionAction : HighwayAction
 	{
 		base.OnDeserialize(map);
 		conditions = (Condition[])FS_Utility.GetObjAs<FS_SerializationList<Condition>>(map, "conditions");
+		or = map.Bools["or"];
 		trueActions = (HighwayAction[])FS_Utility.GetObjAs<FS_SerializationList<HighwayAction>>(map, "trueActions");
 		falseActions = (HighwayAction[])FS_Utility.GetObjAs<FS_SerializationList<HighwayAction>>(map, "falseActions");
 	}

@@ -13,7 +13,8 @@ public enum DATA_LOAD_TYPE : int
 /// </summary>
 public enum TILE_TYPE : int
 {
-    NONE = 0x00,
+    // As a walk type (RANDOM_LOCATION's tile filter): no restriction, so it shares a flag with every tile type.
+    NONE = UNWALKBALE | SLOW | NORMAL,
     UNWALKBALE = 2,
     SLOW = 4,
     NORMAL = 0x08

@@ -106,7 +106,7 @@ public sealed class Trigger: IFSSerializable, DataPrototype
     }
 
 	/// <summary>
-	/// Gives every event the same new invoker and clears done.
+	/// Gives every event the same new invoker, clears done and marks the trigger active.
 	/// </summary>
 	public void Activate()
 	{
@@ -119,6 +119,7 @@ public sealed class Trigger: IFSSerializable, DataPrototype
         }
 
         done = false;
+        active = true;
 	}
 
 	/// <summary>

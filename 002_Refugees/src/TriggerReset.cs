@@ -20,11 +20,10 @@ public class TriggerReset : HighwayAction
         {
             _parentTrigger.actionsQueue = null;
             _parentTrigger.done = false;
+            _parentTrigger.invoked = false;
             _parentTrigger.Activate();
+            _parentTrigger = null;
         }
-        if (_system != null)
-        {
-            _system.next(null);
-        }
+        base.Done();
     }
 }

@@ -15,6 +15,7 @@ public class TriggerReturn : HighwayAction
 
     internal override void Done()
     {
-        _system.next(null);
+        _parentTrigger = null;
+        base.Done();
     }
 }

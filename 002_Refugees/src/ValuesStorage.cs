@@ -93,35 +93,35 @@ public class ValuesStorage : IFSSerializable
     #region Get
     public float GetFloat(string key)
     {
-        return GetValue(this._floats, this._floats_get_commands, key);
+        return GetValue(ref this._floats, this._floats_get_commands, key);
     }
     public int GetInt(string key)
     {
-        return GetValue(this._ints, this._ints_get_commands, key);
+        return GetValue(ref this._ints, this._ints_get_commands, key);
     }
     public bool GetBool(string key)
     {
-        return GetValue(this._bools, this._bools_get_commands, key);
+        return GetValue(ref this._bools, this._bools_get_commands, key);
     }
     public string GetString(string key)
     {
-        return GetValue(this._strings, this._strings_get_commands, key);
+        return GetValue(ref this._strings, this._strings_get_commands, key);
     }
     public string[] GetStringArray(string key)
     {
-        return GetValue(this._strings_array, this._strings_array_get_commands, key);
+        return GetValue(ref this._strings_array, this._strings_array_get_commands, key);
     }
     public IntVector2 GetIntVector2(string key)
     {
-        return GetValue(this._ivec2, this._ivec2_get_commands, key);
+        return GetValue(ref this._ivec2, this._ivec2_get_commands, key);
     }
     public LText GetText(string key)
     {
-        return GetValue(this._texts, this._texts_get_commands, key);
+        return GetValue(ref this._texts, this._texts_get_commands, key);
     }
     public LText[] GetTextsArray(string key)
     {
-        return GetValue(this._texts_array, this._texts_array_get_commands, key);
+        return GetValue(ref this._texts_array, this._texts_array_get_commands, key);
     }
     #endregion // Get
 
@@ -247,7 +247,7 @@ public class ValuesStorage : IFSSerializable
     /// that target. Unknown commands fall through to a plain lookup, and that lookup finds nothing
     /// because such keys are never stored.
     /// </summary>
-    private T GetValue<T>(Dictionary<string, T> dic, Dictionary<string, VALUES_STORAGE_GET<T>> coms, string key)
+    private T GetValue<T>(ref Dictionary<string, T> dic, Dictionary<string, VALUES_STORAGE_GET<T>> coms, string key)
     {
         if (string.IsNullOrEmpty(key))
             return default(T);
@@ -261,8 +261,7 @@ public class ValuesStorage : IFSSerializable
                 coms.ContainsKey(oCommand))
             {
                 T val = coms[oCommand].Invoke(oKey, oArgs);
-                // dic is a by-value parameter here, so when the map is still null the value goes
-                // into a new map and is lost.
+                // dic is passed by reference, so a map that is still null is created here.
                 if (!string.IsNullOrEmpty(oKey))
                     this.SetValue(ref dic, oKey, val);
 

@@ -26,6 +26,7 @@ public class WaitTimeAction : HighwayAction {
         base.Invoke();
         // A temporary GameObject supplies the per-frame Update that a plain action does not have.
         var obj = new GameObject("_wait_time_action_helper_");
+        GameObject.DontDestroyOnLoad(obj);
         helper = obj.AddComponent<WaitTimeAction_Helper>();
         helper.owner = this;
     }

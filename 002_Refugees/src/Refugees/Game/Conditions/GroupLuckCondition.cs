@@ -56,6 +56,7 @@ namespace Refugees.Game.Conditions {
                 // luck.
                 chance = Random.Range(min, max) + groupLuck;
                 rand = Refugees.Common.Random.Range(0, 100);
+                invoked = true;
             }
             // Strictly greater, so a chance of 0 or less never succeeds.
             return chance > rand;
