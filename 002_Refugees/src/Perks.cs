@@ -416,9 +416,14 @@ public class PanicPerk : Perk
         }
     }
 
+    // Stress spread by panic does not spread again, so two panicking pawns do not feed each other.
+    private static bool spreading;
+
     public override void OnAddStress(ref StressChangeInfo info)
     {
         base.OnAddStress(ref info);
+        if (spreading) return;
+        spreading = true;
         // The event fires when this pawn gains stress, and each other group member gets a fresh
         // stress_amount, whatever the size of the original change.
         foreach (EntityPtr<Pawn> p in pawn.group.GetValue().pawns)
@@ -428,6 +433,7 @@ public class PanicPerk : Perk
             if (pp == pawn) continue;
             pp.AddStress(new StressChangeInfo(stress_amount));
         }
+        spreading = false;
     }
 }
 

@@ -340,6 +340,9 @@ namespace Refugees.Game
             if (currentSession.m_pawns != null)
             {
                 EntityManager.AddLoadedInstances(currentSession.m_pawns);
+                // Loaded pawns skip OnCreated, so their perks are activated here.
+                foreach (var pawn in currentSession.m_pawns)
+                    foreach (var perk in pawn.perks) perk.Activate(pawn.InstanceID);
             }
 
             if (currentSession.m_groups != null)
@@ -397,9 +400,9 @@ namespace Refugees.Game
 
             try
             {
-                // If Read or OnDeserialize throws, fs is not closed, and the file can stay locked
-                // until it is collected.
-                var fs = File.Open(path, FileMode.Open);
+                // Closed also when Read or OnDeserialize throws, so a broken file does not stay
+                // locked against the next save.
+                using var fs = File.Open(path, FileMode.Open);
 
                 SMAP map = new SMAP();
                 var serializer = new SM_Serializer(map, fs);

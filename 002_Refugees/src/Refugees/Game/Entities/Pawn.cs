@@ -255,6 +255,10 @@ namespace Refugees.Game.Entities
         public void AddStress(StressChangeInfo info)
         {
             this.ApplyEffects(EVENTS.PAWN_ADD_ENERGY, info);
+
+            foreach (Perk item in perks)
+                item.OnAddStress(ref info);
+
             stress += info.amount;
         }
 

@@ -112,14 +112,12 @@ namespace Refugees.Game.Perks
         }
 
         /// <summary>
-        /// A saved perk had an owner, so it is active again; a template's perk has none and waits
-        /// for its pawn's creation. Loaded pawns are registered without OnCreated.
+        /// Restores only the owner: reading a save (even just to check it) activates nothing.
+        /// RefugeesGame.SetGame activates the perks of the pawns it hands to the game.
         /// </summary>
         public virtual void OnDeserialize(SMAP map)
         {
             m_pawnID = map.Strings["pawn"];
-            if (!string.IsNullOrEmpty(m_pawnID))
-                OnActivate();
         }
 
         #endregion Serialization
