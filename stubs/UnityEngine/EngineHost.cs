@@ -62,7 +62,8 @@ namespace UnityEngine
         public static void TypeLine(string text) { s_Input.Enqueue(new HostInput { Keys = new[] { KeyCode.Return }, EventKey = KeyCode.Return, Text = text }); }
 
         /// <summary>
-        /// Clicks the active object of that name (the newest one if several; "A/B" paths work): in the next frame the left
+        /// Clicks the active object of that name (the newest one if several; "A/B" paths work), else the one whose UI text
+        /// reads so: in the next frame the left
         /// mouse button goes down and its pointer down, up and click handlers run (Button raises onClick). False if none.
         /// </summary>
         public static bool Click(string name)
@@ -70,6 +71,10 @@ namespace UnityEngine
             GameObject target = null;
             foreach (GameObject go in Engine.LiveObjects)
                 if (Object.IsAlive(go) && go.activeInHierarchy && Engine.MatchesPath(go, name)) target = go;
+            // A person clicks what is shown: else the object whose UI text reads so (clones share their names).
+            if (target == null)
+                foreach (GameObject go in Engine.LiveObjects)
+                    if (Object.IsAlive(go) && go.activeInHierarchy && go.GetComponent<UI.Text>() != null && go.GetComponent<UI.Text>().text == name) target = go;
             if (target == null) return false;
             s_Input.Enqueue(new HostInput { Keys = new[] { KeyCode.Mouse0 }, Click = target });
             return true;

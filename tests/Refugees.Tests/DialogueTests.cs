@@ -1,0 +1,183 @@
+using System.Linq;
+using Refugees.Dialogue;
+using Refugees.Game;
+using Refugees.Game.Entities;
+using Refugees.Game.UI;
+using Refugees.Host;
+using UnityEngine;
+using Xunit;
+
+namespace Refugees.Tests
+{
+    /// <summary>
+    /// Dialogue with answers, notices, popups, game tasks and the choice of a new group, driven through the game's
+    /// own actions and views (keys and clicks go through the engine host).
+    /// </summary>
+    [FromMainMenu]
+    public class DialogueTests
+    {
+        public DialogueTests()
+        {
+            GameFixture.Boot();
+            // notices left open elsewhere (a pawn unlock) are confirmed first
+            for (int i = 0; i < 10 && Notification() != null; i++) { EngineHost.PressKey(KeyCode.Return); EngineHost.Wait(0.1f); }
+            for (int i = 0; i < 100 && !ActionsHighway.IsEmpty(); i++) EngineHost.Wait(0.1f);
+            DEBUG_KEYS.SET_KEY(UIDiualogueWindow.FAST_DIALOGUES, false);
+        }
+
+        static Trigger Run(params HighwayAction[] actions)
+        {
+            var trigger = new Trigger { dataID = "dialogue_test", deactivate = true, pushActions = true };
+            trigger.actions.AddRange(actions);
+            trigger.Invoke();
+            return trigger;
+        }
+
+        static SetupDialogue Dialogue(string text, params string[] answers)
+        {
+            var graph = new DialogueGraph { Text = new LText(false, text), answers = answers.Select(a => new LText(false, a)).ToArray() };
+            return new SetupDialogue { dialogue = graph, outputs = answers.Select(a => new HighwayAction[] { Notice(a) }).ToArray() };
+        }
+
+        static NotificationAction Notice(string message)
+        {
+            return new NotificationAction(new LText(false, "title"), new LText(false, message), new LText(false, "OK"));
+        }
+
+        static string[] Lines()
+        {
+            return UIDiualogueWindow.instance.content.GetComponentsInChildren<UIDialogueLine>().Select(l => l.text).ToArray();
+        }
+
+        static UINotificationWindow Notification()
+        {
+            return Object.FindObjectOfType<UINotificationWindow>();
+        }
+
+        [Fact]
+        public void Dialogue_ShowsTextAndAnswers_ATypedAnswerRunsItsActions()
+        {
+            Trigger trigger = Run(Dialogue("Who goes?", "Me.", "You."), new CloseDialogue());
+            EngineHost.Wait(0.5f);
+            Assert.Equal(new[] { "Who goes?" }, Lines());
+            EngineHost.Wait(3f);
+            Assert.Equal(new[] { "Who goes?", "Me.", "You." }, Lines());
+
+            EngineHost.PressKey(KeyCode.Alpha2);
+            EngineHost.Wait(0.2f);
+            Assert.Equal("You.", Notification().messageText.text);
+            Assert.False(trigger.done);
+            EngineHost.PressKey(KeyCode.Return);
+            EngineHost.Wait(0.2f);
+            Assert.True(trigger.done);
+            Assert.Null(UIDiualogueWindow.instance);
+        }
+
+        [Fact]
+        public void DialogueCodes_DelayWaits_StoredStringsAndItemsAreListed()
+        {
+            ValuesStorage.Main.SetStringsArray("t12_names", new[] { "Ann", "Bob" });
+            ValuesStorage.Main.SetStringsArray("t12_items", new[] { "meat" });
+            Run(Dialogue("Go[delay=1] with [stored_string_arr=t12_names] and [items=t12_items]"), new WaitTimeAction(3f), new CloseDialogue());
+            EngineHost.Wait(0.5f);
+            Assert.Equal(new[] { "Go" }, Lines());
+            EngineHost.Wait(2f);
+            Assert.Equal(new[] { "Go with Ann, Bob and Meat" }, Lines());
+        }
+
+        [Fact]
+        public void Notice_WaitsForItsConfirm()
+        {
+            Trigger trigger = Run(Notice("Wait"));
+            EngineHost.Wait(1f);
+            Assert.Equal("Wait", Notification().messageText.text);
+            Assert.False(trigger.done);
+            EngineHost.PressKey(KeyCode.Return);
+            EngineHost.Wait(0.2f);
+            Assert.True(trigger.done);
+            Assert.Null(Notification());
+        }
+
+        [Fact]
+        public void TimedPopup_HidesByItself()
+        {
+            Run(new UIPopupAction { notification = new PopupNotification { title = new LText(false, "Rain"), message = new LText(false, "It rains"),
+                autoHide = true, autoHideTime = 1f, popupType = PopupNotification.POPUP_TYPE.TIMED } });
+            EngineHost.Wait(0.5f);
+            UIPopupBehaviour popup = UINotificationService.GetUIPopup(PopupNotification.POPUP_TYPE.TIMED);
+            Assert.True(popup.gameObject.activeSelf);
+            Assert.Equal("It rains", popup.messageText.text);
+            EngineHost.Wait(2f);
+            Assert.False(popup.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void Task_AddedAndRemoved_TheHudListSaysSo()
+        {
+            if (RefugeesGame.GetPlayer() == null || Object.FindObjectOfType<PlayerHUD>() == null)
+            {
+                NewGame();
+                foreach (string id in PawnUnlockersManager.defaultUnlockedPawns) Choose(id);
+                Program.Play("@click UIPawnsSelection(Clone)/Continue");
+                EngineHost.Wait(1f);
+            }
+            UIText list = Object.FindObjectOfType<PlayerHUD>().taskManager.text;
+            // the HUD refreshes when the action queue empties, here after a short wait in the same trigger
+            Run(new WaitTimeAction(0.1f), new AddGameTask { task = new GameTask { id = "t12_water", text = new LText(false, "Find water") } });
+            EngineHost.Wait(0.5f);
+            Assert.Contains("Find water", list.text);
+            Run(new WaitTimeAction(0.1f), new RemoveGameTask { taskID = "t12_water" });
+            EngineHost.Wait(0.5f);
+            Assert.DoesNotContain("Find water", list.text);
+        }
+
+        [Fact]
+        public void NewGame_GroupIsTheFivePawnsChosenByClicks_ALockedOrASixthPawnIsRefused()
+        {
+            bool victorUnlocked = PawnUnlockersManager.IsPawnUnlocked("Victor");
+            PawnUnlockersManager.unlockedCharacters.RemoveAll(id => id == "Victor");
+            try
+            {
+                UICharacterSelection ui = NewGame();
+                Assert.Equal(6, ui.selection.AllPawns.Length);
+
+                string[] chosen = { "Jude", "Adam", "AdelParker", "Joel", "MaxSmith" };
+                Choose("Victor");   // locked
+                Assert.Equal(0, ui.selection.PawnsSelected());
+                foreach (string id in chosen) Choose(id);
+                PawnUnlockersManager.unlockedCharacters.Add("Victor");
+                Choose("Victor");   // a sixth
+                Assert.Equal(chosen, ui.selection.selectedPawns.Select(i => ui.selection.AllPawns[i].dataID));
+
+                Program.Play("@click UIPawnsSelection(Clone)/Continue");
+                EngineHost.Wait(1f);
+                Assert.Null(Object.FindObjectOfType<UICharacterSelection>());
+                Assert.Equal(chosen, RefugeesGame.GetPlayerGroup().GetPawns().Select(p => p.dataID));
+            }
+            finally
+            {
+                PawnUnlockersManager.unlockedCharacters.Remove("Victor");
+                if (victorUnlocked) PawnUnlockersManager.unlockedCharacters.Add("Victor");
+            }
+        }
+
+        /// <summary>A new game from the main menu, up to its choice of pawns; each pawn's slot is named after the pawn.</summary>
+        static UICharacterSelection NewGame()
+        {
+            if (Object.FindObjectOfType<MainMenuScene>() == null) { RefugeesGame.Reset(); EngineHost.LoadScene("MainMenu"); }
+            EngineHost.Wait(5f);
+            Program.Play("@click MainMenu/NewGame");
+            Program.Play("@click MainMenu/NewGame");   // the confirm, if a save exists
+            EngineHost.Wait(3f);
+            var ui = Object.FindObjectOfType<UICharacterSelection>();
+            foreach (SelectablePawn slot in ui.gridRT.GetComponentsInChildren<SelectablePawn>()) slot.name = slot.obj.dataID;
+            return ui;
+        }
+
+        static void Choose(string pawn)
+        {
+            Program.Play("@click Grid/" + pawn);
+            Program.Play("@click UIPawnsSelection(Clone)/Toggle");
+        }
+    }
+}
