@@ -76,7 +76,7 @@ public class SetupTextBattle : HighwayAction
                 string id = otherGroupID.Value;
                 if (string.IsNullOrEmpty(id))
                 {
-                    Tag __targetGroupType = (targetGroupType == null) ? CONSTANTS.GROUP_TYPES.GetRandom() : targetGroupType;
+                    Tag __targetGroupType = ((object)targetGroupType == null) ? CONSTANTS.GROUP_TYPES.GetRandom() : targetGroupType;
                     // Reads groupA, so the player side is resolved before the enemy side.
                     int difficulty = DifficultyManager.CalculateDifficulty(groupA);
                     difficulty += difficultyOffset;

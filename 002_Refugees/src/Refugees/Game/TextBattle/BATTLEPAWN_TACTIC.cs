@@ -13,6 +13,7 @@ namespace Refugees.Game.TextBattle
         HIDE,
         BRUTEFORCE,
         STEALTH,
-        COWARDICE
+        // The rules' name for HIDE: hiding takes the spot's defense, rolls half of it and takes half damage.
+        COWARDICE = HIDE
     }
 }

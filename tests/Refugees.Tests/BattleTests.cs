@@ -1,0 +1,222 @@
+using System;
+using System.Linq;
+using Refugees.Common.Types;
+using Refugees.Game;
+using Refugees.Game.Entities;
+using Refugees.Game.TextBattle;
+using Refugees.Game.UI;
+using Refugees.Host;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+namespace Refugees.Tests
+{
+    /// <summary>
+    /// The text battle: rand_battle through the battle window to the result, and the rules of Refugees.Game.TextBattle
+    /// (damage, crits and cover, the tactics, a full spot).
+    /// </summary>
+    [FromMainMenu]
+    public class BattleTests
+    {
+        static void WaitUntil(Func<bool> done, float seconds)
+        {
+            for (float t = 0; t < seconds && !done(); t += 0.1f) EngineHost.Wait(0.1f);
+        }
+
+        /// <summary>A new game: the start trigger's group selection takes the first five pawns that it can.</summary>
+        static PawnsGroup StartGame()
+        {
+            GameFixture.Boot();
+            RefugeesGame.SetDefaultGame();
+            WaitUntil(() => UnityEngine.Object.FindObjectOfType<UICharacterSelection>() != null, 5f);
+            UICharacterSelection window = UnityEngine.Object.FindObjectOfType<UICharacterSelection>();
+            foreach (SelectablePawn pawn in window.GetComponentsInChildren<SelectablePawn>())
+            {
+                if (window.selection.PawnsSelected() == 5) break;
+                pawn.onPointerUp(pawn);
+                Program.Play("@click Toggle");
+            }
+            Program.Play("@click Continue");
+            WaitUntil(() => RefugeesGame.GetPlayerGroup() != null && ActionsHighway.IsEmpty(), 10f);
+            return RefugeesGame.GetPlayerGroup();
+        }
+
+        static BattlepawnController Fighter(int group, BATTLEPAWN_TACTIC tactic, BattleSpot spot, int attack = 3, int agility = 3, int defense = 3)
+        {
+            GameFixture.Boot();
+            Pawn pawn = EntityManager.Instantiate<Pawn>("pawn_template");
+            pawn.attack = new IntAttribute(0, 100, attack);
+            pawn.agility = new IntAttribute(0, 100, agility);
+            pawn.defense = new IntAttribute(0, 100, defense);
+            var c = new BattlepawnController() { runner = new ScenarioRunner(), group = group, tactic = tactic, pawn = pawn };
+            c.behaviour = group == 0 ? (BattlepawnBehavior)new PlayerPawnBehaviour() : new AIBattlePawnBehaviour();
+            c.behaviour.controller = c;
+            if (spot != null) spot.Fill(c);
+            c.Begin();
+            return c;
+        }
+
+        static DamageInfo Hit(BattlepawnController from, BattlepawnController to, int damage, int crit)
+        {
+            return new DamageInfo() { from = from, to = to, hit = new WeaponHit(damage, crit), einfo = new BattleEventInfo() };
+        }
+
+        [Fact]
+        public void RandBattle_PawnsPlacedAndATacticPicked_FightEndsWithLootAndExperienceForTheWinner()
+        {
+            PawnsGroup player = StartGame();
+            ValuesStorage.Main.SetBool("did_show_battle_tutorial", true);
+            foreach (Pawn p in player.GetPawns()) p.weapon = EntityManager.Instantiate<Item>("rifle");
+            int xp = player.expirience;
+
+            Program.Play("rand_battle");
+            UIBattleMap map = UIBattleMap.Instance;
+            Assert.NotNull(map);
+            PawnsGroup enemies = map.runner.scenario.groupB;
+            Pawn[] enemyPawns = enemies.GetPawns();
+            enemyPawns[0].weapon = EntityManager.Instantiate<Item>("bat");
+            Assert.Equal(5, map.battleSpots.Length);
+
+            // Drag each pawn onto its own battle spot (the pointer enters the spot between the drag's start and end).
+            var data = new PointerEventData(EventSystem.current);
+            for (int i = 0; i < player.pawns.Count; i++)
+            {
+                map.pawns[i].OnBeginDrag(data);
+                map.battleSpots[i].trigger.OnPointerEnter(data);
+                map.pawns[i].OnEndDrag(data);
+                EngineHost.Wait(0.5f);
+                Assert.Same(map.battleSpots[i].spot, map.runner.controllers_a[i].spot);
+            }
+            Program.Play("@click CardA0/Stealth");
+            Assert.Equal(BATTLEPAWN_TACTIC.STEALTH, map.runner.controllers_a[0].tactic);
+
+            Program.Play("@click Fight");
+            Assert.False(map.battleButton.gameObject.activeSelf);
+            Program.Play("@click Skip");
+            WaitUntil(() => UnityEngine.Object.FindObjectOfType<UIBattleResult>() != null, 30f);
+
+            UIBattleResult result = UnityEngine.Object.FindObjectOfType<UIBattleResult>();
+            Assert.NotNull(result);
+            Assert.True(UIBattleMap.Instance == null);
+            Assert.All(enemyPawns, p => Assert.True((int)p.health <= 0));
+            Assert.True(player.IsAlive());
+            Assert.Equal(xp + 20 * enemyPawns.Length, player.expirience);
+            Assert.Contains(result.battleResult.items, item => item.dataID == "bat");
+            Assert.Null(enemyPawns[0].weapon);
+
+            Program.Play("@click Close");
+            Assert.True(UnityEngine.Object.FindObjectOfType<UIBattleResult>() == null);
+        }
+
+        [Fact]
+        public void Damage_CritOnlyWithAHit_BrokenWeaponWeak_DeathFreesTheSpot()
+        {
+            var spot = new BattleSpot("s");
+            BattlepawnController a = Fighter(0, BATTLEPAWN_TACTIC.BRUTEFORCE, null);
+            BattlepawnController b = Fighter(1, BATTLEPAWN_TACTIC.BRUTEFORCE, spot);
+
+            var bat = new WeaponHelper(EntityManager.Instantiate<Item>("bat"));
+            bat.criticalDamage = 100;
+            Assert.Equal(new WeaponHit(25, 25), bat.CalculateDamage());
+            bat.criticalDamage = 0;
+            Assert.Equal(new WeaponHit(25, 0), bat.CalculateDamage());
+            bat.health = 0;
+            WeaponHit broken = bat.CalculateDamage();
+            Assert.InRange(broken.damage, 0, bat.minDamage - 1);
+            Assert.Equal(0, broken.critDamage);
+
+            int health = (int)b.pawn.health;
+            b.TakeDamage(Hit(a, b, 0, 30));
+            Assert.Equal(health, (int)b.pawn.health);
+            b.TakeDamage(Hit(a, b, 10, 5));
+            Assert.Equal(health - 15, (int)b.pawn.health);
+            b.TakeDamage(Hit(a, b, health, 0));
+            Assert.False(b.IsValid());
+            Assert.Null(b.spot);
+            Assert.Contains(b.runner.GetLastEvents(), e => e.typeID == BattlepawnController.DEATH_ID);
+        }
+
+        [Fact]
+        public void Cover_AHiderWithHighDefenseIsMissed_ABruteIsAlwaysHit()
+        {
+            var spot = new BattleSpot("s") { defense = 3 };
+            BattlepawnController ai = Fighter(1, BATTLEPAWN_TACTIC.BRUTEFORCE, null);
+            BattlepawnController hider = Fighter(0, BATTLEPAWN_TACTIC.HIDE, spot, defense: 30);
+            BattlepawnController brute = Fighter(0, BATTLEPAWN_TACTIC.BRUTEFORCE, spot, defense: 30);
+            Assert.Equal(33, hider.defense);
+            Assert.Equal(30, brute.defense);
+
+            for (int i = 0; i < 20; i++)
+            {
+                DamageInfo atHider = Hit(ai, hider, 50, 10);
+                ai.behaviour.OnAttack(ref atHider);
+                Assert.Equal(new WeaponHit(0, 0), atHider.hit);
+                Assert.Equal(BattlepawnController.HIDE_ID, atHider.einfo.typeID);
+
+                DamageInfo atBrute = Hit(ai, brute, 50, 10);
+                ai.behaviour.OnAttack(ref atBrute);
+                Assert.NotEqual(0, atBrute.hit.damage);
+            }
+        }
+
+        [Theory]
+        [InlineData(BATTLEPAWN_TACTIC.BRUTEFORCE, 6, 3, 3, 10, true)]
+        [InlineData(BATTLEPAWN_TACTIC.STEALTH, 3, 5, 3, 20, true)]
+        [InlineData(BATTLEPAWN_TACTIC.HIDE, 3, 3, 4, 5, false)]
+        public void Tactic_PicksTheSpotBonus_TheTurnAndTheDamageTaken(BATTLEPAWN_TACTIC tactic, int attack, int agility, int defense, int taken, bool attacks)
+        {
+            var spot = new BattleSpot("s") { attack = 3, agility = 2, defense = 1 };
+            BattlepawnController me = Fighter(0, tactic, spot);
+            BattlepawnController enemy = Fighter(1, BATTLEPAWN_TACTIC.BRUTEFORCE, new BattleSpot("e"));
+            Assert.Equal(new[] { attack, agility, defense }, new[] { me.attack, me.agility, me.defense });
+
+            // Taken damage: defense 0 leaves the whole hit, stealth doubles it, hiding halves it.
+            me.defense = 0;
+            DamageInfo hit = Hit(enemy, me, 10, 0);
+            me.behaviour.OnTakeDamage(ref hit);
+            Assert.Equal(taken, hit.hit.damage);
+
+            me.beenHit = false;
+            me.targetEnemy = enemy;
+            int health = (int)enemy.pawn.health;
+            me.Turn();
+            Assert.Equal(attacks ? BattlepawnController.ATTACK_ID : BattlepawnController.HIDE_ID, me.runner.GetLastEvents()[0].typeID);
+            Assert.Equal(attacks, (int)enemy.pawn.health < health);
+        }
+
+        [Fact]
+        public void Stealth_FirstStrikeOnAnUnawareTargetDealsTheWeaponsMaximum()
+        {
+            BattlepawnController me = Fighter(0, BATTLEPAWN_TACTIC.STEALTH, new BattleSpot("s"), attack: 0);
+            BattlepawnController enemy = Fighter(1, BATTLEPAWN_TACTIC.BRUTEFORCE, null);
+            me.pawn.weapon = EntityManager.Instantiate<Item>("pistol");
+
+            DamageInfo hit = Hit(me, enemy, 35, 0);
+            me.behaviour.OnAttack(ref hit);
+            Assert.Equal(new WeaponHit(35, 20), hit.hit);
+
+            enemy.state = BATTLEPAWN_STATE.BATTLE;
+            hit = Hit(me, enemy, 35, 0);
+            me.behaviour.OnAttack(ref hit);
+            Assert.Equal(0, hit.hit.damage);
+        }
+
+        [Fact]
+        public void Spot_FullForItsGroup_StillFreeForTheOtherSide()
+        {
+            var spot = new BattleSpot("s", maxPawns: 1);
+            BattlepawnController first = Fighter(0, BATTLEPAWN_TACTIC.BRUTEFORCE, null);
+            BattlepawnController second = Fighter(0, BATTLEPAWN_TACTIC.BRUTEFORCE, null);
+            BattlepawnController enemy = Fighter(1, BATTLEPAWN_TACTIC.BRUTEFORCE, null);
+
+            Assert.True(spot.IsFree(first));
+            spot.Fill(first);
+            Assert.False(spot.IsFree(second));
+            Assert.True(spot.IsFree(enemy));
+            spot.Free(first);
+            Assert.True(spot.IsFree(second));
+            Assert.Null(first.spot);
+        }
+    }
+}
