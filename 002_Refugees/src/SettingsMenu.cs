@@ -109,6 +109,7 @@ public class SettingsMenu : MonoBehaviour, IWindow
     {
         List<string> localizationIDs = new List<string>();
         LocalizationDataUtil.GetLocalizationsIDs(localizationIDs);
+        if (LocalizationManager.GetCurrent() == null) return 0;
         for (int i = 0; i < localizationIDs.Count; i++)
         {
             if (localizationIDs[i] == LocalizationManager.GetCurrent().id)
@@ -173,9 +174,8 @@ public class SettingsMenu : MonoBehaviour, IWindow
         }
         
         // refreshing lang Dropdown current value
-        languageDropdown.value = GetCurrentLocalizationID();
-
         languageDropdown.AddOptions(forLanguage);
+        languageDropdown.value = GetCurrentLocalizationID();
         languageDropdown.RefreshShownValue();
     }
 
@@ -287,6 +287,7 @@ public class SettingsMenu : MonoBehaviour, IWindow
     public void Show()
     {
         // Original and target start equal so that Hide without changes restores the same values.
+        didApply = false;
         SETTINGS.GetSettings(ref originalResolutionWidth, ref originalResolutionHeight, ref originalRefreshRate, ref origianlFullescreen,
             ref originalSoundVolume, ref originalMusicVolume, ref originalLanguageID, ref originalGoodClouds);
         SETTINGS.GetSettings(ref targetResolutionWidth, ref targetResolutionHeight, ref targetRefreshRate, ref targetFullscreen,

@@ -4,7 +4,7 @@ namespace Refugees.Game
 {
     public static class CONFIG_LOADER
     {
-        public static ConfigMap MAIN_CONFIG;
+        public static ConfigMap MAIN_CONFIG = new ConfigMap();
         public static ConfigMap GAMEPLAY_CONFIG;
 
         /// <summary>
@@ -80,7 +80,7 @@ namespace Refugees.Game
         }
 
         /// <summary>
-        /// Writes MAIN_CONFIG, which is null until SetConfig has run. Call FillConfig on it first
+        /// Writes MAIN_CONFIG, which is empty until SetConfig has run. Call FillConfig on it first
         /// so that changed settings are saved.
         /// </summary>
         public static void SaveConfig()
