@@ -7,6 +7,7 @@ using Xunit;
 namespace Refugees.Tests
 {
     /// <summary>The host's start and its console lines, through the game's own debug console.</summary>
+    [FromMainMenu]
     public class HostTests
     {
         /// <summary>What the host prints for one line of input.</summary>

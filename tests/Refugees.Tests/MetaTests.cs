@@ -7,6 +7,7 @@ using Xunit;
 namespace Refugees.Tests
 {
     /// <summary>Achievements, statistics and pawn unlocks, driven through the console like a player would.</summary>
+    [FromMainMenu]
     public class MetaTests
     {
         public MetaTests()
@@ -17,13 +18,15 @@ namespace Refugees.Tests
         [Fact]
         public void AchievementUnlocksWhenItsEventHappens()
         {
+            // A battle won earlier in this run may have unlocked it already: then it stays unlocked.
+            Steamworks.SteamUserStats.GetAchievement("first_victory", out bool before);
             var log = new List<string>();
             RDEBUG.AddPrintListener(log.Add);
             Program.Play("notify 0 win_battle");
             RDEBUG.RemovePrintListener(log.Add);
 
             Assert.True(Steamworks.SteamUserStats.GetAchievement("first_victory", out bool achieved) && achieved);
-            Assert.Contains(log, line => line.Contains("Achievement unlocked - 'first_victory'"));
+            if (!before) Assert.Contains(log, line => line.Contains("Achievement unlocked - 'first_victory'"));
         }
 
         [Fact]
