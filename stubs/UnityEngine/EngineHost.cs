@@ -74,7 +74,10 @@ namespace UnityEngine
             // A person clicks what is shown: else the object whose UI text reads so (clones share their names).
             if (target == null)
                 foreach (GameObject go in Engine.LiveObjects)
-                    if (Object.IsAlive(go) && go.activeInHierarchy && go.GetComponent<UI.Text>() != null && go.GetComponent<UI.Text>().text == name) target = go;
+                {
+                    UI.Text text = Object.IsAlive(go) && go.activeInHierarchy ? go.GetComponent<UI.Text>() : null;
+                    if (text != null && text.text == name) target = go;
+                }
             if (target == null) return false;
             s_Input.Enqueue(new HostInput { Keys = new[] { KeyCode.Mouse0 }, Click = target });
             return true;

@@ -164,7 +164,6 @@ namespace Refugees.Tests
         /// <summary>A new game from the main menu, up to its choice of pawns; each pawn's slot is named after the pawn.</summary>
         static UICharacterSelection NewGame()
         {
-            if (Object.FindObjectOfType<MainMenuScene>() == null) { RefugeesGame.Reset(); EngineHost.LoadScene("MainMenu"); }
             EngineHost.Wait(5f);
             Program.Play("@click MainMenu/NewGame");
             Program.Play("@click MainMenu/NewGame");   // the confirm, if a save exists

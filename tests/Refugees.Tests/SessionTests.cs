@@ -18,17 +18,8 @@ namespace Refugees.Tests
     /// the save file (written, read back, refused).
     /// </summary>
     [FromMainMenu]
-    public class SessionTests : IDisposable
+    public class SessionTests
     {
-        /// <summary>Ends the game and goes back to the main menu, where the host's start leaves the other tests; prints what the game logged.</summary>
-        public void Dispose()
-        {
-            RefugeesGame.Reset();
-            if (SceneManager.GetActiveScene().name != "MainMenu") SceneManager.LoadScene("MainMenu");
-            EngineHost.Wait(0.5f);
-            Program.Play("");
-        }
-
         static void WaitUntil(Func<bool> done, float seconds)
         {
             for (float t = 0; t < seconds && !done(); t += 0.1f) EngineHost.Wait(0.1f);
@@ -68,13 +59,6 @@ namespace Refugees.Tests
         {
             GameFixture.Boot();
             RefugeesGame.DeleteSave();
-            if (SceneManager.GetActiveScene().name != "MainMenu")
-            {
-                RefugeesGame.Reset();
-                SceneManager.LoadScene("MainMenu");
-                EngineHost.RunFrame();
-            }
-            WaitUntil(() => ActionsHighway.IsEmpty(), 10f);
 
             Program.Play("@click NewGame");
             WaitUntil(() => SceneManager.GetActiveScene().name == "World_0", 10f);
