@@ -19,29 +19,6 @@ namespace Refugees.Tests
     [FromMainMenu]
     public class BattleTests
     {
-        static void WaitUntil(Func<bool> done, float seconds)
-        {
-            for (float t = 0; t < seconds && !done(); t += 0.1f) EngineHost.Wait(0.1f);
-        }
-
-        /// <summary>A new game: the start trigger's group selection takes the first five pawns that it can.</summary>
-        static PawnsGroup StartGame()
-        {
-            GameFixture.Boot();
-            RefugeesGame.SetDefaultGame();
-            WaitUntil(() => UnityEngine.Object.FindObjectOfType<UICharacterSelection>() != null, 5f);
-            UICharacterSelection window = UnityEngine.Object.FindObjectOfType<UICharacterSelection>();
-            foreach (SelectablePawn pawn in window.GetComponentsInChildren<SelectablePawn>())
-            {
-                if (window.selection.PawnsSelected() == 5) break;
-                pawn.onPointerUp(pawn);
-                Program.Play("@click Toggle");
-            }
-            Program.Play("@click Continue");
-            WaitUntil(() => RefugeesGame.GetPlayerGroup() != null && ActionsHighway.IsEmpty(), 10f);
-            return RefugeesGame.GetPlayerGroup();
-        }
-
         static BattlepawnController Fighter(int group, BATTLEPAWN_TACTIC tactic, BattleSpot spot, int attack = 3, int agility = 3, int defense = 3)
         {
             GameFixture.Boot();
@@ -65,7 +42,7 @@ namespace Refugees.Tests
         [Fact]
         public void RandBattle_PawnsPlacedAndATacticPicked_FightEndsWithLootAndExperienceForTheWinner()
         {
-            PawnsGroup player = StartGame();
+            PawnsGroup player = GameFixture.StartGame();
             ValuesStorage.Main.SetBool("did_show_battle_tutorial", true);
             foreach (Pawn p in player.GetPawns()) p.weapon = EntityManager.Instantiate<Item>("rifle");
             int xp = player.expirience;
@@ -94,7 +71,7 @@ namespace Refugees.Tests
             Program.Play("@click Fight");
             Assert.False(map.battleButton.gameObject.activeSelf);
             Program.Play("@click Skip");
-            WaitUntil(() => UnityEngine.Object.FindObjectOfType<UIBattleResult>() != null, 30f);
+            GameFixture.WaitUntil(() => UnityEngine.Object.FindObjectOfType<UIBattleResult>() != null, 30f);
 
             UIBattleResult result = UnityEngine.Object.FindObjectOfType<UIBattleResult>();
             Assert.NotNull(result);

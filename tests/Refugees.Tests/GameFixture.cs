@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Reflection;
 using Refugees.Game;
+using Refugees.Game.Entities;
+using Refugees.Game.UI;
 using Refugees.Host;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -25,6 +27,29 @@ namespace Refugees.Tests
             s_booted = true;
             PersistentPath = Path.Combine(Path.GetTempPath(), "refugees_tests_" + Guid.NewGuid().ToString("N"));
             Program.Boot(PersistentPath);
+        }
+
+        public static void WaitUntil(Func<bool> done, float seconds)
+        {
+            for (float t = 0; t < seconds && !done(); t += 0.1f) EngineHost.Wait(0.1f);
+        }
+
+        /// <summary>A new game: the start trigger's group selection takes the first five pawns that it can.</summary>
+        public static PawnsGroup StartGame()
+        {
+            Boot();
+            RefugeesGame.SetDefaultGame();
+            WaitUntil(() => UnityEngine.Object.FindObjectOfType<UICharacterSelection>() != null, 5f);
+            UICharacterSelection window = UnityEngine.Object.FindObjectOfType<UICharacterSelection>();
+            foreach (SelectablePawn pawn in window.GetComponentsInChildren<SelectablePawn>())
+            {
+                if (window.selection.PawnsSelected() == 5) break;
+                pawn.onPointerUp(pawn);
+                Program.Play("@click Toggle");
+            }
+            Program.Play("@click Continue");
+            WaitUntil(() => RefugeesGame.GetPlayerGroup() != null && ActionsHighway.IsEmpty(), 10f);
+            return RefugeesGame.GetPlayerGroup();
         }
 
         /// <summary>Brings a booted game back to where the host's start leaves it: the main menu, no game, nothing queued.</summary>

@@ -20,11 +20,6 @@ namespace Refugees.Tests
     [FromMainMenu]
     public class SessionTests
     {
-        static void WaitUntil(Func<bool> done, float seconds)
-        {
-            for (float t = 0; t < seconds && !done(); t += 0.1f) EngineHost.Wait(0.1f);
-        }
-
         /// <summary>Where the start trigger asks for the group (MakeGroupAction), takes the first five pawns offered.</summary>
         static void ChooseGroupIfAsked()
         {
@@ -61,7 +56,7 @@ namespace Refugees.Tests
             RefugeesGame.DeleteSave();
 
             Program.Play("@click NewGame");
-            WaitUntil(() => SceneManager.GetActiveScene().name == "World_0", 10f);
+            GameFixture.WaitUntil(() => SceneManager.GetActiveScene().name == "World_0", 10f);
             EngineHost.Wait(0.5f);
             ChooseGroupIfAsked();
             EngineHost.Wait(0.5f);
@@ -122,9 +117,9 @@ namespace Refugees.Tests
             foreach (Pawn p in RefugeesGame.GetPlayerGroup().GetPawns()) p.TakeHealth(new HealthChangeInfo(1000));
 
             MessageSystem.Notify(EVENT_GROUPS.WORLD_EVENT_GROUP, EVENTS.GAME_MOVE);
-            WaitUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 2f);
+            GameFixture.WaitUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 2f);
             if (SceneManager.GetActiveScene().name != "MainMenu") EngineHost.PressKey(KeyCode.Alpha1);
-            WaitUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 5f);
+            GameFixture.WaitUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 5f);
 
             Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
             Assert.False(RefugeesGame.SaveFileExist());
