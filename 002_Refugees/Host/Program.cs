@@ -7,7 +7,7 @@ namespace Refugees.Host
 {
     /// <summary>
     /// Sets the paths, runs the game's start-up methods and the first scene, then plays each line of standard input:
-    /// "@click NAME", "@key NAME", "@wait S", or a line typed into the game's debug console.
+    /// "@click NAME", "@drag FROM TO", "@key NAME", "@wait S", or a line typed into the game's debug console.
     /// </summary>
     public static class Program
     {
@@ -69,6 +69,10 @@ namespace Refugees.Host
             if (parts[0] == "@click")
             {
                 if (!EngineHost.Click(arg)) Console.WriteLine("host: no active object '{0}'", arg);
+            }
+            else if (parts[0] == "@drag")
+            {
+                if (!EngineHost.Drag(arg)) Console.WriteLine("host: no active objects '{0}'", arg);
             }
             else if (parts[0] == "@key")
             {

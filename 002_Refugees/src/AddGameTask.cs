@@ -3,7 +3,7 @@ using Refugees.Game;
 using FastSerialization;
 
 /// <summary>
-/// Story action that adds a task to the player's task list, then finishes at once.
+/// Story action that adds a task to the player's task list, tells the UI to refresh, then finishes at once.
 /// </summary>
 public class AddGameTask : HighwayAction
 {
@@ -33,6 +33,7 @@ public class AddGameTask : HighwayAction
 		}
 
 		tasks.AddTask(task);
+		MessageSystem.Notify(EVENT_GROUPS.UI_EVENT_GROUP, EVENTS.UI_REFRESH);
 
 		Done();
 	}

@@ -143,8 +143,8 @@ public class HexagonMap : Map
                 int x = tile.location.x + i;
                 int y = tile.location.y + j;
                 // Side cells stay only in the rows that touch a staggered column: for odd columns
-                // the rows below, for even ones the rows above. Example: from (2,2), (1,1) and
-                // (3,1) are dropped but (1,3) and (3,3) are kept.
+                // the rows below, for even ones the rows above. Example: from (2,2), (1,3) and
+                // (3,3) are dropped but (1,1) and (3,1) are kept.
                 if ((j >= 0 && (x % 2 != 0) && y != tile.location.y && i != 0) || (j < 0 && (x % 2 == 0) && y != tile.location.y && i != 0))
                 {
                     continue;

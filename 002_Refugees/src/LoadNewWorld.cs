@@ -25,8 +25,13 @@ public class LoadNewWorld : HighwayAction
 		// rather than the old one.
 		Refugees.Game.RefugeesGame.GetCurrentSession().SetWorld(new Refugees.Game.World());
 		SceneManager.LoadScene((string)targetScene);
-		// Done runs in the same frame as the LoadScene request, before the new scene has finished
-		// loading.
+		// Done waits for the new scene, as in LoadLevel, so the actions after this one run there.
+		SceneManager.sceneLoaded += SceneManager_sceneLoaded;
+	}
+
+	void SceneManager_sceneLoaded(UnityEngine.SceneManagement.Scene arg0, LoadSceneMode arg1)
+	{
+		SceneManager.sceneLoaded -= SceneManager_sceneLoaded;
 		Done();
 	}
 

@@ -208,6 +208,8 @@ public class PlayerHUD : MonoBehaviour, IListener  , UIScene<PlayerHUD>{
 		#region setup buttons
 		menuButton.onClick.AddListener(ToogleMenu);
 		inventoryButton.onClick.AddListener(ShowInventory);
+		feedButton.onClick.AddListener(OpenFeed);
+		healButton.onClick.AddListener(OpenHeal);
 		campButton.onClick.AddListener(ToCamp);
 		worldButton.onClick.AddListener(ToNormal);
 		#endregion 
@@ -1156,7 +1158,8 @@ public class PlayerHUD : MonoBehaviour, IListener  , UIScene<PlayerHUD>{
 			HideSelection();
 			if (target != null) {
 				Camp.Explore(target.m_wpgController.Target);
-				FogOfWar.GetInstance().UpdateView();
+				// The metro has no fog, as Camp.Explore allows.
+				if (FogOfWar.GetInstance() != null) FogOfWar.GetInstance().UpdateView();
 				target.ToNormal();
             }
 		}

@@ -4,7 +4,7 @@ using Refugees.Common.Types;
 using FastSerialization;
 
 /// <summary>
-/// Story action that removes the player's task with the given ID, then finishes at once.
+/// Story action that removes the player's task with the given ID, tells the UI to refresh, then finishes at once.
 /// </summary>
 public class RemoveGameTask : HighwayAction
 {
@@ -35,6 +35,7 @@ public class RemoveGameTask : HighwayAction
 
 		// The ID property is passed as it stands, not read through its Value.
 		tasks.RemoveTask(taskID);
+		MessageSystem.Notify(EVENT_GROUPS.UI_EVENT_GROUP, EVENTS.UI_REFRESH);
 
 		Done();
 	}

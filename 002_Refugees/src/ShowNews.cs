@@ -38,7 +38,7 @@ public class ShowNews : HighwayAction
 
         RDEBUG.ASSERT(news == null, "Coudn't find UINews component!");
 
-        // A handler is added on every Invoke.
+        // A handler is added on every Invoke and removed again by the outro.
         news.m_onAnimationDone += OnAnimationPlayed;
         news.gameObject.SetActive(true);
         news.Show(
@@ -52,6 +52,7 @@ public class ShowNews : HighwayAction
         // Only the outro ends the action; other animation events are ignored.
         if (animationType == UINews.UINewsAnimationType.OUTRO)
         {
+            news.m_onAnimationDone -= OnAnimationPlayed;
             news.gameObject.SetActive(false);
             Done();
         }

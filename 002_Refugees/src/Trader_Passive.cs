@@ -11,7 +11,7 @@ public class Trader_Passive : Item_Passive_Action
     /// </summary>
     public override void Apply<T>(Item item, PawnsGroup group, string type, ref T value)
     {
-        if (type != PT.TRADE_ID)
+        if (type != PT.COST_ID)
             return;
         
         int increase = item.properties.GetPropertyValue<int>(PT.TRADE_ID);

@@ -150,7 +150,7 @@ public class UIItemsGrid : MonoBehaviour
         highlightedCells = new CellButton[highlighSize.GetLength()];
         highlighedCellsSize = 0;
         IntVector2 loc = button.location;
-        if (loc.GetLength() < 0)
+        if (loc.x < 0 || loc.y < 0)
         {
             if (button.state != CellButton.CellButtonState.selected)
             {

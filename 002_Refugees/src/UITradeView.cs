@@ -127,7 +127,7 @@ public class UITradeView : MonoBehaviour, IWindow
             {
                 // Items without a cost property and the "sell_item" entry show no price line in
                 // their context menu.
-                if (item.properties.HasProperty(PROPERTIES.COST_ID) && item.itemInfo.id != "sell_item")
+                if (item.properties.HasProperty(PROPERTIES.COST_ID) && (item.itemInfo == null || item.itemInfo.id != "sell_item"))
                 {
                     int itemCost = grid == m_targetView.tradeInventory ? Trading.GetBuyCost(RefugeesGame.GetPlayerGroup(), null, item) : Trading.GetSellCost(RefugeesGame.GetPlayerGroup(), null, item);
                     baseList.Add(new ContextMenuItem(new LText("cost_f", itemCost)));

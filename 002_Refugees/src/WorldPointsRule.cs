@@ -397,8 +397,7 @@ public class WorldPointsRule : Rule, IListener
 	}
 
 	/// <summary>
-	/// When several points share a location, the last one wins. The membership test uses the list
-	/// index where shownPoints holds point IDs, so it only matches when the two are the same.
+	/// When several points share a location, the last one wins. Only shown points are returned.
 	/// </summary>
 	public EventPoint GetPointAt(IntVector2 location)
 	{
@@ -416,7 +415,7 @@ public class WorldPointsRule : Rule, IListener
 			}
 		}
 
-		if(point == null || !shownPoints.Contains(index))
+		if(point == null || !shownPoints.Contains(point.GetID()))
 		{
 			return null;
 		}

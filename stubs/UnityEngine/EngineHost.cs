@@ -19,12 +19,16 @@ namespace UnityEngine
             public KeyCode EventKey;
             public string Text;
             public GameObject Click;
+            /// <summary>A world object the mouse moves onto in this frame (its collider's centre on the screen).</summary>
+            public GameObject Point;
+            public GameObject[] Drag;
         }
 
         /// <summary>Seconds of (unscaled) time per frame.</summary>
         public static float FrameTime = 1f / 60f;
         static readonly Queue<HostInput> s_Input = new Queue<HostInput>();
         static bool s_ShutDown;
+        static GameObject s_Hovered;
 
         public static bool QuitRequested { get { return Application.s_QuitRequested; } }
 
@@ -63,10 +67,42 @@ namespace UnityEngine
 
         /// <summary>
         /// Clicks the active object of that name (the newest one if several; "A/B" paths work), else the one whose UI text
-        /// reads so: in the next frame the left
+        /// reads so: in the next frame the pointer enters it, the left
         /// mouse button goes down and its pointer down, up and click handlers run (Button raises onClick). False if none.
+        /// A world object (a collider or a renderer, no RectTransform) is clicked as a player would: the mouse moves onto
+        /// it and stays still a frame, then the button goes down and up, and the game's own code raycasts from the camera.
         /// </summary>
         public static bool Click(string name)
+        {
+            GameObject target = Find(name);
+            if (target == null) return false;
+            if (!(target.transform is RectTransform) && (target.GetComponent<Collider>() != null || target.GetComponent<Renderer>() != null))
+            {
+                s_Input.Enqueue(new HostInput { Point = target });
+                s_Input.Enqueue(new HostInput());
+                s_Input.Enqueue(new HostInput { Keys = new[] { KeyCode.Mouse0 } });
+            }
+            else s_Input.Enqueue(new HostInput { Keys = new[] { KeyCode.Mouse0 }, Click = target });
+            return true;
+        }
+
+        /// <summary>
+        /// Drags the object named first onto the other ("FROM TO", names may hold spaces): with the button down, pointer
+        /// down and begin-drag on FROM, drag to TO, the pointer leaves FROM and enters TO, then pointer up and end-drag.
+        /// </summary>
+        public static bool Drag(string fromTo)
+        {
+            for (int i = fromTo.IndexOf(' '); i > 0; i = fromTo.IndexOf(' ', i + 1))
+            {
+                GameObject from = Find(fromTo.Substring(0, i)), to = Find(fromTo.Substring(i + 1).Trim());
+                if (from == null || to == null) continue;
+                s_Input.Enqueue(new HostInput { Keys = new[] { KeyCode.Mouse0 }, Drag = new[] { from, to } });
+                return true;
+            }
+            return false;
+        }
+
+        static GameObject Find(string name)
         {
             GameObject target = null;
             foreach (GameObject go in Engine.LiveObjects)
@@ -78,9 +114,7 @@ namespace UnityEngine
                     UI.Text text = Object.IsAlive(go) && go.activeInHierarchy ? go.GetComponent<UI.Text>() : null;
                     if (text != null && text.text == name) target = go;
                 }
-            if (target == null) return false;
-            s_Input.Enqueue(new HostInput { Keys = new[] { KeyCode.Mouse0 }, Click = target });
-            return true;
+            return target;
         }
 
         /// <summary>Runs frames for that many seconds of unscaled time (stops early on Application.Quit).</summary>
@@ -97,10 +131,16 @@ namespace UnityEngine
             HostInput input = null;
             if (s_Input.Count > 0 && !Array.Exists(s_Input.Peek().Keys, Input.GetKey)) input = s_Input.Dequeue();
             Input.BeginFrame(input != null ? input.Keys : new KeyCode[0]);
+            if (input?.Point != null && Object.IsAlive(input.Point) && Camera.main != null)
+            {
+                BoxCollider box = input.Point.GetComponent<BoxCollider>();
+                Input.mousePosition = Camera.main.WorldToScreenPoint(input.Point.transform.TransformPoint(box != null ? box.center : Vector3.zero));
+            }
 
             foreach (MonoBehaviour mb in Engine.Behaviours.ToArray())
                 if (Running(mb) && !mb.m_Started) { mb.m_Started = true; Engine.Send(mb, "Start"); }
             if (input?.Click != null) Click(input.Click);
+            if (input?.Drag != null) Drag(input.Drag[0], input.Drag[1]);
             Send("Update");
             Coroutines.Resume(false);
             Send("LateUpdate");
@@ -154,10 +194,36 @@ namespace UnityEngine
             if (!Object.IsAlive(go) || !go.activeInHierarchy) return;
             Vector3 p = go.transform.position;
             Input.mousePosition = p;
-            var data = new PointerEventData(EventSystem.current) { position = p, pointerPress = go, pointerEnter = go };
+            var data = new PointerEventData(EventSystem.current) { position = p, pointerPress = go };
+            Hover(go, data);
             Execute<IPointerDownHandler>(go, h => h.OnPointerDown(data));
             Execute<IPointerUpHandler>(go, h => h.OnPointerUp(data));
             Execute<IPointerClickHandler>(go, h => h.OnPointerClick(data));
+        }
+
+        static void Drag(GameObject from, GameObject to)
+        {
+            if (!Object.IsAlive(from) || !from.activeInHierarchy || !Object.IsAlive(to)) return;
+            var data = new PointerEventData(EventSystem.current) { position = from.transform.position, pointerPress = from, pointerDrag = from };
+            Hover(from, data);
+            Execute<IPointerDownHandler>(from, h => h.OnPointerDown(data));
+            Execute<IBeginDragHandler>(from, h => h.OnBeginDrag(data));
+            Input.mousePosition = to.transform.position;
+            data.position = to.transform.position;
+            Execute<IDragHandler>(from, h => h.OnDrag(data));
+            Hover(to, data);
+            Execute<IPointerUpHandler>(from, h => h.OnPointerUp(data));
+            Execute<IEndDragHandler>(from, h => h.OnEndDrag(data));
+        }
+
+        /// <summary>The pointer leaves the object it was over (exit handlers) and enters go (enter handlers).</summary>
+        static void Hover(GameObject go, PointerEventData data)
+        {
+            if (s_Hovered == go) return;
+            if (Object.IsAlive(s_Hovered)) Execute<IPointerExitHandler>(s_Hovered, h => h.OnPointerExit(data));
+            s_Hovered = go;
+            data.pointerEnter = go;
+            Execute<IPointerEnterHandler>(go, h => h.OnPointerEnter(data));
         }
 
         /// <summary>Like the event system: the first object up from go that has such a handler gets the call, on each of them.</summary>

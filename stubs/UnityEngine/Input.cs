@@ -55,8 +55,15 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 
-        /// <summary>No axis is driven by the host.</summary>
-        public static float GetAxis(string axisName) { return 0f; }
+        /// <summary>Horizontal and Vertical from held arrow or WASD keys (-1, 0 or 1); the mouse axes stay 0.</summary>
+        public static float GetAxis(string axisName)
+        {
+            if (axisName == "Horizontal") return Held(KeyCode.RightArrow, KeyCode.D) - Held(KeyCode.LeftArrow, KeyCode.A);
+            if (axisName == "Vertical") return Held(KeyCode.UpArrow, KeyCode.W) - Held(KeyCode.DownArrow, KeyCode.S);
+            return 0f;
+        }
+
+        static float Held(KeyCode a, KeyCode b) { return s_Held.Contains(a) || s_Held.Contains(b) ? 1f : 0f; }
         public static bool GetButton(string buttonName) { return Any(buttonName, s_Held); }
         public static bool GetButtonDown(string buttonName) { return Any(buttonName, s_Down); }
         public static bool GetButtonUp(string buttonName) { return Any(buttonName, s_Up); }

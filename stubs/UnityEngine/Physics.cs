@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine API: colliders, rays, layers. No physics world: a raycast hits nothing.
+// Stand-in for the Unity engine API: colliders, rays, layers. No physics world: a raycast tests the ray against each box collider.
 namespace UnityEngine
 {
     public struct Ray
@@ -30,10 +30,34 @@ namespace UnityEngine
 
     public static class Physics
     {
+        /// <summary>The nearest enabled box collider of an active object on a layer in the mask that the ray meets within maxDistance.</summary>
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
             hitInfo = default(RaycastHit);
-            return false;
+            foreach (GameObject go in Engine.LiveObjects.ToArray())
+            {
+                if (!Object.IsAlive(go) || !go.activeInHierarchy || (layerMask & (1 << go.layer)) == 0) continue;
+                foreach (BoxCollider box in go.GetComponents<BoxCollider>())
+                {
+                    if (!box.enabled) continue;
+                    // In the box's own space the ray stays a line with the same parameter: a slab test per axis.
+                    Transform t = box.transform;
+                    Vector3 lo = t.InverseTransformPoint(ray.origin), ld = t.InverseTransformPoint(ray.origin + ray.direction) - lo;
+                    Vector3 lmin = box.center - box.size * 0.5f, lmax = box.center + box.size * 0.5f;
+                    float[] o = { lo.x, lo.y, lo.z }, d = { ld.x, ld.y, ld.z }, min = { lmin.x, lmin.y, lmin.z }, max = { lmax.x, lmax.y, lmax.z };
+                    float near = 0f, far = maxDistance;
+                    for (int i = 0; i < 3 && near <= far; i++)
+                    {
+                        if (Mathf.Abs(d[i]) < 1e-9f) { if (o[i] < min[i] || o[i] > max[i]) far = -1f; continue; }
+                        float a = (min[i] - o[i]) / d[i], b = (max[i] - o[i]) / d[i];
+                        near = System.Math.Max(near, System.Math.Min(a, b));
+                        far = System.Math.Min(far, System.Math.Max(a, b));
+                    }
+                    if (near > far || (hitInfo.collider != null && near >= hitInfo.distance)) continue;
+                    hitInfo = new RaycastHit { point = ray.GetPoint(near), distance = near, collider = box };
+                }
+            }
+            return hitInfo.collider != null;
         }
     }
 

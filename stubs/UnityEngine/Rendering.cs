@@ -23,6 +23,14 @@ namespace UnityEngine
             Vector3 offset = new Vector3((p.x / Screen.width * 2 - 1) * w, (p.y / Screen.height * 2 - 1) * h, 0);
             return new Ray(transform.position + q * offset, q * Vector3.forward);
         }
+
+        /// <summary>The inverse of ScreenPointToRay: pixels, and z as the distance in front of the camera.</summary>
+        public Vector3 WorldToScreenPoint(Vector3 p)
+        {
+            float h = orthographicSize, w = h * Screen.width / Screen.height;
+            Vector3 local = Quaternion.Inverse(transform.rotation) * (p - transform.position);
+            return new Vector3((local.x / w + 1) / 2 * Screen.width, (local.y / h + 1) / 2 * Screen.height, local.z);
+        }
     }
 
     public class Animator : Behaviour

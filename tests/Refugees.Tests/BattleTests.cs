@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using Refugees.Common.Abstract;
+using Refugees.Common.Events;
 using Refugees.Common.Types;
 using Refugees.Game;
 using Refugees.Game.Entities;
@@ -13,7 +16,8 @@ using Xunit;
 namespace Refugees.Tests
 {
     /// <summary>
-    /// The text battle: rand_battle through the battle window to the result, and the rules of Refugees.Game.TextBattle
+    /// The text battle: rand_battle through the battle window to the result, leaving it, the player's group dying in it,
+    /// and the rules of Refugees.Game.TextBattle
     /// (damage, crits and cover, the tactics, a full spot).
     /// </summary>
     [FromMainMenu]
@@ -37,6 +41,80 @@ namespace Refugees.Tests
         static DamageInfo Hit(BattlepawnController from, BattlepawnController to, int damage, int crit)
         {
             return new DamageInfo() { from = from, to = to, hit = new WeaponHit(damage, crit), einfo = new BattleEventInfo() };
+        }
+
+        class Heard : IListener
+        {
+            public readonly List<string> events = new List<string>();
+            public void OnNotify(EventID ev) { events.Add(ev); }
+        }
+
+        /// <summary>A bat that deals nothing.</summary>
+        static void Harmless(Pawn pawn)
+        {
+            pawn.weapon = EntityManager.Instantiate<Item>("bat");
+            WeaponHelper weapon = pawn.GetWeaponHelper();
+            weapon.minDamage = weapon.maxDamage = weapon.criticalDamage = 0;
+        }
+
+        /// <summary>rand_battle with the player's harmless pawns dragged onto the spots by the host's input.</summary>
+        static UIBattleMap BattleWithHarmlessPlayer(PawnsGroup player)
+        {
+            ValuesStorage.Main.SetBool("did_show_battle_tutorial", true);
+            Program.Play("rand_battle");
+            UIBattleMap map = UIBattleMap.Instance;
+            for (int i = 0; i < player.pawns.Count; i++)
+            {
+                Harmless(player.GetPawns()[i]);
+                Program.Play("@drag Pawn" + i + " " + map.battleSpots[i].spot.name);
+            }
+            return map;
+        }
+
+        [Fact]
+        public void PlayersGroupDies_PlayerDiedFollows_NoResultNorExperience()
+        {
+            PawnsGroup player = GameFixture.StartGame();
+            UIBattleMap map = BattleWithHarmlessPlayer(player);
+            // Health 1 and attack 0: the enemy soon wins a turn (a skipped fight runs without a pause until one side is down).
+            foreach (Pawn p in player.GetPawns()) { p.health.value = 1; p.attack = new IntAttribute(0, 100, 0); }
+            foreach (Pawn p in map.runner.scenario.groupB.GetPawns()) p.weapon = EntityManager.Instantiate<Item>("machinegun");
+            int xp = player.expirience;
+            var heard = new Heard();
+            MessageSystem.RegisterListener(EVENT_GROUPS.GAME_MODE_EVENT_GROUP, heard);
+
+            Program.Play("@click Fight");
+            Program.Play("@click Skip");
+            GameFixture.WaitUntil(() => UIBattleMap.Instance == null, 60f);
+            MessageSystem.UnregisterListener(EVENT_GROUPS.GAME_MODE_EVENT_GROUP, heard);
+
+            Assert.False(player.IsAlive());
+            Assert.Contains("player_died", heard.events);
+            Assert.True(UnityEngine.Object.FindObjectOfType<UIBattleResult>() == null);
+            Assert.Equal(xp, player.expirience);
+        }
+
+        [Fact]
+        public void Leave_EachPawnPaysUnderHalfItsHealth_NoLoot()
+        {
+            PawnsGroup player = GameFixture.StartGame();
+            UIBattleMap map = BattleWithHarmlessPlayer(player);
+            Pawn[] enemies = map.runner.scenario.groupB.GetPawns();
+            foreach (Pawn p in enemies) Harmless(p);
+            int[] health = player.GetPawns().Select(p => (int)p.health).ToArray();
+            int[] enemyHealth = enemies.Select(p => (int)p.health).ToArray();
+
+            Program.Play("@click Fight");
+            Program.Play("@click Leave");
+            GameFixture.WaitUntil(() => UnityEngine.Object.FindObjectOfType<UIBattleResult>() != null, 30f);
+
+            UIBattleResult result = UnityEngine.Object.FindObjectOfType<UIBattleResult>();
+            Assert.NotNull(result);
+            int[] after = player.GetPawns().Select(p => (int)p.health).ToArray();
+            for (int i = 0; i < health.Length; i++) Assert.InRange(health[i] - after[i], 0, health[i] / 2 - 1);
+            Assert.True(after.Sum() < health.Sum());
+            Assert.Equal(enemyHealth, enemies.Select(p => (int)p.health));
+            Assert.Null(result.battleResult.items);
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System.Linq;
+using Refugees.Common.Types;
 using Refugees.Dialogue;
 using Refugees.Game;
 using Refugees.Game.Entities;
@@ -10,7 +11,7 @@ using Xunit;
 namespace Refugees.Tests
 {
     /// <summary>
-    /// Dialogue with answers, notices, popups, game tasks and the choice of a new group, driven through the game's
+    /// Dialogue with answers, notices, popups, news, slide shows, faded texts, game tasks and the choice of a new group, driven through the game's
     /// own actions and views (keys and clicks go through the engine host).
     /// </summary>
     [FromMainMenu]
@@ -42,6 +43,11 @@ namespace Refugees.Tests
         static NotificationAction Notice(string message)
         {
             return new NotificationAction(new LText(false, "title"), new LText(false, message), new LText(false, "OK"));
+        }
+
+        static ShowNews News(string text)
+        {
+            return new ShowNews { sprite = new SSpriteProperty(new SSPrite("Sprites/Common/dalvetra_01")), text = new LText(false, text) };
         }
 
         static string[] Lines()
@@ -112,23 +118,72 @@ namespace Refugees.Tests
         }
 
         [Fact]
-        public void Task_AddedAndRemoved_TheHudListSaysSo()
+        public void Task_AddedAndRemovedByTheConsole_TheHudListSaysSo()
         {
-            if (RefugeesGame.GetPlayer() == null || Object.FindObjectOfType<PlayerHUD>() == null)
-            {
-                NewGame();
-                foreach (string id in PawnUnlockersManager.defaultUnlockedPawns) Choose(id);
-                Program.Play("@click UIPawnsSelection(Clone)/Continue");
-                EngineHost.Wait(1f);
-            }
+            GameFixture.StartGame();
             UIText list = Object.FindObjectOfType<PlayerHUD>().taskManager.text;
-            // the HUD refreshes when the action queue empties, here after a short wait in the same trigger
-            Run(new WaitTimeAction(0.1f), new AddGameTask { task = new GameTask { id = "t12_water", text = new LText(false, "Find water") } });
+            Program.Play("task add t12_water Find_water");
+            Assert.Contains("Find_water", list.text);
+            Program.Play("task remove t12_water");
+            Assert.DoesNotContain("Find_water", list.text);
+        }
+
+        [Fact]
+        public void News_ShowsUntilItsCloseButton_TwoInARowEachEndOnce()
+        {
+            Trigger trigger = Run(News("Bridge down"), News("Rain"), new WaitTimeAction(3f));
+            EngineHost.Wait(2f);
+            Assert.Equal("Bridge down", UINews.GetInstance().m_text.text);
+            Program.Play("@click UINews(Clone)/Close");
+            EngineHost.Wait(2f);
+            Assert.Equal("Rain", UINews.GetInstance().m_text.text);
+            Program.Play("@click UINews(Clone)/Close");
+            EngineHost.Wait(1f);
+            Assert.False(UINews.GetInstance().gameObject.activeSelf);
+            Assert.False(trigger.done);   // the wait after the news still runs
+        }
+
+        [Fact]
+        public void SlideShow_EndsWhenItsLastClipHasRun()
+        {
+            var slide = new SlideClip { startTime = 0f, duration = 1f, sprite = new SSpriteProperty(new SSPrite("Sprites/Common/dalvetra_01")) };
+            var subtitle = new SlideSubtitleClip { startTime = 0.5f, duration = 1f, text = new LText(false, "Years later") };
+            Trigger trigger = Run(new SlideShowAction { fontPath = "Fonts/main", slideClips = new[] { slide }, subtitlesClips = new[] { subtitle } });
+            EngineHost.Wait(1.2f);
+            Assert.NotNull(GameObject.Find("_slide_show_player_"));
+            Assert.False(trigger.done);
             EngineHost.Wait(0.5f);
-            Assert.Contains("Find water", list.text);
-            Run(new WaitTimeAction(0.1f), new RemoveGameTask { taskID = "t12_water" });
-            EngineHost.Wait(0.5f);
-            Assert.DoesNotContain("Find water", list.text);
+            Assert.True(trigger.done);
+            Assert.Null(GameObject.Find("_slide_show_player_"));
+        }
+
+        [Fact]
+        public void FadedText_ShowsTheDayFadeUntilTheFadeHasRun()
+        {
+            // the prefab holds the screen for 1 s, then the background fades for the given time
+            Trigger trigger = Run(new CreateFadedText { text = new LText(false, "Day 2"), originColor = Color.black, targetColor = new Color(0, 0, 0, 0), time = 1f });
+            EngineHost.Wait(1.5f);
+            Assert.Equal("Day 2", Object.FindObjectOfType<DayFade>().text);
+            Assert.False(trigger.done);
+            EngineHost.Wait(1f);
+            Assert.True(trigger.done);
+            Assert.Null(Object.FindObjectOfType<DayFade>());
+        }
+
+        [Fact]
+        public void PresentationCheck_FromTheTriggerLibrary_RunsNewsSlidesFadeAndHighlight()
+        {
+            GameFixture.StartGame();
+            Program.Play("trigger invoke presentation_check");
+            Assert.Equal("News: the bridge is down", UINews.GetInstance().m_text.text);
+            Program.Play("@click UINews(Clone)/Close");
+            // the slide show (2 s) runs before the faded text
+            GameFixture.WaitUntil(() => Object.FindObjectOfType<DayFade>() != null, 4f);
+            Assert.Equal("Day 2", Object.FindObjectOfType<DayFade>().text);
+            GameFixture.WaitUntil(() => GameObject.Find("_MenuButton_sel_") != null, 3f);
+            Assert.NotNull(GameObject.Find("_MenuButton_sel_"));
+            GameFixture.WaitUntil(() => ActionsHighway.IsEmpty(), 3f);
+            Assert.Null(GameObject.Find("_MenuButton_sel_"));
         }
 
         [Fact]

@@ -47,7 +47,11 @@ namespace Refugees.Game.Controllers
                 triggers.Add(trigger);
             }
             
-            this.triggers = triggers.ToArray();
+            // A group without trigger properties keeps the prefab's triggers.
+            if (triggers.Count > 0)
+            {
+                this.triggers = triggers.ToArray();
+            }
         }
 
         public virtual void Detach()

@@ -214,10 +214,11 @@ namespace Refugees.Game.Controllers
 
         /// <summary>
         /// Each call starts a new coroutine; overlapping calls would run two walkers on the same
-        /// path.
+        /// path. A stop asked for while no walk ran does not hold up this one.
         /// </summary>
         public void MoveAlong(Path path)
         {
+            this.stop = false;
             this.path = path;
             this.StartCoroutine(_moveAlongPath());
         }

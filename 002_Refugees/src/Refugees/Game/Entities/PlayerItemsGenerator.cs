@@ -16,9 +16,10 @@ namespace Refugees.Game.Entities
         static private InventoryGenerator generator;
         static private bool loaded = false;
         /// <summary>
-        /// Every preset family is registered with the same range, 0 to 49.
+        /// Every preset family is registered with the same range, every difficulty (0 to 100): a
+        /// difficulty outside all ranges would keep GenerateLootInventory looping.
         /// </summary>
-        static Common.Types.RangeU range1 = new Common.Types.RangeU(0, 49);
+        static Common.Types.RangeU range1 = new Common.Types.RangeU(0, DifficultyManager.MAX_DIFFICULTY);
 
         private static void Load()
         {

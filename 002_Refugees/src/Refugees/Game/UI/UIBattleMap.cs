@@ -119,6 +119,7 @@ namespace Refugees.Game.UI
             _new.transform.SetParent(mapTransform, false);
             _new.gameObject.SetActive(true);
             _new.spot = _spot;
+            _new.name = _spot.name;
             _new.UpdateSpot();
             return _new;
         }

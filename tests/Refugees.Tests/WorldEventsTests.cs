@@ -1,0 +1,141 @@
+using System.Collections.Generic;
+using System.Linq;
+using Refugees.Common.Types;
+using Refugees.Config;
+using Refugees.Game;
+using Refugees.Game.Controllers;
+using Refugees.Game.Entities;
+using Refugees.Host;
+using Xunit;
+
+namespace Refugees.Tests
+{
+    /// <summary>The world map's events: event points, the other groups, roadside events and the danger zone.</summary>
+    [FromMainMenu]
+    public class WorldEventsTests
+    {
+        [Fact]
+        public void EventPointInViewOpensAndOffersItsTriggerAtThePlayersTile()
+        {
+            PawnsGroup player = Start(0);
+            StopOtherGroups();
+            World world = RefugeesGame.GetWorld();
+            Assert.Equal(Map.GetInstance().GetTilesWithTags("gen_event").Count, world.points.points.Count);
+            EventPoint point = world.points.GetPointAt(new IntVector2(1, 3));
+            MapMark mark = world.GetMarkAt(point.location);
+            Assert.Equal("?", mark.info.id);
+
+            Walk(Controller(player), 2, 3);
+            Assert.Equal(point.pointType.ToString().ToLower(), mark.info.id);
+
+            Walk(Controller(player), 1, 3);
+            string name = point.pointType == POINT_TYPE.LOOT ? "Loot" : point.pointType == POINT_TYPE.TRADE ? "Trade" : "Quest";
+            Assert.Contains(PlayerHUD.instance.m_actions, a => a.name.ToString() == name);
+            Program.Play("@click " + name);
+            Assert.True(Invoked(name.ToLower() + "_point"));
+        }
+
+        [Fact]
+        public void OtherGroupsMoveOnAGameMoveAndAHostileOneOnThePlayersTileForcesItsTrigger()
+        {
+            PawnsGroup player = Start(0);
+            List<WPGController> others = Others(player);
+            Dictionary<WPGController, IntVector2> before = others.ToDictionary(c => c, c => (IntVector2)c.Target.woldLocation);
+
+            Walk(Controller(player), 2, 1);
+            GameFixture.WaitUntil(() => others.All(c => !c.groupComponent.IsMoving()), 10f);
+            Assert.Contains(others, c => (IntVector2)c.Target.woldLocation != before[c]);
+
+            WPGController hostile = others.First(c => c.Target.tags.Contains("marauders") || c.Target.tags.Contains("soliders"));
+            ValuesStorage.Main.SetBool("did_show_battle_tutorial", true);
+            Walk(hostile, 2, 1);
+            Assert.True(Invoked("group_attack"));
+            Assert.Equal(hostile.Target.InstanceID, ValuesStorage.Main.GetString("OTHER_GROUP_ID_INTER"));
+        }
+
+        [Fact]
+        public void RoadsideEventFiresOnAMove()
+        {
+            PawnsGroup player = Start(100);
+            StopOtherGroups();
+            Walk(Controller(player), 2, 1);
+            Assert.True(Invoked("roadside_event"));
+        }
+
+        [Fact]
+        public void DangerZoneGrowsOnANewDay()
+        {
+            Start(0);
+            WorldFraction zone = RefugeesGame.GetWorld().conquere.fractions[0];
+            GameSession session = RefugeesGame.GetCurrentSession();
+            Assert.Empty(zone.locations);
+
+            session.NewDay();
+            Assert.Equal(new[] { new IntVector2(5, 0) }, zone.locations);
+            for (int day = 0; day < 30 && zone.locations.Count == 1; day++) session.NewDay();
+            Assert.True(zone.locations.Count > 1);
+            Assert.All(zone.locations, l => Assert.NotNull(Map.GetInstance().GetTileByLocation(l)));
+        }
+
+        [Fact]
+        public void NoRoadsideEventOnAnEventPoint()
+        {
+            PawnsGroup player = Start(100);
+            StopOtherGroups();
+            Program.Play("player move 2,3");
+            GameFixture.WaitUntil(ActionsHighway.IsEmpty, 5f);
+            Walk(Controller(player), 1, 3);
+            Assert.False(Invoked("roadside_event"));
+        }
+
+        [Fact]
+        public void NeutralGroupBesideThePlayerIsOfferedNotForced()
+        {
+            PawnsGroup player = Start(0);
+            WPGController neutral = Others(player).First(c => c.Target.tags.Contains("refugees") || c.Target.tags.Contains("journalists"));
+            IntVector2 at = neutral.Target.woldLocation;
+            Program.Play("player move " + (at.x == 0 ? 1 : at.x - 1) + "," + at.y);
+            GameFixture.WaitUntil(ActionsHighway.IsEmpty, 5f);
+
+            Assert.True(RefugeesGame.GetRules().GetRule<WorldGroupsRule>().GetTriggers(out List<Trigger> triggers));
+            Assert.StartsWith("group_trade", triggers.Single().dataID);
+            Assert.False(Invoked("group_trade"));
+        }
+
+        /// <summary>A new game whose roadside events come with the given chance (the rule reads it when the start activates it).</summary>
+        static PawnsGroup Start(int roadsideChance)
+        {
+            GameFixture.Boot();
+            ConfigMap config = CONFIG_LOADER.GAMEPLAY_CONFIG;
+            string chance = "15";
+            config.GetString("randomEvents_eventChance", ref chance);
+            config.Set("randomEvents_eventChance", roadsideChance);
+            try { return GameFixture.StartGame(); }
+            finally { config.Set("randomEvents_eventChance", chance); }
+        }
+
+        /// <summary>The other groups stay where they are (their rule off), so that none walks into the player's way.</summary>
+        static void StopOtherGroups() { RefugeesGame.GetRules().DeactivateRule(typeof(WorldGroupsRule)); }
+
+        static WPGController Controller(PawnsGroup group) { return WorldPGManager.instance.GetController(group.InstanceID); }
+
+        static List<WPGController> Others(PawnsGroup player)
+        {
+            return WorldPGManager.instance.GetAllControllers().Where(c => c.Target != player).ToList();
+        }
+
+        /// <summary>Walks the controller's group along the path the game finds, until it stands on x,y.</summary>
+        static void Walk(WPGController c, int x, int y)
+        {
+            var to = new IntVector2(x, y);
+            c.groupComponent.MoveAlong(Refugees.Pathfinding.Pathfinding.FindPath(c.groupComponent.currentTile, Map.GetInstance().GetTileByLocation(to)));
+            GameFixture.WaitUntil(() => c.groupComponent.currentTile.location == to && !c.groupComponent.IsMoving(), 10f);
+            Assert.Equal(to, c.groupComponent.currentTile.location);
+        }
+
+        static bool Invoked(string trigger)
+        {
+            return TriggersManager.GetAllTriggers().Any(t => t.dataID.StartsWith(trigger) && t.invoked);
+        }
+    }
+}
