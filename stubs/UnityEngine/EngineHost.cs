@@ -133,6 +133,7 @@ namespace UnityEngine
             Input.BeginFrame(input != null ? input.Keys : new KeyCode[0]);
             if (input?.Point != null && Object.IsAlive(input.Point) && Camera.main != null)
             {
+                Hover(null, null);
                 BoxCollider box = input.Point.GetComponent<BoxCollider>();
                 Input.mousePosition = Camera.main.WorldToScreenPoint(input.Point.transform.TransformPoint(box != null ? box.center : Vector3.zero));
             }
@@ -216,13 +217,22 @@ namespace UnityEngine
             Execute<IEndDragHandler>(from, h => h.OnEndDrag(data));
         }
 
-        /// <summary>The pointer leaves the object it was over (exit handlers) and enters go (enter handlers).</summary>
+        /// <summary>
+        /// The pointer leaves the object it was over (exit handlers) and enters go (enter handlers; null: no UI object).
+        /// The input modules keep it as the mouse pointer's last event data, with go and its parents as hovered.
+        /// </summary>
         static void Hover(GameObject go, PointerEventData data)
         {
             if (s_Hovered == go) return;
+            data = data ?? new PointerEventData(EventSystem.current);
             if (Object.IsAlive(s_Hovered)) Execute<IPointerExitHandler>(s_Hovered, h => h.OnPointerExit(data));
             s_Hovered = go;
+            foreach (MonoBehaviour mb in Engine.Behaviours)
+                if (mb is PointerInputModule module) module.m_PointerData[-1] = data;
+            if (go == null) return;
             data.pointerEnter = go;
+            data.hovered.Clear();
+            for (Transform t = go.transform; t != null; t = t.parent) data.hovered.Add(t.gameObject);
             Execute<IPointerEnterHandler>(go, h => h.OnPointerEnter(data));
         }
 

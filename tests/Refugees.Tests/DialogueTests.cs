@@ -11,7 +11,7 @@ using Xunit;
 namespace Refugees.Tests
 {
     /// <summary>
-    /// Dialogue with answers, notices, popups, news, slide shows, faded texts, game tasks and the choice of a new group, driven through the game's
+    /// Dialogue with answers, notices, popups, news, slide shows, faded texts, hover hints, game tasks and the choice of a new group, driven through the game's
     /// own actions and views (keys and clicks go through the engine host).
     /// </summary>
     [FromMainMenu]
@@ -168,6 +168,18 @@ namespace Refugees.Tests
             EngineHost.Wait(1f);
             Assert.True(trigger.done);
             Assert.Null(Object.FindObjectOfType<DayFade>());
+        }
+
+        [Fact]
+        public void HoverHint_ShowsWhileThePointerStaysOnTheEnergyBar_GoesWhenItLeaves()
+        {
+            GameFixture.StartGame();
+            Program.Play("@click EnergyBar");
+            EngineHost.Wait(1.5f);
+            ContextMenu hint = Object.FindObjectOfType<ContextMenu>();
+            Assert.Equal("Group energy", hint.items[0].text.GetText());
+            Program.Play("@click tile_2x3");
+            Assert.Null(Object.FindObjectOfType<ContextMenu>());
         }
 
         [Fact]
