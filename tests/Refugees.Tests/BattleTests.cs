@@ -10,7 +10,6 @@ using Refugees.Game.TextBattle;
 using Refugees.Game.UI;
 using Refugees.Host;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Refugees.Tests
@@ -133,13 +132,10 @@ namespace Refugees.Tests
             enemyPawns[0].weapon = EntityManager.Instantiate<Item>("bat");
             Assert.Equal(5, map.battleSpots.Length);
 
-            // Drag each pawn onto its own battle spot (the pointer enters the spot between the drag's start and end).
-            var data = new PointerEventData(EventSystem.current);
+            // Drag each pawn onto its own battle spot.
             for (int i = 0; i < player.pawns.Count; i++)
             {
-                map.pawns[i].OnBeginDrag(data);
-                map.battleSpots[i].trigger.OnPointerEnter(data);
-                map.pawns[i].OnEndDrag(data);
+                Program.Play("@drag Pawn" + i + " " + map.battleSpots[i].name);
                 EngineHost.Wait(0.5f);
                 Assert.Same(map.battleSpots[i].spot, map.runner.controllers_a[i].spot);
             }

@@ -3,7 +3,6 @@ using Refugees.Game;
 using Refugees.Game.Entities;
 using Refugees.Host;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Refugees.Tests
@@ -15,22 +14,6 @@ namespace Refugees.Tests
     [FromMainMenu]
     public class CampTests
     {
-        /// <summary>A drag as the pointer makes it: over the cell, drag starts, onto the other cell, button up.</summary>
-        static void Drag(UIButton from, UIButton to)
-        {
-            var data = new PointerEventData(EventSystem.current);
-            from.OnPointerEnter(data);
-            from.OnBeginDrag(data);
-            from.OnPointerExit(data);
-            to.OnPointerEnter(data);
-            from.OnPointerUp(data);
-        }
-
-        static UIButton Cell(UIItemsGrid grid, Item item)
-        {
-            return grid.gridRT.Find(string.Format("item_{0}x{1}", item.inventoryLocation.x, item.inventoryLocation.y)).GetComponent<UIButton>();
-        }
-
         [Fact]
         public void Cook_FromTheCampMenu_FillsHungerUsesFoodAndCostsEnergy()
         {
@@ -94,9 +77,8 @@ namespace Refugees.Tests
             Item bat = EntityManager.Instantiate<Item>("bat");
             group.inventory.AddItem(bat);
             Program.Play("@click HUD(Clone)/InventoryButton");
-            PlayerInventories window = PlayerHUD.instance.inventory;
 
-            Drag(Cell(window.groupGrid, bat), window.pawnsInventories[0].weaponButton);
+            Program.Play(string.Format("@drag GroupGrid/item_{0}x{1} Member1/Weapon/Slot", bat.inventoryLocation.x, bat.inventoryLocation.y));
             Program.Play("@click PlayerInventories(Clone)/Hide");
 
             Assert.Same(bat, group.GetPawns()[0].weapon);
@@ -109,9 +91,8 @@ namespace Refugees.Tests
             PawnsGroup group = GameFixture.StartGame();
             Item meat = group.inventory.GetAllItemsOfType(TAGS.FOOD)[0];
             Program.Play("@click HUD(Clone)/InventoryButton");
-            PlayerInventories window = PlayerHUD.instance.inventory;
 
-            Drag(Cell(window.groupGrid, meat), window.pawnsInventories[0].weaponButton);
+            Program.Play(string.Format("@drag GroupGrid/item_{0}x{1} Member1/Weapon/Slot", meat.inventoryLocation.x, meat.inventoryLocation.y));
             Program.Play("@click PlayerInventories(Clone)/Hide");
 
             Assert.Null(group.GetPawns()[0].weapon);

@@ -5,7 +5,6 @@ using Refugees.Game;
 using Refugees.Game.Entities;
 using Refugees.Host;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Refugees.Tests
@@ -17,16 +16,6 @@ namespace Refugees.Tests
     [FromMainMenu]
     public class TradeTests
     {
-        /// <summary>A player's click on a cell of a grid: the pointer enters the cell, then clicks it.</summary>
-        static void ClickCell(UIItemsGrid grid, int x, int y)
-        {
-            var cell = grid.gridRT.Find("item_" + x + "x" + y).GetComponent<UIButton>();
-            var data = new PointerEventData(EventSystem.current);
-            cell.OnPointerEnter(data);
-            cell.OnPointerClick(data);
-            cell.OnPointerExit(data);
-        }
-
         static UITradeView OpenTrader()
         {
             Program.Play("trigger invoke_new trader");
@@ -43,7 +32,7 @@ namespace Refugees.Tests
             Item pistol = view.tradeInventory.GetItem(new IntVector2(1, 0));
             Assert.Equal("pistol_03", pistol.dataID);
 
-            ClickCell(view.tradeInventory, 1, 0);
+            Program.Play("@click TraderGrid/item_1x0");
             Program.Play("@click Buy");
             Assert.Equal(currency - 6, (int)group.currency);
             Assert.Contains(pistol, group.inventory.GetAllItems());
@@ -52,7 +41,7 @@ namespace Refugees.Tests
 
             // Selling pays half the cost: the group's meat (cost 2) brings 1.
             Item meat = group.inventory.GetAllItems().First(i => i.dataID == "meat");
-            ClickCell(view.playerInventories.groupGrid, meat.inventoryLocation.x, meat.inventoryLocation.y);
+            Program.Play(string.Format("@click GroupGrid/item_{0}x{1}", meat.inventoryLocation.x, meat.inventoryLocation.y));
             Program.Play("@click Sell");
             Assert.Equal(currency - 6 + 1, (int)group.currency);
             Assert.Contains(meat, view.tradeInventory.inventory.GetAllItems());
@@ -69,7 +58,7 @@ namespace Refugees.Tests
             group.currency.value = 10;
             UITradeView view = OpenTrader();
 
-            ClickCell(view.tradeInventory, 3, 0); // the rifle, cost 14
+            Program.Play("@click TraderGrid/item_3x0"); // the rifle, cost 14
             Assert.False(view.buyButton.interactable);
             Program.Play("@click Buy");
             Assert.Equal(10, (int)group.currency);
@@ -102,8 +91,8 @@ namespace Refugees.Tests
             Assert.Equal("bat", bat.dataID);
 
             // Two clicks move an item: the loot's cell, then a free cell of the group's grid.
-            ClickCell(view.lootGrid, 1, 0);
-            ClickCell(view.playerInventories.groupGrid, 9, 2);
+            Program.Play("@click LootGrid/item_1x0");
+            Program.Play("@click GroupGrid/item_9x2");
             Assert.Same(bat, group.inventory.GetItem(new IntVector2(9, 2)));
             Assert.Null(view.lootGrid.GetItem(new IntVector2(1, 0)));
 
