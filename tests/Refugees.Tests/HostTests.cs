@@ -10,10 +10,12 @@ namespace Refugees.Tests
     [FromMainMenu]
     public class HostTests
     {
-        /// <summary>What the host prints for one line of input.</summary>
+        /// <summary>What the host prints for one line of input, and only for it.</summary>
         static string Play(string line)
         {
             GameFixture.Boot();
+            // What earlier tests left in the log is printed first, so that the output is this line's alone.
+            Program.Play(string.Empty);
             TextWriter saved = Console.Out;
             var output = new StringWriter();
             Console.SetOut(output);
