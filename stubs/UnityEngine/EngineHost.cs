@@ -19,7 +19,7 @@ namespace UnityEngine
             public KeyCode EventKey;
             public string Text;
             public GameObject Click;
-            /// <summary>A world object the mouse moves onto in this frame (its collider's centre on the screen).</summary>
+            /// <summary>The object the mouse moves onto in this frame (a world object: its collider's centre on the screen).</summary>
             public GameObject Point;
             public GameObject[] Drag;
         }
@@ -67,23 +67,24 @@ namespace UnityEngine
 
         /// <summary>
         /// Clicks the active object of that name (the newest one if several; "A/B" paths work), else the one whose UI text
-        /// reads so: in the next frame the pointer enters it, the left
+        /// reads so, as a player would: the pointer moves onto it (enters it) and stays still a frame, then the left
         /// mouse button goes down and its pointer down, up and click handlers run (Button raises onClick). False if none.
-        /// A world object (a collider or a renderer, no RectTransform) is clicked as a player would: the mouse moves onto
-        /// it and stays still a frame, then the button goes down and up, and the game's own code raycasts from the camera.
+        /// A world object (a collider or a renderer, no RectTransform) gets no handlers: the button goes down and up, and
+        /// the game's own code raycasts from the camera onto its point on the screen.
         /// </summary>
         public static bool Click(string name)
         {
             GameObject target = Find(name);
             if (target == null) return false;
-            if (!(target.transform is RectTransform) && (target.GetComponent<Collider>() != null || target.GetComponent<Renderer>() != null))
-            {
-                s_Input.Enqueue(new HostInput { Point = target });
-                s_Input.Enqueue(new HostInput());
-                s_Input.Enqueue(new HostInput { Keys = new[] { KeyCode.Mouse0 } });
-            }
-            else s_Input.Enqueue(new HostInput { Keys = new[] { KeyCode.Mouse0 }, Click = target });
+            s_Input.Enqueue(new HostInput { Point = target });
+            s_Input.Enqueue(new HostInput());
+            s_Input.Enqueue(new HostInput { Keys = new[] { KeyCode.Mouse0 }, Click = InWorld(target) ? null : target });
             return true;
+        }
+
+        static bool InWorld(GameObject go)
+        {
+            return !(go.transform is RectTransform) && (go.GetComponent<Collider>() != null || go.GetComponent<Renderer>() != null);
         }
 
         /// <summary>
@@ -131,7 +132,12 @@ namespace UnityEngine
             HostInput input = null;
             if (s_Input.Count > 0 && !Array.Exists(s_Input.Peek().Keys, Input.GetKey)) input = s_Input.Dequeue();
             Input.BeginFrame(input != null ? input.Keys : new KeyCode[0]);
-            if (input?.Point != null && Object.IsAlive(input.Point) && Camera.main != null)
+            if (input?.Point != null && Object.IsAlive(input.Point) && !InWorld(input.Point))
+            {
+                Input.mousePosition = input.Point.transform.position;
+                Hover(input.Point, null);
+            }
+            else if (input?.Point != null && Object.IsAlive(input.Point) && Camera.main != null)
             {
                 Hover(null, null);
                 BoxCollider box = input.Point.GetComponent<BoxCollider>();
