@@ -7,7 +7,8 @@ namespace Refugees.Host
 {
     /// <summary>
     /// Sets the paths, runs the game's start-up methods and the first scene, then plays each line of standard input:
-    /// "@click NAME", "@drag FROM TO", "@key NAME", "@wait S", or a line typed into the game's debug console.
+    /// "@click NAME", "@rclick NAME" (the right button), "@drag FROM TO", "@key NAME", "@wait S", or a line typed into the
+    /// game's debug console.
     /// </summary>
     public static class Program
     {
@@ -66,9 +67,9 @@ namespace Refugees.Host
             string[] parts = line.Trim().Split(new[] { ' ' }, 2);
             string arg = parts.Length > 1 ? parts[1].Trim() : string.Empty;
 
-            if (parts[0] == "@click")
+            if (parts[0] == "@click" || parts[0] == "@rclick")
             {
-                if (!EngineHost.Click(arg)) Console.WriteLine("host: no active object '{0}'", arg);
+                if (!EngineHost.Click(arg, parts[0] == "@rclick")) Console.WriteLine("host: no active object '{0}'", arg);
             }
             else if (parts[0] == "@drag")
             {

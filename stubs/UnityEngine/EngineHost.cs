@@ -22,6 +22,7 @@ namespace UnityEngine
             /// <summary>The object the mouse moves onto in this frame (a world object: its collider's centre on the screen).</summary>
             public GameObject Point;
             public GameObject[] Drag;
+            public PointerEventData.InputButton Button;
         }
 
         /// <summary>Seconds of (unscaled) time per frame.</summary>
@@ -71,14 +72,18 @@ namespace UnityEngine
         /// mouse button goes down and its pointer down, up and click handlers run (Button raises onClick). False if none.
         /// A world object (a collider or a renderer, no RectTransform) gets no handlers: the button goes down and up, and
         /// the game's own code raycasts from the camera onto its point on the screen.
+        /// A right click presses the right button, and the handlers run in the frame it goes up, as the engine clicks on
+        /// release (the game reads the right button's release there).
         /// </summary>
-        public static bool Click(string name)
+        public static bool Click(string name, bool right = false)
         {
             GameObject target = Find(name);
             if (target == null) return false;
+            bool ui = !InWorld(target);
             s_Input.Enqueue(new HostInput { Point = target });
             s_Input.Enqueue(new HostInput());
-            s_Input.Enqueue(new HostInput { Keys = new[] { KeyCode.Mouse0 }, Click = InWorld(target) ? null : target });
+            s_Input.Enqueue(new HostInput { Keys = new[] { right ? KeyCode.Mouse1 : KeyCode.Mouse0 }, Click = ui && !right ? target : null });
+            if (ui && right) s_Input.Enqueue(new HostInput { Click = target, Button = PointerEventData.InputButton.Right });
             return true;
         }
 
@@ -146,7 +151,7 @@ namespace UnityEngine
 
             foreach (MonoBehaviour mb in Engine.Behaviours.ToArray())
                 if (Running(mb) && !mb.m_Started) { mb.m_Started = true; Engine.Send(mb, "Start"); }
-            if (input?.Click != null) Click(input.Click);
+            if (input?.Click != null) Click(input.Click, input.Button);
             if (input?.Drag != null) Drag(input.Drag[0], input.Drag[1]);
             Send("Update");
             Coroutines.Resume(false);
@@ -196,12 +201,12 @@ namespace UnityEngine
             Event.current = null;
         }
 
-        static void Click(GameObject go)
+        static void Click(GameObject go, PointerEventData.InputButton button)
         {
             if (!Object.IsAlive(go) || !go.activeInHierarchy) return;
             Vector3 p = go.transform.position;
             Input.mousePosition = p;
-            var data = new PointerEventData(EventSystem.current) { position = p, pointerPress = go };
+            var data = new PointerEventData(EventSystem.current) { position = p, pointerPress = go, button = button };
             Hover(go, data);
             Execute<IPointerDownHandler>(go, h => h.OnPointerDown(data));
             Execute<IPointerUpHandler>(go, h => h.OnPointerUp(data));

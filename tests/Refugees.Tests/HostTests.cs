@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Text.RegularExpressions;
+using Refugees.Game.Entities;
 using Refugees.Host;
 using Xunit;
 
@@ -41,6 +42,20 @@ namespace Refugees.Tests
 
             Assert.Contains("user: \"nosuchcmd\"", output);
             Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
+        public void RightClickOnAnItemOpensItsMenuWhoseThrowAwayRemovesIt()
+        {
+            PawnsGroup group = GameFixture.StartGame();
+            int items = group.inventory.GetAllItems().Length;
+
+            Program.Play("@click InventoryButton");
+            Program.Play("@rclick GroupGrid/item_0x0");
+            Program.Play("@click Throw away");
+
+            Assert.Equal(items - 1, group.inventory.GetAllItems().Length);
+            Program.Play("@click PlayerInventories(Clone)/Hide");
         }
     }
 }
