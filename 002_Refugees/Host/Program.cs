@@ -7,8 +7,8 @@ namespace Refugees.Host
 {
     /// <summary>
     /// Sets the paths, runs the game's start-up methods and the first scene, then plays each line of standard input:
-    /// "@click NAME", "@rclick NAME" (the right button), "@drag FROM TO", "@key NAME", "@wait S", or a line typed into the
-    /// game's debug console.
+    /// "@click NAME", "@rclick NAME" (the right button), "@drag FROM TO", "@key NAME" (or "@key A+B", held together),
+    /// "@wait S", or a line typed into the game's debug console.
     /// </summary>
     public static class Program
     {
@@ -77,8 +77,11 @@ namespace Refugees.Host
             }
             else if (parts[0] == "@key")
             {
-                KeyCode key;
-                if (Enum.TryParse(arg, true, out key)) EngineHost.PressKey(key);
+                string[] names = arg.Split('+');
+                var keys = new KeyCode[names.Length];
+                bool known = true;
+                for (int i = 0; i < names.Length; i++) known &= Enum.TryParse(names[i].Trim(), true, out keys[i]);
+                if (known) EngineHost.PressKey(keys);
                 else Console.WriteLine("host: no key '{0}'", arg);
             }
             else if (parts[0] == "@wait")

@@ -61,7 +61,8 @@ namespace UnityEngine
         /// <summary>Loads a scene at once (the first scene, before any frame runs).</summary>
         public static void LoadScene(string name) { SceneManager.LoadNow(name, LoadSceneMode.Single); }
 
-        public static void PressKey(KeyCode key) { s_Input.Enqueue(new HostInput { Keys = new[] { key }, EventKey = key }); }
+        /// <summary>Presses the keys together (e.g. LeftControl and F12) and releases them together.</summary>
+        public static void PressKey(params KeyCode[] keys) { s_Input.Enqueue(new HostInput { Keys = keys, EventKey = keys[keys.Length - 1] }); }
 
         /// <summary>The line goes into the IMGUI text field, then Return is pressed (as a key and as a KeyDown event).</summary>
         public static void TypeLine(string text) { s_Input.Enqueue(new HostInput { Keys = new[] { KeyCode.Return }, EventKey = KeyCode.Return, Text = text }); }

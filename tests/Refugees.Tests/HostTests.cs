@@ -3,6 +3,7 @@ using System.IO;
 using System.Text.RegularExpressions;
 using Refugees.Game.Entities;
 using Refugees.Host;
+using UnityEngine;
 using Xunit;
 
 namespace Refugees.Tests
@@ -42,6 +43,15 @@ namespace Refugees.Tests
 
             Assert.Contains("user: \"nosuchcmd\"", output);
             Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
+        public void CtrlF12SpeedsTheGameUpByTheConsolesStep()
+        {
+            string output = Play("@key LeftControl+F12");
+
+            Assert.Contains("TimeScale = 1.25", output);
+            Assert.Equal(1.25f, Time.timeScale);
         }
 
         [Fact]
