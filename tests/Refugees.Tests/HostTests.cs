@@ -55,6 +55,19 @@ namespace Refugees.Tests
         }
 
         [Fact]
+        public void ReturnPressesTheMainMenuButtonThatTheArrowKeysSelected()
+        {
+            GameFixture.Boot();
+            EngineHost.Wait(5f);   // the logos and the fade-in of the main menu
+            Program.Play("@key DownArrow");
+            Program.Play("@key DownArrow");
+            Program.Play("@key Return");
+
+            Assert.True(UnityEngine.Object.FindObjectOfType<MainMenuScene>().settingsMenu.gameObject.activeSelf);
+            Program.Play("@click SettingsMenu/Back");
+        }
+
+        [Fact]
         public void RightClickOnAnItemOpensItsMenuWhoseThrowAwayRemovesIt()
         {
             PawnsGroup group = GameFixture.StartGame();

@@ -19,6 +19,17 @@ namespace UnityEngine.EventSystems
         /// <summary>The first enabled event system.</summary>
         public static EventSystem current { get { return s_Systems.Count > 0 ? s_Systems[0] : null; } }
 
+        /// <summary>The selected object (Selectable.Select).</summary>
+        internal GameObject m_CurrentSelected;
+
+        /// <summary>As the current input module does each frame: Submit pressed sends OnSubmit to the selected object.</summary>
+        protected virtual void Update()
+        {
+            if (current != this || m_CurrentSelected == null || !Input.GetButtonDown("Submit")) return;
+            var data = new BaseEventData(this);
+            foreach (ISubmitHandler h in m_CurrentSelected.GetComponents<ISubmitHandler>()) h.OnSubmit(data);
+        }
+
         protected override void OnEnable() { base.OnEnable(); s_Systems.Add(this); }
         protected override void OnDisable() { s_Systems.Remove(this); base.OnDisable(); }
 

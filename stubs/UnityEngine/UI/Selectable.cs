@@ -54,8 +54,8 @@ namespace UnityEngine.UI
             return true;
         }
 
-        // Keyboard selection only moves a highlight, which is not drawn here.
-        public virtual void Select() { }
+        /// <summary>Makes this the event system's selected object, which Submit presses; no highlight is drawn.</summary>
+        public virtual void Select() { if (EventSystem.current != null) EventSystem.current.m_CurrentSelected = gameObject; }
 
         public virtual void OnPointerDown(PointerEventData eventData) { }
         public virtual void OnPointerUp(PointerEventData eventData) { }
@@ -63,7 +63,7 @@ namespace UnityEngine.UI
         public virtual void OnPointerExit(PointerEventData eventData) { }
     }
 
-    public class Button : Selectable, IPointerClickHandler
+    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
     {
         [Serializable]
         public class ButtonClickedEvent : UnityEvent { }
@@ -75,7 +75,17 @@ namespace UnityEngine.UI
         /// <summary>A left click on an active, interactable button raises onClick.</summary>
         public virtual void OnPointerClick(PointerEventData eventData)
         {
-            if (eventData.button != PointerEventData.InputButton.Left || !IsActive() || !IsInteractable())
+            if (eventData.button != PointerEventData.InputButton.Left)
+                return;
+            Press();
+        }
+
+        /// <summary>Submit on the selected button presses it as a click does.</summary>
+        public virtual void OnSubmit(BaseEventData eventData) { Press(); }
+
+        void Press()
+        {
+            if (!IsActive() || !IsInteractable())
                 return;
             m_OnClick.Invoke();
         }
