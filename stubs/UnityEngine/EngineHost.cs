@@ -171,13 +171,18 @@ namespace UnityEngine
             if (Application.s_QuitRequested) Shutdown();
         }
 
-        /// <summary>OnApplicationQuit to every behaviour, then everything is destroyed (OnDisable, OnDestroy).</summary>
+        /// <summary>
+        /// OnApplicationQuit to every behaviour, then, as the engine quits, every object is disabled (OnDisable) before
+        /// any is destroyed (OnDestroy).
+        /// </summary>
         public static void Shutdown()
         {
             if (s_ShutDown) return;
             s_ShutDown = true;
             foreach (MonoBehaviour mb in Engine.Behaviours.ToArray())
                 if (Object.IsAlive(mb) && mb.m_Awoken) Engine.Send(mb, "OnApplicationQuit");
+            foreach (GameObject go in Engine.LiveObjects.ToArray())
+                if (Object.IsAlive(go) && go.transform.parent == null && go.activeSelf) Engine.ActivationChanged(go, false);
             foreach (GameObject go in Engine.LiveObjects.ToArray())
                 if (Object.IsAlive(go) && go.transform.parent == null) Engine.DestroyNow(go);
         }
