@@ -1,5 +1,6 @@
 // The start: a console program that does the Unity engine's part for the game's scripts.
 using System;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 
@@ -68,7 +69,8 @@ namespace Refugees.Host
 
             if (parts[0] == "@click")
             {
-                if (!EngineHost.Click(arg)) Console.WriteLine("host: no active object '{0}'", arg);
+                Vector2? at = Point(ref arg);
+                if (!EngineHost.Click(arg, at)) Console.WriteLine("host: no active object '{0}'", arg);
             }
             else if (parts[0] == "@drag")
             {
@@ -92,6 +94,18 @@ namespace Refugees.Host
 
             EngineHost.Wait(SETTLE_SECONDS);
             PrintLog();
+        }
+
+        /// <summary>"NAME X,Y": the point X,Y (fractions of the object's rect) is cut off the name; null if none.</summary>
+        static Vector2? Point(ref string arg)
+        {
+            int space = arg.LastIndexOf(' ');
+            string[] xy = arg.Substring(space + 1).Split(',');
+            float x, y;
+            if (space < 0 || xy.Length != 2 || !float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x)
+                || !float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y)) return null;
+            arg = arg.Substring(0, space).Trim();
+            return new Vector2(x, y);
         }
 
         /// <summary>Prints the lines the game added to its log file (its own log and its debug console's).</summary>

@@ -19,6 +19,8 @@ namespace UnityEngine
             public KeyCode EventKey;
             public string Text;
             public GameObject Click;
+            /// <summary>The point of Click's rect that the pointer goes to (fractions of its width and height), else its position.</summary>
+            public Vector2? At;
             /// <summary>A world object the mouse moves onto in this frame (its collider's centre on the screen).</summary>
             public GameObject Point;
             public GameObject[] Drag;
@@ -71,8 +73,9 @@ namespace UnityEngine
         /// mouse button goes down and its pointer down, up and click handlers run (Button raises onClick). False if none.
         /// A world object (a collider or a renderer, no RectTransform) is clicked as a player would: the mouse moves onto
         /// it and stays still a frame, then the button goes down and up, and the game's own code raycasts from the camera.
+        /// At: the point of a UI object's rect that is clicked, as fractions of its width and height (else its position).
         /// </summary>
-        public static bool Click(string name)
+        public static bool Click(string name, Vector2? at = null)
         {
             GameObject target = Find(name);
             if (target == null) return false;
@@ -82,7 +85,7 @@ namespace UnityEngine
                 s_Input.Enqueue(new HostInput());
                 s_Input.Enqueue(new HostInput { Keys = new[] { KeyCode.Mouse0 } });
             }
-            else s_Input.Enqueue(new HostInput { Keys = new[] { KeyCode.Mouse0 }, Click = target });
+            else s_Input.Enqueue(new HostInput { Keys = new[] { KeyCode.Mouse0 }, Click = target, At = at });
             return true;
         }
 
@@ -140,7 +143,7 @@ namespace UnityEngine
 
             foreach (MonoBehaviour mb in Engine.Behaviours.ToArray())
                 if (Running(mb) && !mb.m_Started) { mb.m_Started = true; Engine.Send(mb, "Start"); }
-            if (input?.Click != null) Click(input.Click);
+            if (input?.Click != null) Click(input.Click, input.At);
             if (input?.Drag != null) Drag(input.Drag[0], input.Drag[1]);
             Send("Update");
             Coroutines.Resume(false);
@@ -190,10 +193,15 @@ namespace UnityEngine
             Event.current = null;
         }
 
-        static void Click(GameObject go)
+        static void Click(GameObject go, Vector2? at)
         {
             if (!Object.IsAlive(go) || !go.activeInHierarchy) return;
             Vector3 p = go.transform.position;
+            if (at != null && go.transform is RectTransform rt)
+            {
+                Rect r = rt.rect;
+                p = rt.TransformPoint(new Vector3(r.x + r.width * at.Value.x, r.y + r.height * at.Value.y, 0f));
+            }
             Input.mousePosition = p;
             var data = new PointerEventData(EventSystem.current) { position = p, pointerPress = go };
             Hover(go, data);

@@ -60,6 +60,40 @@ namespace Refugees.Tests
         }
 
         [Fact]
+        public void VolumesSetByThePointer_ApplyWritesThem_BackWithoutApplyRestoresThem()
+        {
+            MainMenu();
+            string config = PATHES.GetConfigPath();
+            try
+            {
+                Program.Play("@click MainMenu/Settings");
+                Program.Play("@click SettingsMenu/SoundVolume 0.25,0.5");
+                Program.Play("@click SettingsMenu/MusicVolume 0.75,0.5");
+                Program.Play("@click SettingsMenu/Apply");
+                Program.Play("@click SettingsMenu/Back");
+
+                ConfigMap read = null;
+                float sound = 0f, music = 0f;
+                Assert.Equal(ConfigIO.MESSAGE.SUCCESS, ConfigIO.Read(config, ref read));
+                Assert.True(read.GetFloat("SETTINGS_soundVolume", ref sound) && read.GetFloat("SETTINGS_musicVolume", ref music));
+                Assert.Equal(0.25f, sound, 3);
+                Assert.Equal(0.75f, music, 3);
+
+                Program.Play("@click MainMenu/Settings");
+                Program.Play("@click SettingsMenu/MusicVolume 0.1,0.5");
+                Assert.Equal(0.1f, MusicController.GetVolume(), 3);
+                Program.Play("@click SettingsMenu/Back");
+                Assert.Equal(0.75f, MusicController.GetVolume(), 3);
+            }
+            finally
+            {
+                SETTINGS.soundVolume = SETTINGS.musicVolume = 1f;
+                SETTINGS.Apply();
+                File.Delete(config);
+            }
+        }
+
+        [Fact]
         public void CreditsRollAndEndOnAKey()
         {
             MainMenu();

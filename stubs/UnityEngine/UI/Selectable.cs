@@ -145,11 +145,14 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Scrollbar : Selectable
+    public class Scrollbar : Selectable, IDragHandler
     {
+        public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
+
         [Serializable]
         public class ScrollEvent : UnityEvent<float> { }
 
+        [SerializeField] Direction m_Direction;
         [SerializeField] float m_Value;
         [SerializeField] ScrollEvent m_OnValueChanged = new ScrollEvent();
 
@@ -166,6 +169,23 @@ namespace UnityEngine.UI
                 m_Value = v;
                 m_OnValueChanged.Invoke(v);
             }
+        }
+
+        public override void OnPointerDown(PointerEventData eventData) { SetValueAt(eventData); }
+        public virtual void OnDrag(PointerEventData eventData) { SetValueAt(eventData); }
+
+        /// <summary>Like the engine: a left button's press or drag on an active, interactable bar takes the value of the
+        /// pointer's place along the bar's rect, by its direction.</summary>
+        void SetValueAt(PointerEventData eventData)
+        {
+            if (eventData.button != PointerEventData.InputButton.Left || !IsActive() || !IsInteractable()) return;
+            var rt = (RectTransform)transform;
+            Vector2 local;
+            RectTransformUtility.ScreenPointToLocalPointInRectangle(rt, eventData.position, null, out local);
+            Rect r = rt.rect;
+            bool horizontal = m_Direction == Direction.LeftToRight || m_Direction == Direction.RightToLeft;
+            float along = horizontal ? (local.x - r.x) / r.width : (local.y - r.y) / r.height;
+            value = m_Direction == Direction.RightToLeft || m_Direction == Direction.TopToBottom ? 1f - along : along;
         }
     }
 }
