@@ -24,10 +24,15 @@ namespace UnityEngine
             /// <summary>A world object the mouse moves onto in this frame (its collider's centre on the screen).</summary>
             public GameObject Point;
             public GameObject[] Drag;
+            /// <summary>A screen point the mouse moves to in this frame, with the keys held on from the frame before (a drag).</summary>
+            public Vector3? MoveTo;
+            public bool Held;
         }
 
         /// <summary>Seconds of (unscaled) time per frame.</summary>
         public static float FrameTime = 1f / 60f;
+        /// <summary>Frames a drag of world objects takes to move the mouse from the one to the other.</summary>
+        const int DRAG_FRAMES = 10;
         static readonly Queue<HostInput> s_Input = new Queue<HostInput>();
         static bool s_ShutDown;
         static GameObject s_Hovered;
@@ -79,7 +84,7 @@ namespace UnityEngine
         {
             GameObject target = Find(name);
             if (target == null) return false;
-            if (!(target.transform is RectTransform) && (target.GetComponent<Collider>() != null || target.GetComponent<Renderer>() != null))
+            if (IsWorldObject(target))
             {
                 s_Input.Enqueue(new HostInput { Point = target });
                 s_Input.Enqueue(new HostInput());
@@ -92,6 +97,8 @@ namespace UnityEngine
         /// <summary>
         /// Drags the object named first onto the other ("FROM TO", names may hold spaces): with the button down, pointer
         /// down and begin-drag on FROM, drag to TO, the pointer leaves FROM and enters TO, then pointer up and end-drag.
+        /// World objects are dragged as a player would: the mouse moves onto FROM, the button goes down, the mouse moves
+        /// over some frames to where TO is on the screen with the button held, and the button goes up.
         /// </summary>
         public static bool Drag(string fromTo)
         {
@@ -99,10 +106,32 @@ namespace UnityEngine
             {
                 GameObject from = Find(fromTo.Substring(0, i)), to = Find(fromTo.Substring(i + 1).Trim());
                 if (from == null || to == null) continue;
+                if (IsWorldObject(from) && Camera.main != null)
+                {
+                    Vector3 a = ScreenPoint(from), b = ScreenPoint(to);
+                    s_Input.Enqueue(new HostInput { Point = from });
+                    s_Input.Enqueue(new HostInput());
+                    s_Input.Enqueue(new HostInput { Keys = new[] { KeyCode.Mouse0 } });
+                    for (int f = 1; f <= DRAG_FRAMES; f++)
+                        s_Input.Enqueue(new HostInput { Keys = new[] { KeyCode.Mouse0 }, Held = true, MoveTo = Vector3.Lerp(a, b, (float)f / DRAG_FRAMES) });
+                    return true;
+                }
                 s_Input.Enqueue(new HostInput { Keys = new[] { KeyCode.Mouse0 }, Drag = new[] { from, to } });
                 return true;
             }
             return false;
+        }
+
+        static bool IsWorldObject(GameObject go)
+        {
+            return !(go.transform is RectTransform) && (go.GetComponent<Collider>() != null || go.GetComponent<Renderer>() != null);
+        }
+
+        /// <summary>Where a world object is on the screen: its box collider's centre, else its position.</summary>
+        static Vector3 ScreenPoint(GameObject go)
+        {
+            BoxCollider box = go.GetComponent<BoxCollider>();
+            return Camera.main.WorldToScreenPoint(go.transform.TransformPoint(box != null ? box.center : Vector3.zero));
         }
 
         static GameObject Find(string name)
@@ -132,14 +161,14 @@ namespace UnityEngine
             if (s_ShutDown) return;
             Time.Advance(FrameTime);
             HostInput input = null;
-            if (s_Input.Count > 0 && !Array.Exists(s_Input.Peek().Keys, Input.GetKey)) input = s_Input.Dequeue();
+            if (s_Input.Count > 0 && (s_Input.Peek().Held || !Array.Exists(s_Input.Peek().Keys, Input.GetKey))) input = s_Input.Dequeue();
             Input.BeginFrame(input != null ? input.Keys : new KeyCode[0]);
             if (input?.Point != null && Object.IsAlive(input.Point) && Camera.main != null)
             {
                 Hover(null, null);
-                BoxCollider box = input.Point.GetComponent<BoxCollider>();
-                Input.mousePosition = Camera.main.WorldToScreenPoint(input.Point.transform.TransformPoint(box != null ? box.center : Vector3.zero));
+                Input.mousePosition = ScreenPoint(input.Point);
             }
+            if (input?.MoveTo != null) Input.mousePosition = input.MoveTo.Value;
 
             foreach (MonoBehaviour mb in Engine.Behaviours.ToArray())
                 if (Running(mb) && !mb.m_Started) { mb.m_Started = true; Engine.Send(mb, "Start"); }

@@ -44,6 +44,9 @@ namespace UnityEngine
             { "Jump", new[] { KeyCode.Space } },
         };
 
+        const float MOUSE_SENSITIVITY = 0.1f;
+        static Vector3 s_LastMousePosition;
+
         public static Vector3 mousePosition { get; internal set; }
         public static bool anyKey { get { return s_Held.Count > 0; } }
         public static bool anyKeyDown { get { return s_Down.Count > 0; } }
@@ -55,11 +58,16 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 
-        /// <summary>Horizontal and Vertical from held arrow or WASD keys (-1, 0 or 1); the mouse axes stay 0.</summary>
+        /// <summary>
+        /// Horizontal and Vertical from held arrow or WASD keys (-1, 0 or 1); Mouse X and Mouse Y from the pointer's
+        /// movement in this frame, in pixels times the engine's default mouse sensitivity (0.1).
+        /// </summary>
         public static float GetAxis(string axisName)
         {
             if (axisName == "Horizontal") return Held(KeyCode.RightArrow, KeyCode.D) - Held(KeyCode.LeftArrow, KeyCode.A);
             if (axisName == "Vertical") return Held(KeyCode.UpArrow, KeyCode.W) - Held(KeyCode.DownArrow, KeyCode.S);
+            if (axisName == "Mouse X") return (mousePosition.x - s_LastMousePosition.x) * MOUSE_SENSITIVITY;
+            if (axisName == "Mouse Y") return (mousePosition.y - s_LastMousePosition.y) * MOUSE_SENSITIVITY;
             return 0f;
         }
 
@@ -75,14 +83,18 @@ namespace UnityEngine
             return false;
         }
 
-        /// <summary>Start of a frame: keys pressed last frame are released, the given keys go down.</summary>
+        /// <summary>
+        /// Start of a frame: keys pressed last frame are released unless given again (then held, not down again), the
+        /// other given keys go down; the pointer's movement is counted from here.
+        /// </summary>
         internal static void BeginFrame(IEnumerable<KeyCode> pressed)
         {
             s_Down.Clear();
             s_Up.Clear();
             foreach (KeyCode k in s_Held) s_Up.Add(k);
             s_Held.Clear();
-            foreach (KeyCode k in pressed) { s_Down.Add(k); s_Held.Add(k); s_Up.Remove(k); }
+            foreach (KeyCode k in pressed) { if (!s_Up.Remove(k)) s_Down.Add(k); s_Held.Add(k); }
+            s_LastMousePosition = mousePosition;
         }
     }
 }

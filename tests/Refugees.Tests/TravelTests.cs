@@ -72,6 +72,23 @@ namespace Refugees.Tests
         }
 
         [Fact]
+        public void DraggingTheMapPansTheCameraAgainstThePointer_AndPlansNoPath()
+        {
+            PawnsGroup player = StartGame();
+            UnityEngine.Camera camera = UnityEngine.Camera.main;
+            Vector3 start = camera.transform.position;
+            float pixels = camera.WorldToScreenPoint(T(3, 2).transform.position).x - camera.WorldToScreenPoint(T(2, 2).transform.position).x;
+
+            Program.Play("@drag tile_2x2 tile_3x2");
+
+            // Mouse X is the pixels moved times the engine's default sensitivity 0.1; the pan moves the camera against it.
+            float sensitivity = camera.GetComponent<Refugees.Camera.CameraController>().mouseSensivity;
+            Assert.Equal(start.x - pixels * 0.1f * sensitivity, camera.transform.position.x, 3);
+            Assert.Equal(start.z, camera.transform.position.z, 3);
+            Assert.Equal(0, ((WPGPlayerBehaviour)Controller(player).behaviourComponent).GetSelectedPath().Count);
+        }
+
+        [Fact]
         public void PathfindingTakesTheCheaperWayAroundSlowAndBlockedTiles_NoWayGivesAnEmptyPath()
         {
             StartGame();
