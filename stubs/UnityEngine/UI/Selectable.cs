@@ -174,8 +174,7 @@ namespace UnityEngine.UI
         public override void OnPointerDown(PointerEventData eventData) { SetValueAt(eventData); }
         public virtual void OnDrag(PointerEventData eventData) { SetValueAt(eventData); }
 
-        /// <summary>Like the engine: a left button's press or drag on an active, interactable bar takes the value of the
-        /// pointer's place along the bar's rect, by its direction.</summary>
+        /// <summary>Like the engine: a left press or drag on an active, interactable bar takes the pointer's place along its rect.</summary>
         void SetValueAt(PointerEventData eventData)
         {
             if (eventData.button != PointerEventData.InputButton.Left || !IsActive() || !IsInteractable()) return;
