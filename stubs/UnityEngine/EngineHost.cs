@@ -19,14 +19,21 @@ namespace UnityEngine
             public KeyCode EventKey;
             public string Text;
             public GameObject Click;
+            /// <summary>The point of Click's rect that the pointer goes to (fractions of its width and height), else its position.</summary>
+            public Vector2? At;
             /// <summary>The object the mouse moves onto in this frame (a world object: its collider's centre on the screen).</summary>
             public GameObject Point;
             public GameObject[] Drag;
             public PointerEventData.InputButton Button;
+            /// <summary>A screen point the mouse moves to in this frame, with the keys held on from the frame before (a drag).</summary>
+            public Vector3? MoveTo;
+            public bool Held;
         }
 
         /// <summary>Seconds of (unscaled) time per frame.</summary>
         public static float FrameTime = 1f / 60f;
+        /// <summary>Frames a drag of world objects takes to move the mouse from the one to the other.</summary>
+        const int DRAG_FRAMES = 10;
         static readonly Queue<HostInput> s_Input = new Queue<HostInput>();
         static bool s_ShutDown;
         static GameObject s_Hovered;
@@ -75,16 +82,17 @@ namespace UnityEngine
         /// the game's own code raycasts from the camera onto its point on the screen.
         /// A right click presses the right button, and the handlers run in the frame it goes up, as the engine clicks on
         /// release (the game reads the right button's release there).
+        /// At: the point of a UI object's rect that is clicked, as fractions of its width and height (else its position).
         /// </summary>
-        public static bool Click(string name, bool right = false)
+        public static bool Click(string name, bool right = false, Vector2? at = null)
         {
             GameObject target = Find(name);
             if (target == null) return false;
             bool ui = !InWorld(target);
             s_Input.Enqueue(new HostInput { Point = target });
             s_Input.Enqueue(new HostInput());
-            s_Input.Enqueue(new HostInput { Keys = new[] { right ? KeyCode.Mouse1 : KeyCode.Mouse0 }, Click = ui && !right ? target : null });
-            if (ui && right) s_Input.Enqueue(new HostInput { Click = target, Button = PointerEventData.InputButton.Right });
+            s_Input.Enqueue(new HostInput { Keys = new[] { right ? KeyCode.Mouse1 : KeyCode.Mouse0 }, Click = ui && !right ? target : null, At = at });
+            if (ui && right) s_Input.Enqueue(new HostInput { Click = target, Button = PointerEventData.InputButton.Right, At = at });
             return true;
         }
 
@@ -96,6 +104,8 @@ namespace UnityEngine
         /// <summary>
         /// Drags the object named first onto the other ("FROM TO", names may hold spaces): with the button down, pointer
         /// down and begin-drag on FROM, drag to TO, the pointer leaves FROM and enters TO, then pointer up and end-drag.
+        /// World objects are dragged as a player would: the mouse moves onto FROM, the button goes down, the mouse moves
+        /// over some frames to where TO is on the screen with the button held, and the button goes up.
         /// </summary>
         public static bool Drag(string fromTo)
         {
@@ -103,10 +113,27 @@ namespace UnityEngine
             {
                 GameObject from = Find(fromTo.Substring(0, i)), to = Find(fromTo.Substring(i + 1).Trim());
                 if (from == null || to == null) continue;
+                if (InWorld(from) && Camera.main != null)
+                {
+                    Vector3 a = ScreenPoint(from), b = ScreenPoint(to);
+                    s_Input.Enqueue(new HostInput { Point = from });
+                    s_Input.Enqueue(new HostInput());
+                    s_Input.Enqueue(new HostInput { Keys = new[] { KeyCode.Mouse0 } });
+                    for (int f = 1; f <= DRAG_FRAMES; f++)
+                        s_Input.Enqueue(new HostInput { Keys = new[] { KeyCode.Mouse0 }, Held = true, MoveTo = Vector3.Lerp(a, b, (float)f / DRAG_FRAMES) });
+                    return true;
+                }
                 s_Input.Enqueue(new HostInput { Keys = new[] { KeyCode.Mouse0 }, Drag = new[] { from, to } });
                 return true;
             }
             return false;
+        }
+
+        /// <summary>Where a world object is on the screen: its box collider's centre, else its position.</summary>
+        static Vector3 ScreenPoint(GameObject go)
+        {
+            BoxCollider box = go.GetComponent<BoxCollider>();
+            return Camera.main.WorldToScreenPoint(go.transform.TransformPoint(box != null ? box.center : Vector3.zero));
         }
 
         static GameObject Find(string name)
@@ -136,7 +163,7 @@ namespace UnityEngine
             if (s_ShutDown) return;
             Time.Advance(FrameTime);
             HostInput input = null;
-            if (s_Input.Count > 0 && !Array.Exists(s_Input.Peek().Keys, Input.GetKey)) input = s_Input.Dequeue();
+            if (s_Input.Count > 0 && (s_Input.Peek().Held || !Array.Exists(s_Input.Peek().Keys, Input.GetKey))) input = s_Input.Dequeue();
             Input.BeginFrame(input != null ? input.Keys : new KeyCode[0]);
             if (input?.Point != null && Object.IsAlive(input.Point) && !InWorld(input.Point))
             {
@@ -146,13 +173,13 @@ namespace UnityEngine
             else if (input?.Point != null && Object.IsAlive(input.Point) && Camera.main != null)
             {
                 Hover(null, null);
-                BoxCollider box = input.Point.GetComponent<BoxCollider>();
-                Input.mousePosition = Camera.main.WorldToScreenPoint(input.Point.transform.TransformPoint(box != null ? box.center : Vector3.zero));
+                Input.mousePosition = ScreenPoint(input.Point);
             }
+            if (input?.MoveTo != null) Input.mousePosition = input.MoveTo.Value;
 
             foreach (MonoBehaviour mb in Engine.Behaviours.ToArray())
                 if (Running(mb) && !mb.m_Started) { mb.m_Started = true; Engine.Send(mb, "Start"); }
-            if (input?.Click != null) Click(input.Click, input.Button);
+            if (input?.Click != null) Click(input.Click, input.Button, input.At);
             if (input?.Drag != null) Drag(input.Drag[0], input.Drag[1]);
             Send("Update");
             Coroutines.Resume(false);
@@ -207,10 +234,15 @@ namespace UnityEngine
             Event.current = null;
         }
 
-        static void Click(GameObject go, PointerEventData.InputButton button)
+        static void Click(GameObject go, PointerEventData.InputButton button, Vector2? at)
         {
             if (!Object.IsAlive(go) || !go.activeInHierarchy) return;
             Vector3 p = go.transform.position;
+            if (at != null && go.transform is RectTransform rt)
+            {
+                Rect r = rt.rect;
+                p = rt.TransformPoint(new Vector3(r.x + r.width * at.Value.x, r.y + r.height * at.Value.y, 0f));
+            }
             Input.mousePosition = p;
             var data = new PointerEventData(EventSystem.current) { position = p, pointerPress = go, button = button };
             Hover(go, data);
