@@ -109,11 +109,10 @@ help - to print this text
         });
 
         /// <summary>
-        /// The command name includes the argument, so "fast_dialogue true" and "fast_dialogue
-        /// false" are separate commands.
+        /// "fast_dialogue true" or "fast_dialogue false": the console looks up the first word, the
+        /// argument sets the key.
         /// </summary>
-        public static readonly DEBUG_COMMAND FAST_DIALOGUE_TRUE = DEBUG_COMMAND.New("fast_dialogue true", args => { DEBUG_KEYS.SET_KEY("fast_dialogue", true); });
-        public static readonly DEBUG_COMMAND FAST_DIALOGUE_FALSE = DEBUG_COMMAND.New("fast_dialogue false", args => { DEBUG_KEYS.SET_KEY("fast_dialogue", false); });
+        public static readonly DEBUG_COMMAND FAST_DIALOGUE = DEBUG_COMMAND.New("fast_dialogue", args => { DEBUG_KEYS.SET_KEY("fast_dialogue", args != null && args[0] == "true"); });
 
         public static readonly DEBUG_COMMAND RAND_BATTLE = DEBUG_COMMAND.New("rand_battle", args => { ActionsHighway.PushAction(new TriggersAction(TriggersAction.TriggerActionType.invoke_new, (SStringProperty)"rand_battle")); });
         /// <summary>
