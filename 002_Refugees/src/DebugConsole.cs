@@ -42,6 +42,7 @@ public class DebugConsole : MonoBehaviour, Refugees.Util.IDebugGUI
     private Vector2 scrollView;
 
     private string consoleInput = string.Empty;
+    private string lastCommand = string.Empty;
     private string lastLog = string.Empty;
 
     #region Singleton target method
@@ -256,9 +257,10 @@ public class DebugConsole : MonoBehaviour, Refugees.Util.IDebugGUI
         {
             if (consoleInput.Length > 0 && Event.current.keyCode == KeyCode.Return)
             {
-                // Echoing the input through Print also appends it to lastInputs, so the Up arrow
-                // brings back this input line.
+                // The echo goes to lastInputs with the other printed lines; the Up arrow brings back
+                // the typed line itself.
                 Print(string.Format("user: \"{0}\"", consoleInput));
+                lastCommand = consoleInput;
                 if (DEBUG_COMMAND.AllCommands.ContainsKey(key))
                 {
                     DEBUG_COMMAND.AllCommands[key].Invoke(parameters);
@@ -266,9 +268,9 @@ public class DebugConsole : MonoBehaviour, Refugees.Util.IDebugGUI
 
                 consoleInput = string.Empty;
             }
-            else if (lastInputs.Count > 0 && Event.current.keyCode == KeyCode.UpArrow)
+            else if (lastCommand.Length > 0 && Event.current.keyCode == KeyCode.UpArrow)
             {
-                consoleInput = lastInputs[lastInputs.Count - 1];
+                consoleInput = lastCommand;
             }
             else if (Event.current.keyCode == KeyCode.DownArrow)
             {
