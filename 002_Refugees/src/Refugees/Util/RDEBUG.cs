@@ -133,10 +133,8 @@ namespace Refugees.Util
 
         public static void Terminate()
         {
+            // The sampling loop reads the flag and ends after its current sleep.
             _runPerfomanceCounter = false;
-            // Abort ends the thread even while it sleeps. Terminate throws if Init was never
-            // called.
-            _perfomanceCounterThread.Abort();
         }
 
         class _rdebuger : MonoBehaviour
