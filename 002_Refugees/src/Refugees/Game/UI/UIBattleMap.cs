@@ -884,7 +884,7 @@ namespace Refugees.Game.UI
                     }
 
                     // Skip only stops replaying the current round; the while loop still runs the
-                    // fight to the end without animations.
+                    // fight to the end without animations, a frame per round.
                     if (skipBattle)
                         break;
 
@@ -990,6 +990,9 @@ namespace Refugees.Game.UI
                         UIElementsHilghlight.Deselect(rt2);
                     }
                 }
+
+                if (skipBattle)
+                    yield return null;
             }
 
 
