@@ -317,9 +317,8 @@ public class UITradeView : MonoBehaviour, IWindow
             items.Append(item.InstanceID);
         }
 
-        // Bought items are recorded under the TRADE_SOLD_ITEMS key, and the ids are joined with
-        // commas, e.g. "a,b,c".
-        ValuesStorage.Main.SetString("TRADE_SOLD_ITEMS", items.ToString());
+        // The bought items' ids are joined with commas, e.g. "a,b,c".
+        ValuesStorage.Main.SetString("TRADE_BOUGHT_ITEMS", items.ToString());
 
         //add cost to the value
         var boughtCost = ValuesStorage.Main.GetInt("ITEMS_BOUGHT_TOTAL_COST");

@@ -52,6 +52,21 @@ namespace Refugees.Tests
         }
 
         [Fact]
+        public void Trader_TwoItemsBought_TheirIdsInTradeBoughtItems()
+        {
+            GameFixture.StartGame();
+            UITradeView view = OpenTrader();
+            string[] ids = { view.tradeInventory.GetItem(new IntVector2(0, 0)).InstanceID, view.tradeInventory.GetItem(new IntVector2(1, 0)).InstanceID };
+
+            Program.Play("@click TraderGrid/item_0x0");
+            Program.Play("@click TraderGrid/item_1x0");
+            Program.Play("@click Buy");
+            Assert.Equal(ids.OrderBy(id => id), ValuesStorage.Main.GetString("TRADE_BOUGHT_ITEMS").Split(',').OrderBy(id => id));
+            Assert.Equal(string.Empty, ValuesStorage.Main.GetString("TRADE_SOLD_ITEMS"));
+            Program.Play("@click Close");
+        }
+
+        [Fact]
         public void Trader_PurchaseRefusedForWantOfCurrency()
         {
             PawnsGroup group = GameFixture.StartGame();
