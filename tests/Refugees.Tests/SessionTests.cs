@@ -1,8 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using FastSerialization;
 using FastSerialization.SM;
+using Refugees.Common.Abstract;
+using Refugees.Common.Events;
+using Refugees.Common.Types;
 using Refugees.Game;
 using Refugees.Game.Controllers;
 using Refugees.Game.Entities;
@@ -107,6 +111,29 @@ namespace Refugees.Tests
             int health = 100 - Config("hungerRule_healthLose", 10);
             Assert.All(pawns, p => Assert.Equal(health, (int)p.health));
             Assert.All(pawns, p => Assert.Equal(0, (int)p.hunger));
+        }
+
+        class Heard : IObserver<PawnsGroup, Properties>
+        {
+            public readonly List<EventID> events = new List<EventID>();
+            public void OnNotify(PawnsGroup group, Properties properties, EventID ev) { events.Add(ev); }
+        }
+
+        [Fact]
+        public void GivenXP_RaisesTheGroupsLevelAndTheDifficulty_SendingGainedXpAndALevelUpPerLevel()
+        {
+            NewGame();
+            PawnsGroup group = RefugeesGame.GetPlayerGroup();
+            int difficulty = DifficultyManager.CalculateDifficulty(group);
+            var heard = new Heard();
+            group.listeners.AddObserver(heard);
+
+            ActionsHighway.PushAction(new GiveGroupXP { xp = PawnGroupLevels.LevelToXP(2), targetGroup = group.InstanceID });
+            EngineHost.Wait(0.2f);
+
+            Assert.Equal(2, group.level);
+            Assert.True(DifficultyManager.CalculateDifficulty(group) > difficulty);
+            Assert.Equal(new[] { EVENTS.GAINED_XP, EVENTS.LEVELUP, EVENTS.LEVELUP }, heard.events);
         }
 
         [Fact]

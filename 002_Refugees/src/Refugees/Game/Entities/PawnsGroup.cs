@@ -192,12 +192,18 @@ namespace Refugees.Game.Entities
 		#region Group stuff
 			
 		/// <summary>
-		/// Adds xp to the pawn group
+		/// Adds xp to the pawn group and raises its level for each level's XP reached
 		/// </summary>
 		/// <param name="xp">Amount of XP to add</param>
 		public void AddXP(int xp) 
 		{
 			expirience += xp;
+			listeners.Notify(this, null, EVENTS.GAINED_XP);
+			while (expirience >= PawnGroupLevels.LevelToXP(level + 1))
+			{
+				level++;
+				listeners.Notify(this, null, EVENTS.LEVELUP);
+			}
 		}
 
 		/// <summary>
