@@ -10,8 +10,8 @@ using TAGS = Refugees.Game.TAGS;
 public static class WorldPointGenerator
 {
     /// <summary>
-    /// Places one active event point on each tile tagged as a generated event. At least one such
-    /// tile must exist, because the first tile is used as the sort origin.
+    /// Places one active event point on each tile tagged as a generated event; a map without such
+    /// tiles gets none (the first tile is the sort origin).
     /// </summary>
     static public void GeneratePoints(Map map, List<EventPoint> points)
     {
@@ -29,6 +29,9 @@ public static class WorldPointGenerator
             POINT_TYPE.QUEST,
             POINT_TYPE.TRADE,
         };
+
+        if (allTilesWithEventTag.Count == 0)
+            return;
 
         // Types are drawn from a bag without replacement that is refilled when empty. Each run of
         // three points in distance order therefore gets loot, quest and trade once each.

@@ -261,7 +261,8 @@ public class WorldPointsRule : Rule, IListener
 	{
 		if(ev == EVENTS.ENTER_WORLD)
 		{	
-			if(!pointsGenerated)
+			// A world loaded by a trigger starts without points, so each world entered gets its own.
+			if(RefugeesGame.GetWorld().points.points.Count == 0)
 			{	
 				GeneratePoints();
 			}
@@ -290,8 +291,8 @@ public class WorldPointsRule : Rule, IListener
 	}
 
     /// <summary>
-    /// Runs once per game, guarded by pointsGenerated. Each point gets a "?" mark, queued to spawn
-    /// once a marks renderer exists.
+    /// Runs for the first world and for each world entered without points. Each point gets a "?"
+    /// mark, queued to spawn once a marks renderer exists.
     /// </summary>
     private void GeneratePoints()
     {

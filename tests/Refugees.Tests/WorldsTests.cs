@@ -12,7 +12,7 @@ namespace Refugees.Tests
 {
     /// <summary>
     /// The other maps that triggers load (SetWorldIndex, LoadNewWorld): the metro (World_1) and back, and the hexagon
-    /// world (World_2) with its fog.
+    /// world (World_2) with its fog; each world entered gets its own event points.
     /// </summary>
     [FromMainMenu]
     public class WorldsTests
@@ -43,6 +43,21 @@ namespace Refugees.Tests
             Assert.Same(group, RefugeesGame.GetPlayerGroup());
             Assert.Equal(pawns, group.pawns.Select(p => (Pawn)p).ToList());
             Assert.Equal(new IntVector2(2, 2), WorldPGManager.instance.GetController(group.InstanceID).groupComponent.currentTile.location);
+            AssertPointsOnTheEventTiles_TheirButtonRunsTheirTrigger();
+        }
+
+        /// <summary>The world entered has its own event points; on one of them the HUD's button runs the point's trigger.</summary>
+        static void AssertPointsOnTheEventTiles_TheirButtonRunsTheirTrigger()
+        {
+            var tiles = Map.GetInstance().GetTilesWithTags("gen_event").Select(t => t.location).OrderBy(l => l.ToString());
+            var points = RefugeesGame.GetWorld().points.points;
+            Assert.NotEmpty(tiles);
+            Assert.Equal(tiles, points.Select(p => p.location).OrderBy(l => l.ToString()));
+
+            Program.Play("player move " + points[0].location.x + "," + points[0].location.y);
+            GameFixture.WaitUntil(ActionsHighway.IsEmpty, 5f);
+            Program.Play("@click " + PlayerHUD.instance.m_actions.Single().name);
+            Assert.Contains(TriggersManager.GetAllTriggers(), t => t.dataID.Contains("_point") && t.invoked);
         }
 
         /// <summary>
@@ -73,6 +88,7 @@ namespace Refugees.Tests
             {
                 Assert.Equal(inView.Contains(tile), fog.IsEmpty(tile.location));
             }
+            AssertPointsOnTheEventTiles_TheirButtonRunsTheirTrigger();
         }
     }
 }
