@@ -178,7 +178,7 @@ public class WorldConqueror : Rule, IFSSerializable, IListener
                                 if (triggers[level] != null && triggers[level].Length > 0)
                                 {
                                     doTrigger = false;
-                                    ActionsHighway.PushAction(new TriggersAction(TriggersAction.TriggerActionType.invoke_new, new SStringProperty(triggers[level].GetRandom())));
+                                    ActionsHighway.PushAction(new TriggersAction(TriggersAction.TriggerActionType.invoke_new, (SStringProperty)triggers[level].GetRandom()));
                                     break;
                                 }
                             }

@@ -4,8 +4,10 @@ using System.Linq;
 using Refugees.Common.Abstract;
 using Refugees.Common.Events;
 using Refugees.Common.Types;
+using Refugees.Config;
 using Refugees.Game;
 using Refugees.Game.Entities;
+using Refugees.Game.Perks;
 using Refugees.Game.TextBattle;
 using Refugees.Game.UI;
 using Refugees.Host;
@@ -158,6 +160,65 @@ namespace Refugees.Tests
 
             Program.Play("@click Close");
             Assert.True(UnityEngine.Object.FindObjectOfType<UIBattleResult>() == null);
+        }
+
+        [Fact]
+        public void DangerZone_AStepInsideStartsRandBattleAtTheZonesChance()
+        {
+            // The rules read their chances when the start activates them: the zone's at 100, no roadside events.
+            GameFixture.Boot();
+            ConfigMap config = CONFIG_LOADER.GAMEPLAY_CONFIG;
+            string zone = "15", roadside = "15";
+            config.GetString("world_conqueror_triggerChance", ref zone);
+            config.GetString("randomEvents_eventChance", ref roadside);
+            config.Set("world_conqueror_triggerChance", 100);
+            config.Set("randomEvents_eventChance", 0);
+            try { GameFixture.StartGame(); }
+            finally { config.Set("world_conqueror_triggerChance", zone); config.Set("randomEvents_eventChance", roadside); }
+            RefugeesGame.GetRules().DeactivateRule(typeof(WorldGroupsRule));
+            RefugeesGame.GetCurrentSession().NewDay(); // the zone spreads from 5,0
+            ValuesStorage.Main.SetBool("did_show_battle_tutorial", true);
+
+            Program.Play("@click tile_5x0");
+            Program.Play("@click tile_5x0");
+            GameFixture.WaitUntil(() => UIBattleMap.Instance != null, 10f);
+
+            Assert.NotNull(UIBattleMap.Instance);
+            Assert.Contains(TriggersManager.GetAllTriggers(), t => t.dataID.StartsWith("rand_battle") && t.invoked);
+        }
+
+        [Fact]
+        public void ShooterPerk_WithAPistol_DealsThePerksMultipliedDamage()
+        {
+            BattlepawnController me = Fighter(0, BATTLEPAWN_TACTIC.BRUTEFORCE, null);
+            BattlepawnController enemy = Fighter(1, BATTLEPAWN_TACTIC.BRUTEFORCE, null);
+            var perk = new ShooterPerk();
+            perk.Activate(me.pawn.InstanceID);
+            me.pawn.perks = new Perk[] { perk };
+            me.pawn.weapon = EntityManager.Instantiate<Item>("pistol");
+            WeaponHelper pistol = me.pawn.GetWeaponHelper();
+            pistol.minDamage = pistol.maxDamage = 20;
+            pistol.criticalDamage = 0;
+            me.attack = CONSTANTS.PAWN_MAX_ABILITY + CONSTANTS.BATTLE_SPOT_MAX_ABILITY; // the weapon's full damage
+            me.targetEnemy = enemy;
+            int health = (int)enemy.pawn.health;
+
+            me.Attack();
+            Assert.Equal(health - 30, (int)enemy.pawn.health);
+        }
+
+        [Fact]
+        public void BattleCard_ShowsThePawnsBruteforce_AClickOnHideSetsHide()
+        {
+            GameFixture.StartGame();
+            ValuesStorage.Main.SetBool("did_show_battle_tutorial", true);
+            Program.Play("rand_battle");
+            UIBattlePawncard card = UIBattleMap.Instance.cardsA[1];
+            Assert.Equal(BATTLEPAWN_TACTIC.BRUTEFORCE, card.controller.tactic);
+            Assert.Equal(new[] { false, true, false }, card.buttons.Select(b => b.ToggleOn));
+
+            Program.Play("@click CardA1/Hide");
+            Assert.Equal(BATTLEPAWN_TACTIC.HIDE, card.controller.tactic);
         }
 
         [Fact]

@@ -9,6 +9,7 @@ namespace Refugees.Game.Entities
     {
         FIREARM,
         HANDHELD,
-        RANGED
+        // The perks' name for FIREARM.
+        RANGED = FIREARM
     }
 }

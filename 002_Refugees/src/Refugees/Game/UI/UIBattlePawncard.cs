@@ -36,12 +36,12 @@ namespace Refugees.Game.UI
 				buttons[i].onPointerClick+=UIBattlePawncard_onPointerClick;
 				buttons[i].Toggle(false);
 			}
-			// Button 0 starts selected and non-interactable, so a card with no click still reports
-			// index 0 as the current choice; hints below assume at least three buttons.
+			// Bruteforce (button 1), the pawn's starting tactic, starts selected and non-interactable;
+			// hints below assume at least three buttons.
 			if(buttons.Length>0)
 			{
-				buttons[0].interactable = false;
-				buttons[0].Toggle(true);
+				buttons[1].interactable = false;
+				buttons[1].Toggle(true);
 
 				ContextHintHelper.Instance.SetHint(buttons[0].gameObject, new ContextHintHelper.HintInfo(null, "battle_defense"));
 				ContextHintHelper.Instance.SetHint(buttons[1].gameObject, new ContextHintHelper.HintInfo(null, "battle_attack"));
