@@ -9,6 +9,7 @@ using Refugees.Common.Types;
 using Refugees.Game;
 using Refugees.Game.Entities;
 using Refugees.Game.TextBattle;
+using Refugees.Host;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -122,6 +123,19 @@ namespace Refugees.Tests
                 RefugeesGame.Reset();
                 SceneManager.LoadScene("MainMenu"); // back to the menu, as after a game, not to the World_0 SetGame asked for
             }
+        }
+
+        [Fact]
+        public void ANewGamesPawnsActWithThePerksOfTheirData()
+        {
+            PawnsGroup group = GameFixture.StartGame();
+            Program.Play("player set stress 50");
+            Program.Play("@click tile_2x1");
+            Program.Play("@click tile_2x1");
+            GameFixture.WaitUntil(() => (IntVector2)group.woldLocation == new IntVector2(2, 1), 10f);
+
+            // Adam's psychologist (Data/Pawns/Adam) takes 5 stress from each pawn on the move.
+            Assert.All(group.GetPawns(), p => Assert.Equal(45, (int)p.stress));
         }
 
         #endregion Template and save
