@@ -63,6 +63,19 @@ namespace Refugees.Tests
         }
 
         [Fact]
+        public void AStressedGroupMeetsAStressEventWithinFiveMoves()
+        {
+            PawnsGroup player = Start(0, 100);
+            StopOtherGroups();
+            Program.Play("player set stress 100");
+            // The rule rolls on one move in five (the moves of the start count too), and a stress event stops the walk.
+            for (int x = 3; x < 8 && !Invoked("stress_event_0"); x++) Walk(Controller(player), x % 2 + 2, 2);
+            GameFixture.WaitUntil(() => UnityEngine.Object.FindObjectOfType<UINotificationWindow>() != null, 2f);
+            Assert.True(Invoked("stress_event_0"));
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<UINotificationWindow>());
+        }
+
+        [Fact]
         public void DangerZoneGrowsOnANewDay()
         {
             Start(0);
@@ -102,16 +115,18 @@ namespace Refugees.Tests
             Assert.False(Invoked("group_trade"));
         }
 
-        /// <summary>A new game whose roadside events come with the given chance (the rule reads it when the start activates it).</summary>
-        static PawnsGroup Start(int roadsideChance)
+        /// <summary>A new game whose roadside and stress events come with the given chances (the rules read them when the start
+        /// activates them).</summary>
+        static PawnsGroup Start(int roadsideChance, int stressChance = 0)
         {
             GameFixture.Boot();
             ConfigMap config = CONFIG_LOADER.GAMEPLAY_CONFIG;
-            string chance = "15";
-            config.GetString("randomEvents_eventChance", ref chance);
-            config.Set("randomEvents_eventChance", roadsideChance);
+            string[] keys = { "randomEvents_eventChance", "stress_eventChance" };
+            string[] chances = keys.Select(key => { string chance = "0"; config.GetString(key, ref chance); return chance; }).ToArray();
+            config.Set(keys[0], roadsideChance);
+            config.Set(keys[1], stressChance);
             try { return GameFixture.StartGame(); }
-            finally { config.Set("randomEvents_eventChance", chance); }
+            finally { for (int i = 0; i < keys.Length; i++) config.Set(keys[i], chances[i]); }
         }
 
         /// <summary>The other groups stay where they are (their rule off), so that none walks into the player's way.</summary>
