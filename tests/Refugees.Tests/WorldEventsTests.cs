@@ -63,6 +63,29 @@ namespace Refugees.Tests
         }
 
         [Fact]
+        public void BothRoadsideEventsInTwoMoves_TheBridgesEditGroupWindowKeepsTheChosenPawns()
+        {
+            PawnsGroup player = Start(100);
+            StopOtherGroups();
+            Pawn[] pawns = player.GetPawns();
+            var bridge = new List<bool>();   // per move, whether its event (running until confirmed) was the bridge
+            foreach (int x in new[] { 1, 2 })
+            {
+                Walk(Controller(player), x, 1);
+                Assert.True(Invoked("roadside_event"));
+                bridge.Add(Invoked("roadside_event_bridge"));
+                Program.Play("@key Return");   // the event's notice; the bridge's then opens the window
+                if (!bridge.Last()) continue;
+                Program.Play("@click UIEditGroupWindow(Clone)/Pawns/Pawn1");
+                Program.Play("@click UIEditGroupWindow(Clone)/Pawns/Pawn3");
+                Program.Play("@click UIEditGroupWindow(Clone)/Done");
+                Program.Play("@key Return");
+            }
+            Assert.Equal(new[] { false, true }, bridge.OrderBy(b => b));
+            Assert.Equal(new[] { pawns[0], pawns[2] }, player.GetPawns());
+        }
+
+        [Fact]
         public void AStressedGroupMeetsAStressEventWithinFiveMoves()
         {
             PawnsGroup player = Start(0, 100);
