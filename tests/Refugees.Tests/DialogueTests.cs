@@ -80,6 +80,22 @@ namespace Refugees.Tests
         }
 
         [Fact]
+        public void QuestPoint_TheFirstAnswerTakesTheQuest_WithItsTaskAndExperience()
+        {
+            PawnsGroup group = GameFixture.StartGame();
+            int xp = group.expirience;
+            Program.Play("trigger invoke_new quest_point");
+            GameFixture.WaitUntil(() => UIDiualogueWindow.instance != null && Lines().Length == 3, 20f);
+            Program.Play("@key Alpha1");
+            GameFixture.WaitUntil(ActionsHighway.IsEmpty, 5f);
+
+            Assert.True(ValuesStorage.Main.GetBool("on_quest"));
+            Assert.Contains("Find the lost dog", Object.FindObjectOfType<PlayerHUD>().taskManager.text.text);
+            Assert.Equal(xp + 10, group.expirience);
+            Assert.Null(UIDiualogueWindow.instance);
+        }
+
+        [Fact]
         public void DialogueCodes_DelayWaits_StoredStringsAndItemsAreListed()
         {
             ValuesStorage.Main.SetStringsArray("t12_names", new[] { "Ann", "Bob" });
