@@ -7,7 +7,6 @@ using Refugees.Common.Types;
 using Refugees.Config;
 using Refugees.Game;
 using Refugees.Game.Entities;
-using Refugees.Game.Perks;
 using Refugees.Game.TextBattle;
 using Refugees.Game.UI;
 using Refugees.Host;
@@ -185,26 +184,6 @@ namespace Refugees.Tests
 
             Assert.NotNull(UIBattleMap.Instance);
             Assert.Contains(TriggersManager.GetAllTriggers(), t => t.dataID.StartsWith("rand_battle") && t.invoked);
-        }
-
-        [Fact]
-        public void ShooterPerk_WithAPistol_DealsThePerksMultipliedDamage()
-        {
-            BattlepawnController me = Fighter(0, BATTLEPAWN_TACTIC.BRUTEFORCE, null);
-            BattlepawnController enemy = Fighter(1, BATTLEPAWN_TACTIC.BRUTEFORCE, null);
-            var perk = new ShooterPerk();
-            perk.Activate(me.pawn.InstanceID);
-            me.pawn.perks = new Perk[] { perk };
-            me.pawn.weapon = EntityManager.Instantiate<Item>("pistol");
-            WeaponHelper pistol = me.pawn.GetWeaponHelper();
-            pistol.minDamage = pistol.maxDamage = 20;
-            pistol.criticalDamage = 0;
-            me.attack = CONSTANTS.PAWN_MAX_ABILITY + CONSTANTS.BATTLE_SPOT_MAX_ABILITY; // the weapon's full damage
-            me.targetEnemy = enemy;
-            int health = (int)enemy.pawn.health;
-
-            me.Attack();
-            Assert.Equal(health - 30, (int)enemy.pawn.health);
         }
 
         [Fact]

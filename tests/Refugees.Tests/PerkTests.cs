@@ -164,7 +164,7 @@ namespace Refugees.Tests
         {
             Func<Pawn, Pawn, int> hit = (attacker, target) =>
             {
-                attacker.weapon = NewItem(TAGS.WEAPON, new Property(PROPERTIES.WEAPON_MAX_DAMAGE_ID, 10), new Property(PROPERTIES.WEAPON_TYPE_ID, WEAPON_TYPE.RANGED));
+                attacker.weapon = NewItem(TAGS.WEAPON, new Property(PROPERTIES.WEAPON_MAX_DAMAGE_ID, 10), new Property(PROPERTIES.WEAPON_TYPE_ID, WEAPON_TYPE.FIREARM));
                 var runner = new ScenarioRunner();
                 var from = new BattlepawnController { runner = runner, pawn = attacker, behaviour = new PlayerPawnBehaviour() };
                 var to = new BattlepawnController { runner = runner, pawn = target, behaviour = new AIBattlePawnBehaviour() };
