@@ -30,7 +30,7 @@ public static class PawnGroupLevels
 		// 590, so level 1 returns round(690) − round(590) = 100.
 		double a = (double)XP_FOR_FIRST_LEVEL / (Math.Exp(k) - 1);
 
-		return (level > 1 ? LevelToXP(level - 2) : 0) + ((int)Math.Round(a * Math.Exp(k * level)) - (int)Math.Round(a * Math.Exp(k * (level - 1))));
+		return (level > 1 ? LevelToXP(level - 1) : 0) + ((int)Math.Round(a * Math.Exp(k * level)) - (int)Math.Round(a * Math.Exp(k * (level - 1))));
 	}
 
 	/// <summary>

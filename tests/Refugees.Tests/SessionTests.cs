@@ -137,6 +137,12 @@ namespace Refugees.Tests
         }
 
         [Fact]
+        public void LevelCurve_AddsEachLevelsGapToThePreviousLevel()
+        {
+            Assert.Equal(new[] { 100, 217, 353 }, new[] { 1, 2, 3 }.Select(PawnGroupLevels.LevelToXP));
+        }
+
+        [Fact]
         public void DeadGroup_EndsTheGame_DeletesTheSaveAndReturnsToTheMainMenu()
         {
             NewGame();
