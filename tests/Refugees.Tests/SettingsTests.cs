@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Refugees.Config;
 using Refugees.Game;
 using Refugees.Host;
@@ -43,6 +44,9 @@ namespace Refugees.Tests
 
                 Assert.Equal("ru", LocalizationManager.GetCurrent().id);
                 Assert.Equal("Настройки", menu.settingsBtn.text.text);
+                LocalizationDataUtil.GetLocalizationPath("en", out string english);
+                LocalizationDataUtil.LoadFile(english, out LocalizationData en);
+                Assert.Empty(en.elements.Keys.Except(LocalizationManager.GetCurrent().elements.Keys));
 
                 ConfigMap read = null;
                 Assert.Equal(ConfigIO.MESSAGE.SUCCESS, ConfigIO.Read(config, ref read));
