@@ -27,7 +27,7 @@ namespace FastSerialization
                 // IndexOf returns -1 for a generic definition without a backtick, and Remove then
                 // throws; a position of zero is the only case skipped.
                 if (position != 0) typeName = typeName.Remove(position, typeName.Length - position);
-                name += typeName;
+                name += typeName.Replace('+', '>');
 
                 Type[] args = type.GetGenericArguments();
 
@@ -123,7 +123,7 @@ namespace FastSerialization
                         argTypes.Add(type);
                     }
                 }
-                Type genericType = FindType(name + "`" + argTypes.Count.ToString());
+                Type genericType = FindType(name.Replace('>', '+') + "`" + argTypes.Count.ToString());
                 return genericType.MakeGenericType(argTypes.ToArray());
             }
 
