@@ -81,7 +81,7 @@ namespace FastSerialization.XML
                     intReader.Read();
                     while (intReader.Read())
                     {
-                        string name = intReader.Name;
+                        string name = XmlConvert.DecodeName(intReader.Name);
                         if (intReader.Read())
                         {
                             int value = Int32.Parse(intReader.Value);
@@ -97,7 +97,7 @@ namespace FastSerialization.XML
                     floatReader.Read();
                     while (floatReader.Read())
                     {
-                        string name = floatReader.Name;
+                        string name = XmlConvert.DecodeName(floatReader.Name);
                         if (floatReader.Read())
                         {
                             float value = XmlConvert.ToSingle(floatReader.Value);
@@ -113,13 +113,18 @@ namespace FastSerialization.XML
                     stringReader.Read();
                     while (stringReader.Read())
                     {
-                        string name = stringReader.Name;
-                        if (stringReader.Read())
+                        string name = XmlConvert.DecodeName(stringReader.Name);
+                        if (stringReader.IsEmptyElement)
+                        {
+                            m_map.Strings[name] = string.Empty;
+                        }
+                        else if (stringReader.Read())
                         {
                             string value = stringReader.Value;
                             m_map.Strings[name] = value;
+                            if (stringReader.NodeType != XmlNodeType.EndElement)
+                                stringReader.Read();
                         }
-                        stringReader.Read();
                     }
                 }
 
@@ -129,7 +134,7 @@ namespace FastSerialization.XML
                     boolReader.Read();
                     while (boolReader.Read())
                     {
-                        string name = boolReader.Name;
+                        string name = XmlConvert.DecodeName(boolReader.Name);
                         if (boolReader.Read())
                         {
                             bool value = bool.Parse(boolReader.Value);
@@ -145,7 +150,7 @@ namespace FastSerialization.XML
                     objectsReader.Read();
                     while (objectsReader.Read())
                     {
-                        string name = objectsReader.Name;
+                        string name = XmlConvert.DecodeName(objectsReader.Name);
                         if (objectsReader.Read())
                         {
                             SMAP map = null;
@@ -185,7 +190,7 @@ namespace FastSerialization.XML
                         startedWriting = true;
                     }
 
-                    writer.WriteStartElement(item.Key);
+                    writer.WriteStartElement(XmlConvert.EncodeName(item.Key));
                     writer.WriteValue(item.Value);
                     writer.WriteEndElement();
                 }
@@ -235,7 +240,7 @@ namespace FastSerialization.XML
 
                 foreach (var item in m_map.Objects.dic)
                 {
-                    writer.WriteStartElement(item.Key);
+                    writer.WriteStartElement(XmlConvert.EncodeName(item.Key));
 
                     if (item.Value != null)
                     {
