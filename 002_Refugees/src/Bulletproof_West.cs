@@ -20,6 +20,6 @@ public class Bulletproof_West : Item_Passive_Action
         int damageI = cast_obj<int>(value);
         damageI += defense;
 
-        value = cast_obj<T>(value);
+        value = cast_obj<T>(damageI);
     }
 }
