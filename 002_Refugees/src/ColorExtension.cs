@@ -1,6 +1,7 @@
 using UnityEngine;
 using FastSerialization;
 using System;
+using System.Globalization;
 
 public static class ColorExtension
 {
@@ -9,13 +10,13 @@ public static class ColorExtension
 	/// </summary>
 	public static string ToString(Color color)
 	{
-		return string.Format("({0}, {1}, {2}, {3})", color.r, color.g, color.b, color.a);
+		return string.Format(CultureInfo.InvariantCulture, "({0}, {1}, {2}, {3})", color.r, color.g, color.b, color.a);
 	}
 	
 	public static bool TryParse(string value, out Color color)
 	{
-		// Expects the "(r, g, b, a)" shape that ToString produces. Parsing uses the current
-		// culture, so a comma decimal separator splits the channels apart.
+		// Expects the "(r, g, b, a)" shape that ToString produces. Parsing uses the invariant
+		// culture, matching ToString, so the decimal separator is always a period.
 		value = value.Trim(new char[] {'(', ')'});
 		
 		string[] channels = value.Split(new char[] {','});
@@ -27,25 +28,25 @@ public static class ColorExtension
 			return false;
 		}
 		
-		if(!float.TryParse(channels[0], out color.r))
+		if(!float.TryParse(channels[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out color.r))
 		{
 			color = new Color();
 			return false;
 		}
 		
-		if(!float.TryParse(channels[1], out color.g))
+		if(!float.TryParse(channels[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out color.g))
 		{
 			color = new Color();
 			return false;
 		}
 		
-		if(!float.TryParse(channels[2], out color.b))
+		if(!float.TryParse(channels[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out color.b))
 		{
 			color = new Color();
 			return false;
 		}
 		
-		if(!float.TryParse(channels[3], out color.a))
+		if(!float.TryParse(channels[3], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out color.a))
 		{
 			color = new Color();
 			return false;
