@@ -206,7 +206,7 @@ public class ContextHintHelper : MonoBehaviour
         }
 
         //如果当前物体和提示物体都不在指向列表中
-        if (!hovers.Contains(currentGo) && hint != null && !hovers.Contains(hint.gameObject))
+        if (!hovers.Contains(currentGo) && (hint == null || !hovers.Contains(hint.gameObject)))
         {
             Reset(); //重设
             return;
