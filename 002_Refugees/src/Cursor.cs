@@ -9,6 +9,8 @@ public class Cursor : ScriptableObject
 	[SerializeField]
 	[HideInInspector]
 	protected Vector2 m_size;
+	[SerializeField]
+	[HideInInspector]
 	protected Vector2 m_offset;
 
 	[EditInEditor]
