@@ -89,11 +89,11 @@ public class DayFade : MonoBehaviour
 		// bgFadeTime.
 		color = Color.Lerp (backgroundColor, targetColor, Mathf.InverseLerp (delay, delay + bgFadeTime, fadeTimer));
 
-		// Text fade-out is measured from bgFadeTime and does not include delay, so it can begin
-		// before the background fade ends.
-		if (fadeTimer > (bgFadeTime - textFadeTime))
+		// Text fade-out starts once the delay and background fade have passed and lasts
+		// textFadeTime.
+		if (fadeTimer > (delay + bgFadeTime))
 		{
-			textColor.a = Mathf.Lerp (1.0f, 0.0f, Mathf.InverseLerp ((bgFadeTime - textFadeTime), bgFadeTime, fadeTimer));
+			textColor.a = Mathf.Lerp (1.0f, 0.0f, Mathf.InverseLerp ((delay + bgFadeTime), (delay + bgFadeTime + textFadeTime), fadeTimer));
 		} else
 		{
 			textColor.a = Mathf.Lerp (0.0f, 1.0f, Mathf.InverseLerp (0.0f, textFadeInTime, fadeTimer));
