@@ -322,13 +322,13 @@ public class DebugConsole : MonoBehaviour, Refugees.Util.IDebugGUI
     }
 
     /// <summary>
-    /// Only the inner exception is passed on, so a chain ends with a null and logs nothing.
+    /// The whole exception is logged; its text includes any inner exceptions.
     /// </summary>
     public static void Log(Exception e)
     {
         if (e == null) return;
 
-        Log(e.InnerException);
+        Log((object)e);
     }
 
     private void OnApplicationQuit()
