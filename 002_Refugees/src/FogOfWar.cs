@@ -215,7 +215,7 @@ public abstract class FogOfWar : MonoBehaviour, IListener
         {
             col.a = 1f;
         }
-        propertyBlock.SetColor("_Color", color);
+        propertyBlock.SetColor("_Color", col);
         renderer2d.sharedMaterial = goodCloudsMaterial;
         r.layer = gameObject.layer;
         r.transform.position = new Vector3(postion.x, postion.y, postion.z) + offset;
