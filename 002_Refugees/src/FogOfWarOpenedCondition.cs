@@ -25,6 +25,9 @@ public class FogOfWarOpenedCondition : Refugees.Conditions.Condition {
         }
         int mapedCount, allCount;
         var fow = FogOfWar.GetInstance();
+        if(fow == null) {
+            return false;
+        }
         var fowInfo = RefugeesGame.GetCurrentSession().m_world.map.fogOfWar;
         allCount = fow.width * fow.length;
         mapedCount = fowInfo.maskedLocations.Count;
