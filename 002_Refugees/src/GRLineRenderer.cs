@@ -136,9 +136,8 @@ public class GRLineRenderer : MonoBehaviour
 		if(UpdateOnCamera) {
 			if(cam.transform.rotation != camRotHistory) result = true;
 		}
-		// Rotation is read every frame even with UpdateOnCamera off, so cam must be assigned
-		// whenever LateUpdate runs.
-		camRotHistory = cam.transform.rotation;
+		// Rotation is read every frame even with UpdateOnCamera off, whenever cam is assigned.
+		if(cam != null) camRotHistory = cam.transform.rotation;
 		
 		if(UpdateOnChange) {
 			float checkSum = CountCheckSum();
