@@ -104,7 +104,8 @@ public class GridMap : Map
         {
             for (int j = 0; j < length; ++j)
             {
-                // Only z is ever assigned and x stays zero, so every candidate lies at x = 0.
+                // Each candidate lies at the cell's (x, 0, z) position.
+                cachePosition.x = i;
                 cachePosition.z = j;
                 positions[i, j] = cachePosition;
             }
@@ -140,6 +141,7 @@ public class GridMap : Map
         {
             for (int j = 0; j < length; ++j)
             {
+                cachePosition.x = i;
                 cachePosition.z = j;
                 positions[i, j] = cachePosition;
             }
