@@ -126,6 +126,7 @@ public class GroupEnergyRule : Rule, IListener
             }
 
             int walkCost = locBaseCost * energyMult;
+            playerGroup.GetMoveCost(ref walkCost);
             int stepEnergyCost = walkCost;
             // Same load penalty as GetWalkCost, but here it is charged for the single tile the
             // group now stands on.
