@@ -160,14 +160,13 @@ public class ItemSelection : ObjectSelection<Item>
         if (rightButton != null) rightButton.interactable = currentPos < singles.Count - items.Length;
 
         //selected already?
-        if (alreadySelected && objs.Count > 0)
+        if (alreadySelected && objs.Count > 0 && currentPos < singles.Count)
         {
-            // Preselects the first slot, picking objs[currentPos], which indexes all items, not
-            // distinct ones, so it can differ from the item shown in slot 0 once a type repeats.
+            // Preselects the first slot, picking the first item in objs of the type shown in slot 0.
             items[0].selected = true;
             items[0].UpdateObject();
             selectedObjs.Clear();
-            selectedObjs.Add(objs[currentPos]);
+            selectedObjs.Add(objs[items[0].id]);
             OnSelectedObject(0);
         }
     }
