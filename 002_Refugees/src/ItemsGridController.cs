@@ -285,8 +285,8 @@ public class ItemsGridController : IItemsGridController
     }
 
     /// <summary>
-    /// Releases the selection on both grids and hides the drag visual, but leaves _clicked and the
-    /// highlight size as they are.
+    /// Releases the selection on both grids, hides the drag visual and clears _clicked, but leaves
+    /// the highlight size as it is.
     /// </summary>
     public void Reset()
     {
@@ -307,6 +307,7 @@ public class ItemsGridController : IItemsGridController
         }
         enterButton = null;
         exitButton = null;
+        _clicked = 0;
     }
 
     /// <summary>
