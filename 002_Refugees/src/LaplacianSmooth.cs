@@ -239,10 +239,10 @@ public class SmoothFilter
 
 		for( int i = 0 ; i < q.Length ; i++)
 		{
-			// The alpha terms add up to sv[i], so b[i] equals q[i] - sv[i].
-			b[i].x = q[i].x - (alpha * sv[i].x + (1f - alpha) * sv[i].x);
-			b[i].y = q[i].y - (alpha * sv[i].y + (1f - alpha) * sv[i].y);
-			b[i].z = q[i].z - (alpha * sv[i].z + (1f - alpha) * sv[i].z);
+			// The alpha terms blend pv[i] and sv[i], and b[i] is q[i] minus that blend.
+			b[i].x = q[i].x - (alpha * pv[i].x + (1f - alpha) * sv[i].x);
+			b[i].y = q[i].y - (alpha * pv[i].y + (1f - alpha) * sv[i].y);
+			b[i].z = q[i].z - (alpha * pv[i].z + (1f - alpha) * sv[i].z);
 		}
 
 		List<int> adv;
