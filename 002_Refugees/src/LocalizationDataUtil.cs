@@ -124,7 +124,7 @@ public static class LocalizationDataUtil
 
         // Files found by FindLocalizations end in .xml but are read with the lname/lid text format
         // here, not as XML.
-        FileStream fs = new FileStream(path, FileMode.Open);
+        FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read);
         bool success = LoadFromStream(fs, out data);
         fs.Close();
 
