@@ -43,8 +43,8 @@ public class MetroMap : Map
         {
             for (int j = 0; j < length; j++)
             {
-                // Only z is set, so every stored point has x 0 and the nearest index depends on j
-                // alone; i is always 0.
+                // x comes from i and z from j, so the nearest index depends on both.
+                position3D.x = i;
                 position3D.z = j;
                 tileLocations[i, j] = position3D;
             }
@@ -79,6 +79,7 @@ public class MetroMap : Map
         {
             for (int j = 0; j < length; j++)
             {
+                position3D.x = i;
                 position3D.z = j;
                 tileLocations[i, j] = position3D;
             }
