@@ -109,7 +109,7 @@ public class OutlineRenderer : MonoBehaviour
 
     void OnPostRender()
     {
-        if( CanRender() == false )
+        if( didRender || CanRender() == false )
             return;
 
         material.SetColor("_OutlineColor", color);
