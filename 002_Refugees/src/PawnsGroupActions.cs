@@ -116,13 +116,19 @@ public class PawnsGroupAttributeAction : HighwayAction
     public int maxValue { get; set; }
 
     /// <summary>
-    /// The target group is looked up on every call; no null check is made before its pawns or
-    /// attributes are used.
+    /// The target group is looked up on every call; a missing group is logged and the action
+    /// completes.
     /// </summary>
     public override void Invoke()
     {
         base.Invoke();
         pawnsGroup = EntityManager.GetInstance<PawnsGroup>(targetGroup);
+        if (pawnsGroup == null)
+        {
+            RDEBUG.LOG("Coudn't find pawns group \"{0}\"", targetGroup != null ? targetGroup.Value : null);
+            Done();
+            return;
+        }
 
         switch (actionType)
         {
@@ -277,6 +283,12 @@ public class PawnsGroupAttributeAction_Alt : HighwayAction
     {
         base.Invoke();
         pawnsGroup = EntityManager.GetInstance<PawnsGroup>(targetGroup);
+        if (pawnsGroup == null)
+        {
+            RDEBUG.LOG("Coudn't find pawns group \"{0}\"", targetGroup != null ? targetGroup.Value : null);
+            Done();
+            return;
+        }
 
         switch (actionType)
         {
@@ -434,6 +446,12 @@ public class PawnsGroupInventoryAction : HighwayAction
         {
             targetGroup = EntityManager.GetInstance<PawnsGroup>(targetGroupID);
         }
+        if (targetGroup == null)
+        {
+            RDEBUG.LOG("Coudn't find pawns group \"{0}\"", targetGroupID);
+            Done();
+            return;
+        }
 
         // The items string is a comma-separated list of ids with spaces trimmed; for example "a,
         // b" gives ["a", "b"].
@@ -509,7 +527,9 @@ public class PawnsGroupInventoryAction : HighwayAction
         map.Strings["targetGroupID"] = targetGroupID;
         map.Strings["actionType"] = actionType.ToString();
         map["items"] = items;
-        // random, randomMin and randomMax are not written to the map here.
+        map["random"] = random;
+        map["randomMin"] = randomMin;
+        map["randomMax"] = randomMax;
         map.Bools["byInstance"] = byInstance;
     }
 
@@ -519,6 +539,9 @@ public class PawnsGroupInventoryAction : HighwayAction
         targetGroupID = map.Strings["targetGroupID"];
         actionType = FS_Utility.GetEnum<PawnsGroupInvActionType>(map, "actionType");
         items = (SStringProperty) map["items"];
+        random = (SBoolProperty) map["random"];
+        randomMin = (SIntProperty) map["randomMin"];
+        randomMax = (SIntProperty) map["randomMax"];
         byInstance = map.Bools["byInstance"];
     }
 }
