@@ -942,8 +942,7 @@ public class PlayerHUD : MonoBehaviour, IListener  , UIScene<PlayerHUD>{
 			campOption4.gameObject.SetActive(true);
 
 			// Listeners are added each time the selection is shown, and each pick removes them
-			// through HideSelection. If camp mode is left with worldButton before a pick, they
-			// stay attached, and the next Begin adds a second copy.
+			// through HideSelection. Leaving camp mode before a pick removes them in End.
 			campOption1.onClick.AddListener(StartCampOption1);
 			campOption2.onClick.AddListener(StartCampOption2);
 			campOption3.onClick.AddListener(StartCampOption3);
@@ -1174,6 +1173,7 @@ public class PlayerHUD : MonoBehaviour, IListener  , UIScene<PlayerHUD>{
 				target.UpdatePreviewEnergy();
 				target.UpdatePawnCards();
 				target.UpdateWarningsRenderer();
+				HideSelection();
 				campLayoutGO.gameObject.SetActive(false);
 				MessageSystem.Notify (EVENT_GROUPS.WORLD_EVENT_GROUP, EVENTS.EXIT_CAMP);
 		}
