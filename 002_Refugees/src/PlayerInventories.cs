@@ -206,8 +206,9 @@ public class PlayerInventories : MonoBehaviour, IWindow {
                         // StopUse runs first and clears this delegate, but the local call still
                         // finishes because the delegate was already invoked.
                         itemUseOnItem = (i, oloc) => {
+                            UIItemsGrid other_grid = clickedGrid;
                             StopUse();
-                            Item use_item = grid.inventory.GetItem(oloc);
+                            Item use_item = other_grid.inventory.GetItem(oloc);
                             if(use_item != null && i != null) {
                                 if(i.CanUseActive(use_item)) {
                                     if(i.consumable) {
@@ -220,6 +221,7 @@ public class PlayerInventories : MonoBehaviour, IWindow {
                                 SoundController.PlaySound(SOUNDS.sounds[2], 1f, false); //確認效果用
                             }
                             grid.UpdateCells();
+                            other_grid.UpdateCells();
                         };
 
                         StartUse(grid, item);
@@ -248,6 +250,7 @@ public class PlayerInventories : MonoBehaviour, IWindow {
 
 
         private UIItemsGrid useGrid;
+        private UIItemsGrid clickedGrid;
         /// <summary>
         /// Clears all use state and both delegates so the next click or drag behaves normally.
         /// </summary>
@@ -280,6 +283,7 @@ public class PlayerInventories : MonoBehaviour, IWindow {
             base.ProcessClick(grid);
 
             if(itemUseOnItem != null) {
+                clickedGrid = grid;
                 itemUseOnItem(useItem, location);
             }
 
