@@ -53,7 +53,7 @@ public class RandomActions : HighwayAction {
 		    // Each inner array is stored as a nested list, and OnDeserialize rebuilds one array
 		    // per entry in the same order.
 		    var list = new FS_SerializationList<FS_SerializationList<HighwayAction>>();
-		    foreach (var sequence in sequences) 
+		    foreach (var sequence in sequences ?? new HighwayAction[0][]) 
 		    {
 				    list.Add((FS_SerializationList<HighwayAction>)sequence);
 		    }
