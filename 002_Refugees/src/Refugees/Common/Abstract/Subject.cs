@@ -30,7 +30,10 @@ namespace Refugees.Common.Abstract
             // Count is re-read, so observers added during Notify are also called.
             for (int i = 0; i < _observers.Count; i++)
             {
-                _observers[i].OnNotify(arg1, arg2, ev);
+                var observer = _observers[i];
+                observer.OnNotify(arg1, arg2, ev);
+                // Step back when a removal shifted the list under the current index.
+                if (i < _observers.Count && !ReferenceEquals(_observers[i], observer)) i--;
             }
         }
     }
