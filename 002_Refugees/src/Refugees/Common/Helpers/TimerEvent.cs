@@ -19,6 +19,7 @@ namespace Refugees.Common.Helpers
         float _time;
         int _count;
         int _counter;
+        int _generation;
 
         public TimerEvent()
         {
@@ -52,10 +53,13 @@ namespace Refugees.Common.Helpers
 
             // The coroutine sees this on its next frame and exits without onEnd.
             _didStart = false;
+            _generation++;
         }
 
         IEnumerator _process()
         {
+            int generation = _generation;
+
             if (onStart != null)
             {
                 onStart();
@@ -63,7 +67,7 @@ namespace Refugees.Common.Helpers
 
             float startTime = Time.time;
 
-            while (_didStart)
+            while (_didStart && generation == _generation)
             {
                 if(Time.time > (startTime + _time))
                 {
