@@ -71,9 +71,8 @@ namespace Refugees.Common
         {
             SetPathesAndValues(ref spriteResourcses, _spriteResources, _spriteResourcesPathes);
 
-            // The first library registered under a name is kept. The key is the asset name, so the
-            // loaders' lib argument must equal it; for a path with subfolders, the lookup right
-            // after loading throws.
+            // The first library registered under a name is kept. The key is the asset name;
+            // LoadLibrary also registers the library under its path below Libraries/.
             if (!_instances.ContainsKey(name))
             {
                 _instances.Add(name, this);
@@ -96,6 +95,11 @@ namespace Refugees.Common
             if (_lib != null)
             {   
                 _lib.Load();
+                string key = path.StartsWith("Libraries/") ? path.Substring("Libraries/".Length) : path;
+                if (!_instances.ContainsKey(key))
+                {
+                    _instances.Add(key, _lib);
+                }
                 return true;
             }
 
