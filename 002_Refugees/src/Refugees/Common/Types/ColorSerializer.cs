@@ -29,6 +29,9 @@ namespace Refugees.Common.Types
 
             while (reader.Read())
             {
+                if (reader.NodeType != XmlNodeType.Element)
+                    continue;
+
                 Color c = new Color();
 
                 XmlReader colorReader = reader.ReadSubtree();
