@@ -80,7 +80,7 @@ namespace Refugees.Common.Types
         /// </summary>
         public void ReadXml(XmlReader reader)
         {
-            while(reader.Read())
+            reader.MoveToContent();
             {
                 if(reader.MoveToAttribute("baseMin"))
                 {
@@ -107,6 +107,8 @@ namespace Refugees.Common.Types
                     maxLimit = int.Parse(reader.Value);
                 }
             }
+            reader.MoveToElement();
+            reader.Skip();
         }
 
         /// <summary>
