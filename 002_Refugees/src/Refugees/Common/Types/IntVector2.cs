@@ -84,8 +84,12 @@ namespace Refugees.Common.Types {
                 return 0;
             else if (x.x + x.y > y.x + y.y)
                 return 1;
-            else
+            else if (x.x + x.y < y.x + y.y)
                 return -1;
+            else if (x.x != y.x)
+                return x.x > y.x ? 1 : -1;
+            else
+                return x.y > y.y ? 1 : -1;
         }
     }
 
