@@ -299,8 +299,12 @@ namespace Refugees.Common.Types
             // on a match, so after a gap (property_0 then property_2) later ones are not read.
             // Results are appended to the existing list rather than replacing it.
             int i = 0;
-            while (reader.Read())
+            int depth = reader.Depth;
+            bool isEmpty = reader.IsEmptyElement;
+            while (!isEmpty && reader.Read())
             {
+                if (reader.NodeType == XmlNodeType.EndElement && reader.Depth == depth)
+                    break;
                 string name = string.Format("property_{0}", i);
                 if (reader.Name == name)
                 {
@@ -311,6 +315,7 @@ namespace Refugees.Common.Types
                 }
 
             }
+            reader.Read();
         }
 
         public void WriteXml(XmlWriter writer)
