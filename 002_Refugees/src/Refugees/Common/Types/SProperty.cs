@@ -147,10 +147,10 @@ namespace Refugees.Common.Types
         {
             if (other == null) return false;
 
-            // A different T gives false even for the same bufferID. A null Value of a reference
-            // type throws here.
+            // A different T gives false even for the same bufferID. Two null values compare
+            // equal.
             if (other is SProperty<T>)
-                return this.Value.Equals(((SProperty<T>)other).Value);
+                return object.Equals(this.Value, ((SProperty<T>)other).Value);
             
             return false;
         }
@@ -216,12 +216,12 @@ namespace Refugees.Common.Types
         public SBoolProperty() : this(false) {}
 
         /// <summary>
-        /// The bound branch returns the stored value without updating m_value.
+        /// The bound branch copies the stored value into m_value.
         /// </summary>
         protected override bool GetValue()
         {
             if (!string.IsNullOrEmpty(bufferID))
-                return ValuesStorage.Main.GetBool(bufferID);
+                m_value = ValuesStorage.Main.GetBool(bufferID);
 
             return m_value;
         }
