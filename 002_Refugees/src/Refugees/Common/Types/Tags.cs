@@ -127,11 +127,13 @@ namespace Refugees.Common.Types
         /// </summary>
         public void ReadXml(XmlReader reader)
         {
-            while (reader.Read())
+            reader.MoveToContent();
+            XmlReader own = reader.ReadSubtree();
+            while (own.Read())
             {
-                if (reader.Name == "values")
+                if (own.Name == "values")
                 {
-                    XmlReader r = reader.ReadSubtree();
+                    XmlReader r = own.ReadSubtree();
 
                     List<Tag> lst = new List<Tag>();
                     while (r.ReadToFollowing("tag"))
@@ -151,6 +153,8 @@ namespace Refugees.Common.Types
                     this.values = lst.ToArray();
                 }
             }
+            own.Close();
+            reader.Read();
         }
 
         public void WriteXml(XmlWriter writer)
