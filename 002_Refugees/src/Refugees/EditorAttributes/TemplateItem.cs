@@ -51,7 +51,7 @@ namespace Refugees.EditorAttributes
 		/// </summary>
 		public int ObjectToInt(object data)
 		{
-			if(data == null)
+			if(data == null || names == null)
 			{
 				return 0;
 			}
