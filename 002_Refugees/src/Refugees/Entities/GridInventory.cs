@@ -479,9 +479,11 @@ namespace Refugees.Entities
         {
             // Removing the old item first lets the new one reuse its space; on failure the old
             // item is put back.
+            var covering = this.GetItem(index);
+            IntVector2 anchor = covering != null ? covering.inventoryLocation : index;
             var existing = this.TakeItem(index);
             if (!this.CanFitItem(item, index) || !this.AddItemAt(item, index))
-                this.AddItemAt(existing, index); // stary item (backup)
+                this.AddItemAt(existing, anchor); // stary item (backup)
         }
         #endregion
 
