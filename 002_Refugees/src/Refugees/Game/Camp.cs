@@ -76,6 +76,7 @@ namespace Refugees.Game {
       camount = 0;
       // Group modifiers may change both the starting amount and the target.
       group.OnCampCanCook(ref camount, ref tcamount);
+      int startAmount = camount;
       var foodItems = group.inventory.GetAllItemsOfType(TAGS.FOOD);
       if(foodItems.Count == 0) {
         return false;
@@ -91,7 +92,7 @@ namespace Refugees.Game {
       // FitFoodCalories.
       if(camount >= tcamount) {
         consumedItems.Clear();
-        camount = FitFoodCalories(foodItems, tcamount);
+        camount = startAmount + FitFoodCalories(foodItems, tcamount - startAmount);
         consumedItems.AddRange(foodItems);
       }
       return camount >= tcamount;
@@ -260,7 +261,7 @@ namespace Refugees.Game {
         }
       }
 
-      group.energy -= explorationEnergyCost;
+      group.energy -= info.energyCost;
       MessageSystem.Notify(EVENT_GROUPS.GAME_MODE_EVENT_GROUP,
         EVENTS.CAMP_EXPLORE);
     }
@@ -272,8 +273,8 @@ namespace Refugees.Game {
           PROPERTIES.CALORIC_ID);
         int ycal = y.properties.GetPropertyValue<int>(
           PROPERTIES.CALORIC_ID);
-        // Only the order matters; equal calories still give an order.
-        return xcal > ycal ? 1 : -1;
+        // Ascending by calories; equal calories compare as equal.
+        return xcal.CompareTo(ycal);
       }
     }
 	}
