@@ -9,7 +9,7 @@ namespace Refugees.Game.Conditions
 	{
 		public override bool IsTrue()
 		{
-			return !ValuesStorage.Main.GetBool("on_quest");
+			return ValuesStorage.Main.GetBool("on_quest");
 		}
 	}
 }
