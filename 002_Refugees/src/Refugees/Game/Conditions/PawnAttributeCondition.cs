@@ -35,6 +35,8 @@ namespace Refugees.Game.Conditions
 		public override bool IsTrue()
 		{
 			Pawn pawn = EntityManager.GetInstance<Pawn>(pawnID.Value);
+			if (pawn == null)
+				return false;
 
 			IntAttribute iattribute = null;
 
