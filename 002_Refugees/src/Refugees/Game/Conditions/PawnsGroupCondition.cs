@@ -57,6 +57,9 @@ namespace Refugees.Game.Conditions
             PawnsGroup group = this.group;
 			switch (conditionType)
 			{
+				case PawnsGroupConditionType.exist:
+					return true;
+
 				case PawnsGroupConditionType.isAlive:
 					return group.IsAlive();
                 
