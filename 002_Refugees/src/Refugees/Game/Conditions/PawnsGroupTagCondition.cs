@@ -20,7 +20,7 @@ namespace Refugees.Game.Conditions
 		public override bool IsTrue()
 		{
             PawnsGroup group = EntityManager.GetInstance<PawnsGroup>(groupID.Value);
-			if( group.tags.Contains( tag ) ) { return true; }
+			if( group != null && group.tags.Contains( tag ) ) { return true; }
 			return false;
 		}
 
