@@ -51,7 +51,7 @@ namespace Refugees.Game.Controllers
         public void Update()
         {
             // Input is ignored while actions are queued or no controller is attached.
-            if (!ActionsHighway.IsEmpty() || this.target == null)
+            if (!ActionsHighway.IsEmpty() || this.target == null || this.groupComponentTransform == null)
             {
                 return;
             }
