@@ -101,14 +101,14 @@ namespace Refugees.Game.Entities
 			GridInventory inventory = new GridInventory(width, height, new Item[0]);
 
             // Re-generation for minimum amount
-			List<Item> items;
-            // The condition holds only while the list is empty, so regeneration stops at the first
-            // non-empty result and minItemsAmount never raises the count above one. With no group,
-            // or presets that can never yield, this loop does not end.
+			List<Item> items = new List<Item>();
+            // Results are gathered until minItemsAmount is reached; it stops early when there is
+            // no group or no preset for this difficulty.
+            PawnsGroup group = RefugeesGame.GetPlayerGroup();
             do
             {
-                items = FindWhatGroupNeeds(RefugeesGame.GetPlayerGroup(), difficluty);
-            } while (items.Count == 0 && items.Count < minItemsAmount);
+                items.AddRange(FindWhatGroupNeeds(group, difficluty));
+            } while (group != null && items.Count < minItemsAmount && HasPresets(difficluty));
 
             inventory.AddItems(items.ToArray());
 
@@ -312,8 +312,8 @@ namespace Refugees.Game.Entities
             {
                 string[] randomPreset = itemsPresets[LOOT_TYPE.ONE_TIME][rangeRandom];
 
-                // Uses the random chance, not oneTimeItemsChance.
-                if (Common.Random.RandomChance(randomItemsChance) && randomPreset.Length != 0)
+                // Uses oneTimeItemsChance.
+                if (Common.Random.RandomChance(oneTimeItemsChance) && randomPreset.Length != 0)
                 {
                     int loot = Common.Random.Range(0, 5);
                     int lootIter = 0;
@@ -354,6 +354,17 @@ namespace Refugees.Game.Entities
             return groupItems;
 		}		
 		/* Helper functions */
+		private bool HasPresets(ushort difficulty)
+		{
+			foreach (LOOT_TYPE type in itemsPresets.Keys)
+			{
+				RangeU range;
+				if (FindRange(type, difficulty, out range) && itemsPresets[type][range].Length != 0)
+					return true;
+			}
+			return false;
+		}
+
 		private bool FindRange(LOOT_TYPE type, ushort diff, out RangeU range)
 		{
             range = new Common.Types.RangeU();

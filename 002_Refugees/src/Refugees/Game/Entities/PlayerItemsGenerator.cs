@@ -17,7 +17,7 @@ namespace Refugees.Game.Entities
         static private bool loaded = false;
         /// <summary>
         /// Every preset family is registered with the same range, every difficulty (0 to 100): a
-        /// difficulty outside all ranges would keep GenerateLootInventory looping.
+        /// difficulty outside all ranges would give no loot.
         /// </summary>
         static Common.Types.RangeU range1 = new Common.Types.RangeU(0, DifficultyManager.MAX_DIFFICULTY);
 
