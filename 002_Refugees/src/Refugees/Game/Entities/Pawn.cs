@@ -409,6 +409,7 @@ namespace Refugees.Game.Entities
             map["group"] = group;
             map["weapon"] = _weapon;
             map["defaultItems"] = defaultItems.ToFS_SerializationList();
+            map["initializedDefaultItems"] = _initializedDefaultItems.ToFS_SerializationList();
         }
 
         public override void OnDeserialize(SMAP map)
@@ -431,6 +432,7 @@ namespace Refugees.Game.Entities
             this._weapon = map.GetObjAs<EntityPtr<Item>>("weapon");
             this.group = map.GetObjAs<EntityPtr<PawnsGroup>>("group");
             this.defaultItems = (string[])map.GetObjAs<FS_SerializationList<string>>("defaultItems");
+            this._initializedDefaultItems = (string[])map.GetObjAs<FS_SerializationList<string>>("initializedDefaultItems");
         }
 
         #endregion Serialization
