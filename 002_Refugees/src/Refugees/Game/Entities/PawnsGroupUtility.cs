@@ -161,8 +161,8 @@ namespace Refugees.Game.Entities
         }
         /// <summary>
         /// For each item, a pawn's weapon slot is checked first and cleared on a match; otherwise
-        /// the item is taken from the inventory. The inventory check sits inside the pawn loop, so
-        /// a group with no pawns removes nothing.
+        /// the item is taken from the inventory. A group with no pawns takes the item from the
+        /// inventory directly.
         /// </summary>
         public static void TakeItemsFromGroup(this PawnsGroup group, IEnumerable<Item> items)
         {
@@ -183,6 +183,8 @@ namespace Refugees.Game.Entities
                         break;
                     }
                 }
+                if (group.pawns.Count == 0 && group.inventory.ContainsItem(item))
+                    group.inventory.TakeItem(item);
             }
         }
         /// <summary>
