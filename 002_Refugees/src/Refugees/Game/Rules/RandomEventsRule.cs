@@ -47,7 +47,7 @@ namespace Refugees.Game.Rules
         {
             // Events are drawn without repeats until every one has been used. Then the used set is
             // emptied and the cycle starts again.
-            if (usedEvents.Count == events.Length)
+            if (usedEvents.IsSupersetOf(events))
             {
                 usedEvents.Clear();
             }
