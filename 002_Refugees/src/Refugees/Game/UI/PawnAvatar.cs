@@ -187,8 +187,9 @@ namespace Refugees.Game.UI
                 if (target.health < target.health.maxValue / 2)
                 {
                     var warn = AddPawnWarning(healthWarningSprite, Color.white);
-                    // Unlike the perk hints, these calls do not check ContextHintHelper.Instance
+                    // Like the perk hints, these calls check ContextHintHelper.Instance
                     // for null.
+                    if (ContextHintHelper.Instance != null)
                     ContextHintHelper.Instance.SetHint(warn, new ContextHintHelper.HintInfo()
                         {
                             info = LocalizationManager.GetLText("hint_warning_health")
@@ -199,6 +200,7 @@ namespace Refugees.Game.UI
                 if (target.stress >= 30)
                 {
                     var warn = AddPawnWarning(stressWarningSprite, Color.white);
+                    if (ContextHintHelper.Instance != null)
                     ContextHintHelper.Instance.SetHint(warn, new ContextHintHelper.HintInfo()
                         {
                             info = LocalizationManager.GetLText("hint_warning_stress")
@@ -208,6 +210,7 @@ namespace Refugees.Game.UI
                 if (target.hunger == 0)
                 {
                     var warn = AddPawnWarning(hungerWarningSprite, Color.white);
+                    if (ContextHintHelper.Instance != null)
                     ContextHintHelper.Instance.SetHint(warn, new ContextHintHelper.HintInfo()
                         {
                             info = LocalizationManager.GetLText("hint_warning_hunger")
