@@ -126,7 +126,14 @@ public class PairChain<T1, T2> {
             return Get(key);
         }
         set {
+            if(_1.ContainsKey(key)) {
+                _2.Remove(_1[key]);
+            }
+            if(_2.ContainsKey(value)) {
+                _1.Remove(_2[value]);
+            }
             _1[key] = value;
+            _2[value] = key;
         }
     }
 
@@ -135,7 +142,14 @@ public class PairChain<T1, T2> {
             return Get(key);
         }
         set {
+            if(_2.ContainsKey(key)) {
+                _1.Remove(_2[key]);
+            }
+            if(_1.ContainsKey(value)) {
+                _2.Remove(_1[value]);
+            }
             _2[key] = value;
+            _1[value] = key;
         }
     }
 
