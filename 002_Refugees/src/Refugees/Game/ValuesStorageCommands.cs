@@ -253,8 +253,21 @@ namespace Refugees.Game
                 {
                     // The excluded pawn id is read only from storage, with no literal fallback.
                     string exception = ValuesStorage.Main.GetString(args[1]);
-                    // Redraws until a pawn other than the excluded one comes up; if every pawn in
-                    // the group has the excluded id, this loop never ends.
+                    bool hasOther = false;
+                    foreach (Pawn other in grp.pawns)
+                    {
+                        if (other.InstanceID != exception)
+                        {
+                            hasOther = true;
+                            break;
+                        }
+                    }
+                    if (!hasOther)
+                    {
+                        return string.Empty;
+                    }
+                    // Redraws until a pawn other than the excluded one comes up; a group with no
+                    // such pawn returns an empty string above.
                     do
                     {
                         pawn = (Pawn)grp.pawns.GetRandom();
@@ -494,9 +507,14 @@ namespace Refugees.Game
                     return default(IntVector2);
                 }
 
+                if (ret.TrueForAll(exceptions.Contains))
+                {
+                    return default(IntVector2);
+                }
+
                 IntVector2 val;
-                // Redraws until the pick is not excluded; if every candidate in ret is excluded,
-                // this loop never ends.
+                // Redraws until the pick is not excluded; when every candidate in ret is
+                // excluded, the default is returned above.
                 do
                 {
                     val = ret.GetRandom();
