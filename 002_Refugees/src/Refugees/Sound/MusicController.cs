@@ -109,6 +109,7 @@ namespace Refugees.Sound
             source2.clip = clip;
             currentClip = clipName;
 
+            helper.StopAllCoroutines();
             helper.StartCoroutine(_crossfade(source2, source1, crossafade));
         }
 
@@ -153,6 +154,8 @@ namespace Refugees.Sound
                 t += Time.deltaTime;
                 yield return new WaitForEndOfFrame();
             }
+
+            source1.volume = Mathf.Clamp(1, 0, m_volume) * baseVolume;
 
             source2.Stop();
             source2.clip = null;
