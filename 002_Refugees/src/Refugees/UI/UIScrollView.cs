@@ -82,15 +82,15 @@ namespace Refugees.UI
 
 
         /// <summary>
-        /// normalizedPosition is scaled by view size, with y negated so that positive input scrolls
-        /// down. The result is then clamped, so values above 1 pin to the end.
+        /// normalizedPosition x is scaled by view width and y by the scrollable range, so that
+        /// positive y scrolls down. The result is then clamped, so values above 1 pin to the end.
         /// </summary>
         public void SetNormalizedPosition(Vector2 normalizedPosition)
         {
             Vector2 pos = normalizedPosition;
             Vector2 size = new Vector2(m_view.rect.width, m_view.rect.height);
             pos.x *= size.x;
-            pos.y *= -size.y;
+            pos.y = pos.y * (m_content.rect.height - size.y) - m_content.rect.height * (1f - m_content.pivot.y);
 
 
             GetWithinBoundsPosition(ref pos, m_content);
