@@ -115,12 +115,12 @@ namespace Refugees.Util
             double totalMs = _unityProcess.TotalProcessorTime.TotalMilliseconds;
 
             // CPU milliseconds per wall-clock millisecond over the period, so values above 1 mean
-            // multiple cores. Here it is stored as the difference from the previous sample.
+            // multiple cores. Here it is stored as the usage itself.
             float fps = (float)((totalMs - _cpuLastMiliseconds) / (double)refreshPerfomanceFrequency);
 
             _cpuLastMiliseconds = totalMs;
 
-            _cpuUsage = fps - _cpuLastUsage;
+            _cpuUsage = fps;
 
             if (_cpuUsage < 0)
                 _cpuUsage = -_cpuUsage;
