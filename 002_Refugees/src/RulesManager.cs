@@ -55,7 +55,17 @@ public class RulesManager : IFSSerializable
 
     public void DeactivateRule(string rule)
     {
+        if (string.IsNullOrEmpty(rule))
+        {
+            return;
+        }
+
         Type type = Type.GetType(rule);
+        if (type == null)
+        {
+            return;
+        }
+
         DeactivateRule(type);
     }
 
