@@ -57,8 +57,8 @@ public class SaveGameAction : HighwayAction
 
     IEnumerator _await()
     {
-        // Polls once per frame, and Done runs only after IsSaving turns false.
-        while (RefugeesGame.IsSaving()) 
+        // Polls once per frame, and Done runs only after the worker thread ends and IsSaving turns false.
+        while ((_saveThread != null && _saveThread.IsAlive) || RefugeesGame.IsSaving()) 
         {
             yield return null;
         }
