@@ -30,11 +30,16 @@ public class SetPlayerAction : HighwayAction
             this.Done();
             return;
         }
+        PawnsGroup newPlayer = EntityManager.GetInstance<PawnsGroup>((string)instanceID);
+        if (newPlayer == null)
+        {
+            this.Done();
+            return;
+        }
         if(oldPlayer != null)
         {
             oldPlayer.tags.RemoveTag(TAGS.PLAYER_TAG);
         }
-        PawnsGroup newPlayer = EntityManager.GetInstance<PawnsGroup>((string)instanceID);
         newPlayer.tags.AddTag(TAGS.PLAYER_TAG);
         RefugeesGame.GetPlayer().pawnsGroup = newPlayer;
         WorldPGManager pgmgr = WorldPGManager.instance;
