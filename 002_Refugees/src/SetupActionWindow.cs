@@ -109,7 +109,7 @@ public class SetupActionWindow : HighwayAction, IQuery<int>
             map["text"] = (IFSSerializable)text;
             map.Strings["background"] = background;
             map["closeAction"] = (IFSSerializable)closeAction;
-            // closeAction and nodes are written here, but only nodes are read back in
+            // closeAction and nodes are written here, and both are read back in
             // OnDeserialize.
             map["nodes"] = nodes.ToFS_SerializationList();
 	    }
@@ -120,6 +120,7 @@ public class SetupActionWindow : HighwayAction, IQuery<int>
             title = (LText)map["title"];
             text = (LText)map["text"];
             background = map.Strings["background"];
+            closeAction = (HighwayAction)map["closeAction"];
             nodes = (ActionWindowNode[])map.GetObjAs<FS_SerializationList<ActionWindowNode>>("nodes");
 	    }
     }
