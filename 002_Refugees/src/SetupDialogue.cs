@@ -92,7 +92,7 @@ public class SetupDialogue : HighwayAction, IQuery<int>
             // Each answer's action array is stored as a nested list, and OnDeserialize restores
             // them in the same answer order.
             var seria = new FS_SerializationList<FS_SerializationList<HighwayAction>>();
-            foreach (var arr in outputs) 
+            foreach (var arr in outputs ?? new HighwayAction[0][]) 
             {
                 seria.Add((FS_SerializationList<HighwayAction>)arr);
             }
