@@ -66,6 +66,6 @@ public class ShowBattleResult : HighwayAction
         base.OnDeserialize(map);
         title = (SLTextProperty)map["title"];
         info = (SLTextProperty)map["info"];
-        items = (SSpriteProperty[])(FS_SerializationList<SSpriteProperty>)map["items"];
+        items = (SStringProperty[])(FS_SerializationList<SStringProperty>)map["items"];
     }
 }
