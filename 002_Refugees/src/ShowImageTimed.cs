@@ -162,5 +162,6 @@ public class ShowImageTimed : HighwayAction
         rect =  ((SMAP)map.Objects["rect"]).ToRect();
         duration = map.Floats["duration"];
         blurBackground = map.Bools["blurBackground"];
+        canSkip = map.Bools["canSkip"];
     }
 }
