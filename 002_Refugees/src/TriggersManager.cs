@@ -184,8 +184,8 @@ public static class TriggersManager
     }
 
 	/// <summary>
-	/// Each call deserializes a new Trigger instance. In RESOURCES mode the ID is prefixed with the
-	/// resources folder.
+	/// Each call deserializes a new Trigger instance. In RESOURCES mode the ID is looked up as given,
+	/// the same way LoadTrigger does.
 	/// </summary>
 	public static void LoadTriggerAsNew(string dataID, string newID)
 	{
@@ -196,7 +196,7 @@ public static class TriggersManager
         switch (loadMode)
         {
 		    case TRIGGER_LOAD_MODE.RESOURCES:
-			    string resourcesPath = "Resources/Data/Triggers/" + dataID;
+			    string resourcesPath = dataID;
 			    trigger = TriggersManager.loadTriggerData_Unity(resourcesPath);
 			    break;
 		
