@@ -31,6 +31,11 @@ public class UIButtonAction : HighwayAction
         // GameObject.Find only sees active objects, so setActive cannot bring back a button that
         // is already inactive; the lookup fails first.
         var go = GameObject.Find(targetButton);
+        if (go == null)
+        {
+            Done();
+            return;
+        }
 
         // The UIButton component is only needed by the last four action types; the first two only
         // switch the GameObject on or off.
