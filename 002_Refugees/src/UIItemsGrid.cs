@@ -196,6 +196,7 @@ public class UIItemsGrid : MonoBehaviour
                 }
                 loc.y++;
             }
+            loc.y -= highlighSize.y;
             loc.x++;
         }
     }
