@@ -77,7 +77,7 @@ public class UIPawnCard : UIButton
         if (associatedPawn == null)
 		{
 			if (nameTextComponent != null) { nameTextComponent.text = "-"; }
-			if (avatarImageComponent != null) { avatarImageComponent.sprite = defaultAvatar; }
+			if (avatarImageComponent != null) { avatarImageComponent.sprite = defaultAvatar; if (ignoreLock) { avatarImageComponent.color = Color.white; } }
 			if (healthTextComponent != null) { healthTextComponent.text = "-"; }
 			if (energyTextComponent != null) { energyTextComponent.text = "-"; }
 			if (satietyTextComponent != null) { satietyTextComponent.text = "-"; }
@@ -171,7 +171,7 @@ public class UIPawnCard : UIButton
 		else
 		{
 			if(nameTextComponent != null) { nameTextComponent.localizationID = associatedPawn.name; }
-			if(avatarImageComponent != null) { avatarImageComponent.sprite = (Sprite)associatedPawn.sprite; }
+			if(avatarImageComponent != null) { avatarImageComponent.sprite = (Sprite)associatedPawn.sprite; if (ignoreLock) { avatarImageComponent.color = Color.white; } }
 			if(healthTextComponent != null) { healthTextComponent.localizationID.SetValues(associatedPawn.health.GetValue(), associatedPawn.health.maxValue); }
 			if(energyTextComponent != null) { energyTextComponent.localizationID.SetValues(associatedPawn.stress.GetValue(), associatedPawn.stress.maxValue); }
 			if(satietyTextComponent != null) { satietyTextComponent.localizationID.SetValues(associatedPawn.hunger.GetValue(), associatedPawn.hunger.maxValue); }
