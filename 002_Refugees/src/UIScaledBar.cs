@@ -101,7 +101,9 @@ public class UIScaledBar : Refugees.UI.UIBaseBar
             }
 
             comp.CalculateLayoutInputHorizontal();
+            comp.SetLayoutHorizontal();
             comp.CalculateLayoutInputVertical();
+            comp.SetLayoutVertical();
 
             comp.enabled = false;
         }

@@ -21,6 +21,8 @@ namespace UnityEngine.UI
     {
         [SerializeField] protected float m_Spacing;
         public float spacing { get { return m_Spacing; } set { m_Spacing = value; } }
+        public virtual void SetLayoutHorizontal() { }
+        public virtual void SetLayoutVertical() { }
     }
 
     public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
