@@ -40,7 +40,7 @@ public class UITextPrinter : MonoBehaviour
         // A null source string prints nothing and only toggles IsPrinting.
         for (int i = 0; targetStr != null && i < targetStr.Length; i++)
         {
-            text.text = targetStr;
+            text.text = targetStr.Substring(0, i + 1);
             if (targetStr[i] == ',' || targetStr[i] == '.') 
             {
                 // Adds 0.1 s on top of the normal per-character delay.
