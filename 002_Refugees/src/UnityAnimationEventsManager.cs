@@ -70,7 +70,7 @@ public class UnityAnimationEventsManager : MonoBehaviour
     {
         if (m_callbacks.ContainsKey(name) == false)
             return;
-        foreach (_eventHolder callbackObj in m_callbacks[name])
+        foreach (_eventHolder callbackObj in m_callbacks[name].ToArray())
             if (callbackObj.m_obj == obj)
                 callbackObj.m_callback();
     }
@@ -79,9 +79,9 @@ public class UnityAnimationEventsManager : MonoBehaviour
     {
         if (m_callbacks.ContainsKey(name) == false)
             return;
-        // Binding or unbinding this name from inside a callback changes the list during foreach,
-        // which throws.
-        foreach (_eventHolder callbackObj in m_callbacks[name])
+        // Callbacks run from a copy of the list, so binding or unbinding this name from inside a
+        // callback takes effect on the next invoke.
+        foreach (_eventHolder callbackObj in m_callbacks[name].ToArray())
             callbackObj.m_callback();
     }
 }
