@@ -51,6 +51,7 @@ namespace UnityEngine
         public IList<UICharInfo> characters => m_characters;
         public IList<UILineInfo> lines => m_lines;
         public int lineCount => m_lines.Count;
+        public int characterCount => m_characters.Count;
         public int characterCountVisible => m_characters.Count;
 
         public void GetCharacters(List<UICharInfo> characters) { characters.Clear(); characters.AddRange(m_characters); }

@@ -98,9 +98,9 @@ namespace UnityEngine.UI
 
             index = -1;
 
-            // Characters are scanned against text length, and a new character list is rebuilt per
-            // character, so the cost is quadratic in text length.
-            for (int i = 0; i < val.Length; i++)
+            // Characters are scanned against text length and the generated character count, and a
+            // new character list is rebuilt per character, so the cost is quadratic in text length.
+            for (int i = 0; i < val.Length && i < textComponent.cachedTextGenerator.characterCount; i++)
             {
                 Rect rect = textComponent.GetCharRect(i);
                 if(rect.Contains(mousePosition))
