@@ -22,9 +22,9 @@ public class WindowsHandler
     IWindow GetPrevWindow()
     {
         IWindow p = null;
-        // This needs at least two entries, yet returns the last one. After SwitchBack has removed
-        // the current window, a single remaining window is ignored.
-        if (m_windows_history.Count > 1)
+        // Returns the last entry. After SwitchBack has removed the current window, this is the
+        // previous window, even when it is the only one left.
+        if (m_windows_history.Count > 0)
         {
             p = m_windows_history[m_windows_history.Count - 1];
         }
@@ -45,9 +45,12 @@ public class WindowsHandler
         m_current_window = null;
 
         IWindow window = GetPrevWindow();
-        // Show appends the window again, so going back leaves that window listed twice.
+        // Show appends the window again, so its existing last entry is taken out first.
         if (window != null)
+        {
+            m_windows_history.RemoveAt(m_windows_history.Count - 1);
             Show(window);
+        }
     }
     public virtual void Back()
     {
