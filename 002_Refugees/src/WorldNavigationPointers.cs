@@ -214,6 +214,10 @@ public class WorldNavigationPointers : MonoBehaviour
                 return;
             }
         }
+        else if (!pointer.IsActive())
+        {
+            pointer.SetActive(true);
+        }
 
         // A null camera is used here, which assumes a screen-space overlay canvas, while the
         // target itself is projected through the main camera.
