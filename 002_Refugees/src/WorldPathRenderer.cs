@@ -104,8 +104,8 @@ public class WorldPathRenderer : MonoBehaviour {
 	}
 
 	public void DrawPath(Vector3 start, Vector3 end, Refugees.Pathfinding.Path path) {
-		// The same path object is drawn only once; calling again with it returns without drawing.
-		if (!path || path.Count == 0 || lastPath == path) {
+		// A missing or empty path returns without drawing; immediate-mode meshes must be drawn every frame.
+		if (!path || path.Count == 0) {
 			return;
 		}
 
