@@ -198,9 +198,12 @@ public static class XMLExtension
 
 		array = new T[size];
 
+		reader.MoveToElement ();
+		XmlReader items = reader.ReadSubtree ();
+
 		for(int i = 0; i < size; i ++)
 		{
-			if(reader.ReadToFollowing ("item") == false)
+			if(items.ReadToFollowing ("item") == false)
 			{
 				break;
 			}
@@ -302,9 +305,12 @@ public static class XMLExtension
 
 		array = new T[size];
 
+		reader.MoveToElement ();
+		XmlReader items = reader.ReadSubtree ();
+
 		for(int i = 0; i < size; i ++)
 		{
-			if(reader.ReadToFollowing ("item") == false)
+			if(items.ReadToFollowing ("item") == false)
 			{
 				break;
 			}
@@ -333,9 +339,12 @@ public static class XMLExtension
 
 		T[] res = new T[size];
 
+		reader.MoveToElement ();
+		XmlReader items = reader.ReadSubtree ();
+
 		for(int i = 0; i < size; i ++)
 		{
-			if(reader.ReadToFollowing ("item") == false)
+			if(items.ReadToFollowing ("item") == false)
 			{
 				break;
 			}
