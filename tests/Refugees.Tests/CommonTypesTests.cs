@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
+using System.Threading.Tasks;
 using FastSerialization;
 using FastSerialization.SM;
 using Refugees.Common.Types;
@@ -138,6 +139,11 @@ namespace Refugees.Tests
                 storage.SetString("test_avoid", "6,2");
                 for (int i = 0; i < 16; i++)
                     Assert.Equal("2,6", storage.GetIntVector2("{RANDOM_LOCATION:test_start,1,2,test_avoid}").ToString());
+
+                storage.SetString("test_avoid2", "2,6");
+                var allAvoided = Task.Run(() => storage.GetIntVector2("{RANDOM_LOCATION:test_start,1,2,test_avoid,test_avoid2}"));
+                Assert.True(allAvoided.Wait(5000), "RANDOM_LOCATION never returned with every candidate avoided");
+                Assert.Equal(IntVector2.zero, allAvoided.Result);
             }
             finally
             {

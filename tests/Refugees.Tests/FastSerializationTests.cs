@@ -129,6 +129,11 @@ namespace Refugees.Tests
             var map = Sample();
             map.name = "Ns.Outer>Inner+(System.Int32)";
             map.Objects["nothing"] = null;
+            var blankFirst = new SMAP { name = "blank" };
+            blankFirst.Strings["empty"] = "";
+            blankFirst.Strings["after"] = "kept";
+            blankFirst.Ints["day 2"] = 3;
+            map.Objects["no xml name"] = blankFirst;
             var writer = new FS_SerializerXML(map, stream);
             writer.Write();
             writer.Close();
@@ -140,6 +145,10 @@ namespace Refugees.Tests
             Assert.Equal(map.name, read.name);
             Assert.True(read.Objects.ContainsKey("nothing"));
             Assert.Null(read.Objects["nothing"]);
+            SMAP blank = read.Objects["no xml name"];
+            Assert.Equal("", blank.Strings["empty"]);
+            Assert.Equal("kept", blank.Strings["after"]);
+            Assert.Equal(3, blank.Ints["day 2"]);
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Text.RegularExpressions;
+using Refugees.Common.Types;
 using Refugees.Game.Entities;
 using Refugees.Host;
 using UnityEngine;
@@ -78,6 +79,22 @@ namespace Refugees.Tests
             Program.Play("@click Throw away");
 
             Assert.Equal(items - 1, group.inventory.GetAllItems().Length);
+            Program.Play("@click PlayerInventories(Clone)/Hide");
+        }
+
+        [Fact]
+        public void RightClickDropsAPickedUpItem_TheNextClicksMoveItAgain()
+        {
+            PawnsGroup group = GameFixture.StartGame();
+            Item first = group.inventory.GetAllItems()[0];
+
+            Program.Play("@click InventoryButton");
+            Program.Play("@click GroupGrid/item_0x0");
+            Program.Play("@rclick GroupGrid/item_0x0");
+            Program.Play("@click GroupGrid/item_0x0");
+            Program.Play("@click GroupGrid/item_9x2");
+
+            Assert.Equal(new IntVector2(9, 2), first.inventoryLocation);
             Program.Play("@click PlayerInventories(Clone)/Hide");
         }
     }

@@ -89,7 +89,9 @@ namespace Refugees.Tests
         public void ASavedPawnComesBackWithItsPerksActivatedOnceBySetGame()
         {
             GameFixture.Boot();
-            var pawn = New("PsychologistPerk", "WellFedPerk");
+            Pawn template = Template("PsychologistPerk", "WellFedPerk");
+            template.defaultItems = new[] { "bandage" };
+            var pawn = EntityManager.Instantiate(template);
             var mate = New();
             var group = Group(pawn, mate);
             pawn.TakeHunger(new HungerChangeInfo(10)); // WellFed drops every other hunger loss: this one
@@ -108,6 +110,7 @@ namespace Refugees.Tests
 
                 Assert.Equal(new[] { typeof(PsychologistPerk), typeof(WellFedPerk) }, back.perks.Select(p => p.GetType()));
                 Assert.Empty(mateBack.perks);
+                Assert.Equal(pawn.GetInitializedDefaultItems(), back.GetInitializedDefaultItems());
 
                 // The psychologist listens again, once: a move takes 5 stress from each pawn.
                 MessageSystem.Notify(EVENT_GROUPS.WORLD_EVENT_GROUP, EVENTS.GAME_MOVE);

@@ -1,5 +1,6 @@
 using System.Linq;
 using Refugees.Common.Types;
+using Refugees.Config;
 using Refugees.Entities;
 using Refugees.Game;
 using Refugees.Game.Entities;
@@ -130,6 +131,21 @@ namespace Refugees.Tests
             // The presets cover every difficulty, so the generator ends at the highest one too.
             Assert.NotEmpty(PlayerItemsGenerator.GenerateInventory(DifficultyManager.MAX_DIFFICULTY, 10, 3, 5).GetAllItems());
             Program.Play("@click Hide");
+        }
+
+        [Fact]
+        public void LootInventory_RollsAgainUntilTheMinimumAmount()
+        {
+            GameFixture.StartGame();
+            var config = new ConfigMap();
+            config.Set("foodItemsChance", 100);
+            config.Set("maxCellsAmount", 1); // one item a roll
+            config.Set("food_0", "canned_food");
+            var generator = new InventoryGenerator();
+            generator.LoadParameters(config);
+            generator.LoadPresets(config, "food_0", InventoryGenerator.LOOT_TYPE.FOOD, new RangeU(0, 100));
+
+            Assert.Equal(3, generator.GenerateLootInventory(50, 10, 3, 3).GetAllItems().Length);
         }
     }
 }
