@@ -16,7 +16,7 @@ using Xunit;
 namespace Refugees.Tests
 {
     /// <summary>
-    /// Perks (issue 10): pawns get them from their templates and keep them through a save; each hook
+    /// Perks: pawns get them from their templates and keep them through a save; each hook
     /// family changes what the game computes, for a pawn with the perk against one without.
     /// </summary>
     [FromMainMenu]
@@ -24,7 +24,7 @@ namespace Refugees.Tests
     {
         #region Helpers
 
-        /// <summary>A pawn template in the SM text format (jobs.md 3.4): every stat 50 of 100, the given perks.</summary>
+        /// <summary>A pawn template in the SM text format: every stat 50 of 100, the given perks.</summary>
         static Pawn Template(params string[] perks)
         {
             var sm = new StringBuilder("#s dataID perk_test_pawn\r\n#s instanceID \r\n#map name LText\r\n#s m_text Tester\r\n#\r\n");

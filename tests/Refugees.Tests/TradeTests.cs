@@ -11,7 +11,7 @@ using Xunit;
 namespace Refugees.Tests
 {
     /// <summary>
-    /// Trading and looting (issue 11): the triggers trader and chest (Data/Triggers), the trade and loot windows, the
+    /// Trading and looting: the triggers trader and chest (Data/Triggers), the trade and loot windows, the
     /// loot generator's presets, and the rules of a price (the currency, a trader's passive item).
     /// </summary>
     [FromMainMenu]

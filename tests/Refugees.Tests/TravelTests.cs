@@ -13,7 +13,7 @@ using Xunit;
 namespace Refugees.Tests
 {
     /// <summary>
-    /// Travel on the world map (issue 9): a tile clicked through the engine's raycast, the path, the walk with its energy
+    /// Travel on the world map: a tile clicked through the engine's raycast, the path, the walk with its energy
     /// cost, the fog cleared by the view radius, and rest; then the rules they rest on.
     /// </summary>
     [FromMainMenu]

@@ -285,7 +285,7 @@ namespace Refugees.Tests
             Assert.Throws<DivideByZeroException>(() => ValuesStorage.Main.GetInt("{OPER:7,div,0}"));
         }
 
-        // ---- SM text of triggers and actions (jobs.md 3.1) ----
+        // ---- SM text of triggers and actions ----
 
         const string CONDITION = "Refugees.Game.Conditions.CompareSIntCondition";
         const string INT = "Refugees.Common.Types.SIntProperty";
