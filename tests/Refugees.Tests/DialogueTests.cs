@@ -98,9 +98,9 @@ namespace Refugees.Tests
         [Fact]
         public void DialogueCodes_DelayWaits_StoredStringsAndItemsAreListed()
         {
-            ValuesStorage.Main.SetStringsArray("t12_names", new[] { "Ann", "Bob" });
-            ValuesStorage.Main.SetStringsArray("t12_items", new[] { "meat" });
-            Run(Dialogue("Go[delay=1] with [stored_string_arr=t12_names] and [items=t12_items]"), new WaitTimeAction(3f), new CloseDialogue());
+            ValuesStorage.Main.SetStringsArray("test_names", new[] { "Ann", "Bob" });
+            ValuesStorage.Main.SetStringsArray("test_items", new[] { "meat" });
+            Run(Dialogue("Go[delay=1] with [stored_string_arr=test_names] and [items=test_items]"), new WaitTimeAction(3f), new CloseDialogue());
             EngineHost.Wait(0.5f);
             Assert.Equal(new[] { "Go" }, Lines());
             EngineHost.Wait(2f);
@@ -138,9 +138,9 @@ namespace Refugees.Tests
         {
             GameFixture.StartGame();
             UIText list = Object.FindObjectOfType<PlayerHUD>().taskManager.text;
-            Program.Play("task add t12_water Find_water");
+            Program.Play("task add test_water Find_water");
             Assert.Contains("Find_water", list.text);
-            Program.Play("task remove t12_water");
+            Program.Play("task remove test_water");
             Assert.DoesNotContain("Find_water", list.text);
         }
 

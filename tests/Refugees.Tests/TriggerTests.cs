@@ -14,12 +14,12 @@ namespace Refugees.Tests
     /// <summary>
     /// The scripting core: triggers armed by events, their actions run one at a time on the highway, the flow actions
     /// and the stored values with their query commands. Triggers are SM text, read the way TriggersManager reads them.
-    /// Each action that marks progress appends to the stored string "t8_trace" (preset to "0"). Each test starts and ends
+    /// Each action that marks progress appends to the stored string "test_trace" (preset to "0"). Each test starts and ends
     /// with the game's Reset (no session, an empty highway).
     /// </summary>
     public class TriggerTests : IDisposable
     {
-        const string TRACE = "t8_trace";
+        const string TRACE = "test_trace";
         static int s_ids;
 
         public TriggerTests()
@@ -43,26 +43,26 @@ namespace Refugees.Tests
         [Fact]
         public void EventArmsTrigger_ItWaitsBranchesLoopsAndSetsValues_ThenStaysDone()
         {
-            Trigger trigger = Add(TriggerText(true, true, Event("t8_go"), "",
+            Trigger trigger = Add(TriggerText(true, true, Event("test_go"), "",
                 T("WaitTimeAction", F("time", 0.5f)),
-                T("ConditionAction", L("conditions", Less(Int("m_value1", "t8_n"), Int("m_value2", null, 1))),
+                T("ConditionAction", L("conditions", Less(Int("m_value1", "test_n"), Int("m_value2", null, 1))),
                     L("trueActions", Append("first")), L("falseActions", Append("again"))),
-                T("LoopAction", Child("loopCondition", Less(Int("m_value1", "t8_n"), Int("m_value2", null, 3))),
-                    M("inloopAction", "SetSIntToSInt", Int("m_a", "t8_n"), Int("m_b", "{OPER:t8_n,add,1}"))),
+                T("LoopAction", Child("loopCondition", Less(Int("m_value1", "test_n"), Int("m_value2", null, 3))),
+                    M("inloopAction", "SetSIntToSInt", Int("m_a", "test_n"), Int("m_b", "{OPER:test_n,add,1}"))),
                 Append("end")));
             trigger.Activate();
-            Assert.Equal(0, ValuesStorage.Main.GetInt("t8_n"));
+            Assert.Equal(0, ValuesStorage.Main.GetInt("test_n"));
 
-            MessageSystem.Notify(EVENT_GROUPS.WORLD_EVENT_GROUP, EventID.New("t8_go"));
+            MessageSystem.Notify(EVENT_GROUPS.WORLD_EVENT_GROUP, EventID.New("test_go"));
             EngineHost.Wait(0.2f);
             Assert.True(trigger.invoked && Trace == "0");
 
             EngineHost.Wait(0.5f);
             Assert.Equal("0+first+end", Trace);
-            Assert.Equal(3, ValuesStorage.Main.GetInt("t8_n"));
+            Assert.Equal(3, ValuesStorage.Main.GetInt("test_n"));
             Assert.True(trigger.done && !trigger.active && ActionsHighway.IsEmpty());
 
-            MessageSystem.Notify(EVENT_GROUPS.WORLD_EVENT_GROUP, EventID.New("t8_go"));
+            MessageSystem.Notify(EVENT_GROUPS.WORLD_EVENT_GROUP, EventID.New("test_go"));
             EngineHost.Wait(1f);
             Assert.Equal("0+first+end", Trace);
         }
@@ -70,17 +70,17 @@ namespace Refugees.Tests
         [Fact]
         public void FailedConditionKeepsTriggerArmed_AndWithoutDeactivateItReArmsAfterEachRun()
         {
-            Trigger trigger = Add(TriggerText(false, true, Event("t8_again"),
-                T(CONDITION, S("comparasionType", "equals"), Int("m_value1", null, 1), Int("m_value2", "t8_gate")), Append("run")));
+            Trigger trigger = Add(TriggerText(false, true, Event("test_again"),
+                T(CONDITION, S("comparasionType", "equals"), Int("m_value1", null, 1), Int("m_value2", "test_gate")), Append("run")));
             trigger.Activate();
 
-            Fire("t8_again");
+            Fire("test_again");
             Assert.Equal("0", Trace);
             Assert.True(trigger.active);
 
-            ValuesStorage.Main.SetInt("t8_gate", 1);
-            Fire("t8_again");
-            Fire("t8_again");
+            ValuesStorage.Main.SetInt("test_gate", 1);
+            Fire("test_again");
+            Fire("test_again");
             Assert.Equal("0+run+run", Trace);
             Assert.True(trigger.active && !trigger.done);
         }
@@ -132,46 +132,46 @@ namespace Refugees.Tests
         public void AwaitingActionsWaitForTheirMessage_SetActionToEventLeavesAListener()
         {
             string group = M("targetGroup", GROUP, I("id", 1));
-            Trigger message = Add(TriggerText(true, true, "", "", T("AwaitMessage", S("targetEvent", "t8_msg"), group), Append("msg")));
+            Trigger message = Add(TriggerText(true, true, "", "", T("AwaitMessage", S("targetEvent", "test_msg"), group), Append("msg")));
             Trigger condition = Add(TriggerText(true, true, "", "",
-                T("AwaitCondition", M("targetEvent", EVENT, S("name", "t8_cond")), group,
-                    M("condition", CONDITION, S("comparasionType", "equals"), Int("m_value1", null, 1), Int("m_value2", "t8_ok"))),
+                T("AwaitCondition", M("targetEvent", EVENT, S("name", "test_cond")), group,
+                    M("condition", CONDITION, S("comparasionType", "equals"), Int("m_value1", null, 1), Int("m_value2", "test_ok"))),
                 Append("cond")));
             Trigger listener = Add(TriggerText(true, true, "", "",
-                T("SetActionToEvent", M("eventGroup", GROUP, I("id", 1)), M("eventID", EVENT, S("name", "t8_later")), Child("action", Append("later"))),
+                T("SetActionToEvent", M("eventGroup", GROUP, I("id", 1)), M("eventID", EVENT, S("name", "test_later")), Child("action", Append("later"))),
                 Append("set")));
 
             message.Invoke();
             EngineHost.Wait(0.1f);
             Assert.Equal("0", Trace);
-            Fire("t8_msg");
+            Fire("test_msg");
             Assert.Equal("0+msg", Trace);
 
             condition.Invoke();
             EngineHost.Wait(0.1f);
             Assert.True(ActionsHighway.IsEmpty());
-            Fire("t8_cond");
+            Fire("test_cond");
             Assert.Equal("0+msg", Trace);
-            ValuesStorage.Main.SetInt("t8_ok", 1);
-            Fire("t8_cond");
+            ValuesStorage.Main.SetInt("test_ok", 1);
+            Fire("test_cond");
             Assert.Equal("0+msg+cond", Trace);
 
             listener.Invoke();
             EngineHost.Wait(0.1f);
             Assert.Equal("0+msg+cond+set", Trace);
-            MessageSystem.Notify(EVENT_GROUPS.WORLD_EVENT_GROUP, EventID.New("t8_later"));
-            Fire("t8_later");
+            MessageSystem.Notify(EVENT_GROUPS.WORLD_EVENT_GROUP, EventID.New("test_later"));
+            Fire("test_later");
             Assert.Equal("0+msg+cond+set+later", Trace);
         }
 
         [Fact]
         public void TriggersActionArmsAnother_MessageSystemNotificationFiresIt()
         {
-            Trigger other = Add(TriggerText(true, true, Event("t8_other"), "", Append("other")));
+            Trigger other = Add(TriggerText(true, true, Event("test_other"), "", Append("other")));
             Add(TriggerText(true, true, "", "",
                 T("TriggersAction", I("actionType", (int)TriggersAction.TriggerActionType.activate),
                     Lt("triggers", STRING, T(STRING, S("m_value", other.dataID)))),
-                T("MessageSystemNotification", M("eventGroup", GROUP, I("id", 1)), M("targetEvent", EVENT, S("name", "t8_other"))),
+                T("MessageSystemNotification", M("eventGroup", GROUP, I("id", 1)), M("targetEvent", EVENT, S("name", "test_other"))),
                 Append("end"))).Invoke();
             EngineHost.Wait(0.1f);
             Assert.Equal("0+other+end", Trace);
@@ -182,11 +182,11 @@ namespace Refugees.Tests
         public void CancelActionsDropsWaitingActions_HighwaySystemActionClearsTheQueue()
         {
             Add(TriggerText(true, true, "", "",
-                T("AwaitCondition", M("targetEvent", EVENT, S("name", "t8_cancel")), M("targetGroup", GROUP, I("id", 1)), Child("condition", Const(true))),
+                T("AwaitCondition", M("targetEvent", EVENT, S("name", "test_cancel")), M("targetGroup", GROUP, I("id", 1)), Child("condition", Const(true))),
                 Append("cancelled"))).Invoke();
             ActionsHighway.PushAction(new CancelActions());
             EngineHost.Wait(0.1f);
-            Fire("t8_cancel");
+            Fire("test_cancel");
             Assert.Equal("0", Trace);
 
             var lockAction = new LockAction();
@@ -209,10 +209,10 @@ namespace Refugees.Tests
             Assert.Equal("0+a+next", Trace);
             Assert.False(stopped.done);
 
-            Trigger reset = Add(TriggerText(true, true, Event("t8_reset"), "", Append("r"), T("TriggerReset"), Append("never")));
+            Trigger reset = Add(TriggerText(true, true, Event("test_reset"), "", Append("r"), T("TriggerReset"), Append("never")));
             reset.Activate();
-            Fire("t8_reset");
-            Fire("t8_reset");
+            Fire("test_reset");
+            Fire("test_reset");
             Assert.Equal("0+a+next+r+r", Trace);
             Assert.True(reset.active && !reset.invoked && ActionsHighway.IsEmpty());
             Assert.DoesNotContain(HighwayAction.GetActions(), a => a is TriggerReturn || a is TriggerReset);
@@ -222,20 +222,20 @@ namespace Refugees.Tests
         public void TriggerSavedPartWayResumesAfterLoad_AResetTriggerIsArmedAgain()
         {
             NewWorld();
-            Trigger reset = Add(TriggerText(true, true, Event("t8_rs"), "", Append("r"), T("TriggerReset")));
+            Trigger reset = Add(TriggerText(true, true, Event("test_rs"), "", Append("r"), T("TriggerReset")));
             reset.Activate();
-            MessageSystem.Notify(EVENT_GROUPS.WORLD_EVENT_GROUP, EventID.New("t8_rs"));
+            MessageSystem.Notify(EVENT_GROUPS.WORLD_EVENT_GROUP, EventID.New("test_rs"));
             Add(TriggerText(true, true, "", "", T("EnableSaves"), Append("a"), T("WaitTimeAction", F("time", 0.5f)), Append("b"))).Invoke();
             EngineHost.Wait(0.1f);
             Assert.Equal("0+r+a", Trace);
 
-            string path = Path.Combine(GameFixture.PersistentPath, "saves", "t8.sav");
+            string path = Path.Combine(GameFixture.PersistentPath, "saves", "test.sav");
             Assert.True(RefugeesGame.SaveGame(RefugeesGame.GetCurrentSession(), path));
             Assert.True(RefugeesGame.LoadGame(path));
             EngineHost.Wait(1f);
             Assert.Equal("0+r+a+b", Trace);
 
-            Fire("t8_rs");
+            Fire("test_rs");
             Assert.Equal("0+r+a+b+r", Trace);
         }
 
@@ -243,8 +243,8 @@ namespace Refugees.Tests
         public void RandomLocationQueryFindsATileOfTheWorldMapAtTheDistance()
         {
             NewWorld();
-            ValuesStorage.Main.SetIntVector2("t8_from", new Refugees.Common.Types.IntVector2(0, 0));
-            var at = ValuesStorage.Main.GetIntVector2("{RANDOM_LOCATION:t8_from,1,3}");
+            ValuesStorage.Main.SetIntVector2("test_from", new Refugees.Common.Types.IntVector2(0, 0));
+            var at = ValuesStorage.Main.GetIntVector2("{RANDOM_LOCATION:test_from,1,3}");
             Assert.True(at.x >= 2 && at.x <= 3 && at.y >= 2 && at.y <= 3, at.ToString());
         }
 
@@ -258,13 +258,13 @@ namespace Refugees.Tests
         }
 
         [Theory]
-        [InlineData("{OPER:10,sub,t8_seven}", 3)]
+        [InlineData("{OPER:10,sub,test_seven}", 3)]
         [InlineData("{OPER:7,pow,2}", 0)]
         [InlineData("{OPER:7}", 0)]
         [InlineData("{NO_SUCH_COMMAND:7}", 0)]
         public void QueryCommandsComputeOrGiveZeroForBadArguments(string key, int expected)
         {
-            ValuesStorage.Main.SetInt("t8_seven", 7);
+            ValuesStorage.Main.SetInt("test_seven", 7);
             Assert.Equal(expected, ValuesStorage.Main.GetInt(key));
         }
 
@@ -273,8 +273,8 @@ namespace Refugees.Tests
         {
             var storage = new ValuesStorage();
             ValuesStorageCommands.Init(storage);
-            Assert.Equal(8, storage.GetInt("{t8_cached OPER:7,add,1}"));
-            Assert.Equal(8, storage.GetInt("t8_cached"));
+            Assert.Equal(8, storage.GetInt("{test_cached OPER:7,add,1}"));
+            Assert.Equal(8, storage.GetInt("test_cached"));
         }
 
         [Fact]
@@ -326,7 +326,7 @@ namespace Refugees.Tests
 
         static string TriggerText(bool deactivate, bool push, string events, string conditions, params string[] actions)
         {
-            return S("dataID", "t8_" + (++s_ids)) + B("deactivate", deactivate) + B("pushActions", push)
+            return S("dataID", "test_" + (++s_ids)) + B("deactivate", deactivate) + B("pushActions", push)
                 + L("events", events == "" ? new string[0] : new[] { events })
                 + L("conditions", conditions == "" ? new string[0] : new[] { conditions })
                 + L("actions", actions);
