@@ -209,7 +209,7 @@ help - to print this text
                     MovePawnsGroupInstant move = new MovePawnsGroupInstant((SStringProperty)RefugeesGame.GetPlayerGroup().InstanceID, (SIntVector2)location);
                     ActionsHighway.PushAction(move);
                     ActionsHighway.PushAction(new MessageSystemNotification(EVENT_GROUPS.WORLD_EVENT_GROUP, EVENTS.MAP_UPDATE));
-                    ActionsHighway.PushAction(new CameraAction(CameraAction.CameraActionType.moveCameraLerped, 1f, 1f, (IntVector2) location));
+                    ActionsHighway.PushAction(new CameraAction(CameraAction.CameraActionType.moveCameraLerped, 1f, 1f, location));
                     ActionsHighway.PushAction(new FogOfWarAction(FogOfWarAction.FogOfWarActions.clearFog, location, 2));
                 } else
                 if (command == "set")

@@ -186,7 +186,7 @@ namespace Refugees.Game.Entities
 			maxAmount = map.Ints["maxAmount"];
 			consumable = map.Bools["consumable"];
 			itemType = (Tag)map["itemType"];
-			avatarPath = (string)map.Strings["avatarPath"];
+			avatarPath = map.Strings["avatarPath"];
 			properties = map.GetObjAs<Properties>("properties");
 			info = (ItemInfoLine[])map.GetObjAs<FS_SerializationList<ItemInfoLine>>( "info" );
 			itemInfo = (LText)map["itemInfo"];

@@ -29,7 +29,7 @@ namespace Refugees.Game.Entities
 		{
 			line = (LText)map["line"];
 			// Keys must match those written in OnSerialize.
-			propertyID = (string)map.Strings["propertyID"];
+			propertyID = map.Strings["propertyID"];
 		}
 		#endregion
 	}
