@@ -165,12 +165,12 @@ namespace Refugees.Game.UI
 				UIBattleSpot  _e = battleSpots[i];
 				RectTransform _t = _e.transform;
 
-				bool _overlap = false;
+				bool _placed = false;
 				Rect _r = new Rect();
 
 				// Draw random positions until this spot's four corners fall outside every other
-				// spot's rect; _overlap being true here means the candidate is accepted.
-				while (!_overlap) {
+				// spot's rect; _placed being true here means the candidate is accepted.
+				while (!_placed) {
 
 					// The assert fires once the shared counter passes 80000 iterations, so a map
 					// too small for its spots is reported instead of spinning silently.
@@ -206,7 +206,7 @@ namespace Refugees.Game.UI
 
 					_r.width  = _t.sizeDelta.x;
 					_r.height = _t.sizeDelta.y;
-					_overlap  = true;
+					_placed   = true;
 
 					// eliminates first condition check
 					if (i == 0) {
@@ -232,7 +232,7 @@ namespace Refugees.Game.UI
 							_r2.Contains(new Vector2(_r.x, _r.y + _r.height)) ||
 							_r2.Contains(new Vector2(_r.x + _r.width, _r.y + _r.height)) ||
 							_r2.Contains(new Vector2(_r.x + _r.width, _r.y))) {
-							_overlap = false;
+							_placed = false;
 							break;
 						}
 					}
@@ -246,11 +246,10 @@ namespace Refugees.Game.UI
             // appends to this list.
             for(int i = 0; i < slots.Count; i++)
             {
-                // The handlers are wired crossed: entering a slot calls OnSlotPointerExit, which
-                // marks it current, and leaving calls OnSlotPointerEnter, which clears it; the
-                // drop logic depends on this pairing.
-                slots[i].onPointerEnter += OnSlotPointerExit;
-                slots[i].onPointerExit += OnSlotPointerEnter;
+                // Entering a slot marks it current and leaving clears it; the drop logic depends
+                // on this pairing.
+                slots[i].onPointerEnter += OnSlotPointerEnter;
+                slots[i].onPointerExit += OnSlotPointerExit;
             }
 
             itemsMap = new PairChain<UIDraggableItem, UITrigger>();
@@ -423,7 +422,7 @@ namespace Refugees.Game.UI
             StartCoroutine(_updateItemPosition(obj, targetSlot));
         }
 
-        private void OnSlotPointerEnter(UITrigger trigger, PointerEventData data)
+        private void OnSlotPointerExit(UITrigger trigger, PointerEventData data)
         {
             // Clears only when the slot being left is the one recorded, so a late exit event does
             // not wipe a newer target.
@@ -431,7 +430,7 @@ namespace Refugees.Game.UI
                 currentSlot = null;
         }
 
-        private void OnSlotPointerExit(UITrigger trigger, PointerEventData data)
+        private void OnSlotPointerEnter(UITrigger trigger, PointerEventData data)
         {
             currentSlot = trigger;
         }
