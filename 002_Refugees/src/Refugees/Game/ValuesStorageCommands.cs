@@ -295,12 +295,12 @@ namespace Refugees.Game
                 }
 
                 // The id is read only from storage and must name a Pawn instance, not a group.
-                string groupInstanceID = ValuesStorage.Main.GetString(args[0]);
-                if (string.IsNullOrEmpty(groupInstanceID))
+                string pawnInstanceID = ValuesStorage.Main.GetString(args[0]);
+                if (string.IsNullOrEmpty(pawnInstanceID))
                 {
                     return string.Empty;
                 }
-                Pawn pawn = EntityManager.GetInstance<Pawn>(groupInstanceID);
+                Pawn pawn = EntityManager.GetInstance<Pawn>(pawnInstanceID);
                 if (pawn == null)
                 {
                     return string.Empty;
@@ -480,19 +480,19 @@ namespace Refugees.Game
                 }
 
                 //проверка на то что локация не является ивент поинтом
-                bool ignoreExceptionsCount = false;
+                bool ignoreEventPoints = false;
                 for (int i = 0; i < args.Length; i++) //do not check if args is null! 
                 {
                     if (args[i] == "(ignore_event_points)")
                     {
-                        ignoreExceptionsCount = true;
+                        ignoreEventPoints = true;
                         break;
                     }
                 }
 
                 // With "(ignore_event_points)" anywhere in the arguments, every event point
                 // location is also avoided.
-                if (ignoreExceptionsCount)
+                if (ignoreEventPoints)
                 {
                     List<EventPoint> points = RefugeesGame.GetWorld().points.GetPoints();
                     for (int i = 0; i < points.Count; i++)
