@@ -116,11 +116,11 @@ namespace Refugees.Util
 
             // CPU milliseconds per wall-clock millisecond over the period, so values above 1 mean
             // multiple cores. Here it is stored as the usage itself.
-            float fps = (float)((totalMs - _cpuLastMiliseconds) / (double)refreshPerfomanceFrequency);
+            float usage = (float)((totalMs - _cpuLastMiliseconds) / (double)refreshPerfomanceFrequency);
 
             _cpuLastMiliseconds = totalMs;
 
-            _cpuUsage = fps;
+            _cpuUsage = usage;
 
             if (_cpuUsage < 0)
                 _cpuUsage = -_cpuUsage;

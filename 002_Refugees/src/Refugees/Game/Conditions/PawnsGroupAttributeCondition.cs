@@ -47,13 +47,13 @@ namespace Refugees.Game.Conditions
 		{
 			if( LoadGroup() == false ) { return false; }
 
-            IntAttribute targetValue;
+            IntAttribute groupValue;
 
 			// Only currency has a case; every other attribute yields false.
 			switch (attributeCondition)
 			{
 			    case PawnsGroupAttributes.currency:
-			        targetValue = group.currency;
+			        groupValue = group.currency;
 			        break;
 
 				default: return false;
@@ -66,15 +66,15 @@ namespace Refugees.Game.Conditions
 			switch (operationType)
 			{
 				case ComparasionType.equal:
-					return value == (int)targetValue;
+					return value == (int)groupValue;
 				case ComparasionType.less:
-					return value < (int)targetValue;
+					return value < (int)groupValue;
 				case ComparasionType.more:
-					return value > (int)targetValue;
+					return value > (int)groupValue;
 				case ComparasionType.lessorequal:
-					return value <= (int)targetValue;
+					return value <= (int)groupValue;
 				case ComparasionType.moreorequal:
-					return value >= (int)targetValue;
+					return value >= (int)groupValue;
 			}
 
 			return false;
