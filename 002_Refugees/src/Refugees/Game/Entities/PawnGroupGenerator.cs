@@ -18,7 +18,7 @@ namespace Refugees.Game.Entities
         /// </summary>
         private static readonly Refugees.Common.Types.RangeU DifRange1 = new RangeU(0, 40);
         private static readonly Refugees.Common.Types.RangeU DifRange2 = new RangeU(40, 75);
-        private static readonly Refugees.Common.Types.RangeU DifRange3 = new RangeU(75, 65535);
+        private static readonly Refugees.Common.Types.RangeU DifRange3 = new RangeU(75, ushort.MaxValue);
         /// <summary>
         /// Null entries mean "no weapon", so they set the odds. In DifRange1 a pawn gets the bat 1
         /// time in 7; in the other bands half the pawns are unarmed.
