@@ -12,7 +12,7 @@ public class CrossFadeEffect : MonoBehaviour
 	private Material material;
 	private RenderTexture rt;
 	
-	bool IsMaterialReady()
+	bool IsMaterialMissing()
 	{
 		if( material == null )
 		{
@@ -28,9 +28,9 @@ public class CrossFadeEffect : MonoBehaviour
 	/// </summary>
 	public void OnRenderImage (RenderTexture source, RenderTexture destination)
 	{
-		// IsMaterialReady returns true only when no material exists, so a true result skips the
+		// IsMaterialMissing returns true only when no material exists, so a true result skips the
 		// effect.
-		if( camera1 == null || camera2 == null || IsMaterialReady() )
+		if( camera1 == null || camera2 == null || IsMaterialMissing() )
 		{
 			return;
 		}
