@@ -69,14 +69,14 @@ public class GroupEnergyRule : Rule, IListener
             // A full group of 5 carries any load without penalty. Smaller groups may fill only
             // their share of the inventory, and each whole multiple of that share adds another
             // walkCost.
-            if (group.pawns.Count != 5)
+            if (group.pawns.Count != CONSTANTS.GROUP_MAX_PAWNS)
             {
                 int maxCells = group.inventory.width * group.inventory.height;
                 int currentlyFilled = group.inventory.GetFilledCellsAmount();
 
                 // Integer maths. With a 4x5 inventory and 3 pawns, 20/5*3 = 12 cells are allowed.
                 // With 30 filled, needPawns = 30/12 = 2, so the cost is walkCost*3.
-                int allowedFilledCells = maxCells / 5 *
+                int allowedFilledCells = maxCells / CONSTANTS.GROUP_MAX_PAWNS *
                     group.pawns.Count;
 
                 if (allowedFilledCells < currentlyFilled)
@@ -130,12 +130,12 @@ public class GroupEnergyRule : Rule, IListener
             int stepEnergyCost = walkCost;
             // Same load penalty as GetWalkCost, but here it is charged for the single tile the
             // group now stands on.
-            if (playerGroup.pawns.Count != 5)
+            if (playerGroup.pawns.Count != CONSTANTS.GROUP_MAX_PAWNS)
             {
                 int maxCells = playerGroup.inventory.width * playerGroup.inventory.height;
                 int currentlyFilled = playerGroup.inventory.GetFilledCellsAmount();
 
-                int allowedFilledCells = maxCells / 5 *
+                int allowedFilledCells = maxCells / CONSTANTS.GROUP_MAX_PAWNS *
                     playerGroup.pawns.Count;
 
                 if (allowedFilledCells < currentlyFilled)
