@@ -34,7 +34,7 @@ public class MetroScene : MonoBehaviour
 		// add hud
 		if(FindObjectOfType<PlayerHUD>() == null)
 		{
-			GameObject o = (GameObject)Instantiate(Resources.Load<GameObject>("Prefabs/UI/HUD"));
+			GameObject o = Instantiate(Resources.Load<GameObject>("Prefabs/UI/HUD"));
 		}
 
 		MessageSystem.Notify(EVENT_GROUPS.WORLD_EVENT_GROUP, EVENTS.ENTER_WORLD);
