@@ -346,7 +346,7 @@ public class PlayerInventories : MonoBehaviour, IWindow {
 
 	            UIPawnCard pawn = this.pawns[i];
 	            if(item.CanUseActive(pawn.associatedPawn)) {
-	                useGrid = (UIItemsGrid) enterGrid;
+	                useGrid = enterGrid;
 	                useItem = item;
 
 	                // Reuses the click path: OnPawnClicked calls this delegate for the chosen card

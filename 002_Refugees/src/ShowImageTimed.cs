@@ -159,7 +159,7 @@ public class ShowImageTimed : HighwayAction
     {
         base.OnDeserialize(map);
         sprite = (SSpriteProperty)map["sprite"];
-        rect =  ((SMAP)map.Objects["rect"]).ToRect();
+        rect =  map.Objects["rect"].ToRect();
         duration = map.Floats["duration"];
         blurBackground = map.Bools["blurBackground"];
         canSkip = map.Bools["canSkip"];
