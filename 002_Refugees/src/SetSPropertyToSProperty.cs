@@ -28,8 +28,7 @@ public abstract class SetSPropertyToSProperty <T1, T2> : SPropertyAction
     public override void Invoke() {
         base.Invoke();
         // The write goes through the m_a property object itself.
-        var value = m_a;
-        value.Value = m_b.Value;
+        m_a.Value = m_b.Value;
         Done();
     }
 

@@ -196,8 +196,7 @@ public static class TriggersManager
         switch (loadMode)
         {
 		    case TRIGGER_LOAD_MODE.RESOURCES:
-			    string resourcesPath = dataID;
-			    trigger = TriggersManager.loadTriggerData_Unity(resourcesPath);
+			    trigger = TriggersManager.loadTriggerData_Unity(dataID);
 			    break;
 		
 		    case TRIGGER_LOAD_MODE.LIBRARY: trigger = TriggersManager.loadTriggerData_Library(dataID); break;

@@ -271,8 +271,7 @@ public class UIDiualogueWindow : MonoBehaviour
                         string sVal = code.Replace("stored_string_arr=", string.Empty);
                         sVal = sVal.Trim('[', ']');
 
-                        string val = sVal;
-                        line = line.Replace(code, string.Join(", ", ValuesStorage.Main.GetStringArray(val)));
+                        line = line.Replace(code, string.Join(", ", ValuesStorage.Main.GetStringArray(sVal)));
                     }
                     else if(code.Contains("items="))
                     {

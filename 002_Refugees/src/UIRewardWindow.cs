@@ -47,9 +47,7 @@ public class UIRewardWindow : MonoBehaviour {
     /// <returns>UIRewardWindow instance</returns>
     public static UIRewardWindow BuildWindow(Canvas canvas) {
         // The canvas argument is not used; the instance is created without a parent.
-        UIRewardWindow newWindow = Instantiate(Prefab).GetComponent<UIRewardWindow>();
-
-        return newWindow;
+        return Instantiate(Prefab).GetComponent<UIRewardWindow>();
     }
 
     /// <summary>

@@ -212,8 +212,7 @@ public class UITradeView : MonoBehaviour, IWindow
             playerItems.Add(item);
         }
 
-        var playerCanFit = playerInventories.groupGrid.inventory.CanFitItems(playerItems.ToArray());
-        return playerCanFit; 
+        return playerInventories.groupGrid.inventory.CanFitItems(playerItems.ToArray());
     }
 
     public bool CanFitSellItems()
@@ -225,9 +224,7 @@ public class UITradeView : MonoBehaviour, IWindow
             tradeItems.Add(item);
         }
 
-        var playerCanFit = tradeInventory.inventory.CanFitItems(tradeItems.ToArray());
-
-        return playerCanFit;
+        return tradeInventory.inventory.CanFitItems(tradeItems.ToArray());
     }
 
     public void UpdateWindow()
