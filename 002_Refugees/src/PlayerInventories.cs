@@ -191,7 +191,7 @@ public class PlayerInventories : MonoBehaviour, IWindow {
 
                             i.UseActive(p.associatedPawn);
                             p.UpdateCardInfo();
-                            SoundController.PlaySound(SOUNDS.sounds[2], 1f, false); //確認效果用
+                            SoundController.PlaySound(SOUNDS.sounds[(int)GAME_SOUND.USE], 1f, false); //確認效果用
 
                         };
 
@@ -218,7 +218,7 @@ public class PlayerInventories : MonoBehaviour, IWindow {
                                     i.UseActive(use_item);
                                 }
 
-                                SoundController.PlaySound(SOUNDS.sounds[2], 1f, false); //確認效果用
+                                SoundController.PlaySound(SOUNDS.sounds[(int)GAME_SOUND.USE], 1f, false); //確認效果用
                             }
                             grid.UpdateCells();
                             other_grid.UpdateCells();

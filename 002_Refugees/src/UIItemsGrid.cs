@@ -373,7 +373,7 @@ public class UIItemsGrid : MonoBehaviour
     {
         if (OnAddItem(item, location))
         {
-            SoundController.PlaySound(SOUNDS.sounds[4], 1.0f, false);
+            SoundController.PlaySound(SOUNDS.sounds[(int)GAME_SOUND.SLOT], 1.0f, false);
             if (onChanged != null)
             {
                 onChanged(this);
@@ -408,7 +408,7 @@ public class UIItemsGrid : MonoBehaviour
         Item ret = DoTakeItem(location);
         if (ret != null)
         {
-            SoundController.PlaySound(SOUNDS.sounds[4], 1.0f, false);
+            SoundController.PlaySound(SOUNDS.sounds[(int)GAME_SOUND.SLOT], 1.0f, false);
             if (onChanged != null)
             {
                 onChanged(this);
