@@ -13,12 +13,12 @@ public class Agility_Increaser : Item_Passive_Action
         if (type != PT.AGILITY_ID)
             return;
         
-        int luck_add = item.properties.GetPropertyValue<int>(PT.AGILITY_ID);
+        int agility_add = item.properties.GetPropertyValue<int>(PT.AGILITY_ID);
 
-        int luck = cast_obj<int>(value);
+        int agility = cast_obj<int>(value);
 
-        luck = luck + luck_add;
+        agility = agility + agility_add;
 
-        value = cast_obj<T>(luck);
+        value = cast_obj<T>(agility);
     }
 }
