@@ -593,7 +593,7 @@ namespace Refugees.Game.UI
         void On_Pawns_Attack_Hit()
         {
             UpdateCards();
-            SoundController.PlaySound(SOUNDS.sounds[0]);
+            SoundController.PlaySound(SOUNDS.sounds[(int)GAME_SOUND.ATTACK]);
         }
 
         void SkipCurrentAnimation()
