@@ -1,122 +1,135 @@
 using UnityEngine;
-using System.Collections;
 using System.Collections.Generic;
-using System.Xml;
+using FastSerialization;
 
-using RRandom = Refugees.Common.Random;
-using Refugees.Common.Types;
-using Refugees.Common;
-using System;
-
-namespace Refugees.Common.Types {
-    public static class IntVector2Extension {
-
-        /// <summary> Makes Vector3[] out of IntVector2[] </summary>
-        public static Vector3[] ToVector3(this IntVector2[] array)
-        {
-            // An empty array gives an empty result; a null array throws.
-            Vector3[] vecs = new Vector3[array.Length];
-
-            for (int i = 0; i < array.Length; i++)
-                vecs[i] = (Vector3)array[i];
-
-            return vecs;
-        }
-
-        /// <summary> Makes Vector3[] out of IntVector2[] and adds an offset </summary>
-        public static Vector3[] ToVector3WithOffset(this IntVector2[] array, Vector3 offset)
-        {
-            Vector3[] vecs = new Vector3[array.Length];
-
-            for (int i = 0; i < array.Length; i++)
-                vecs[i] = array[i] + offset;
-
-            return vecs;
-        }
-        
-        /// <summary>
-        /// Writes &lt;IntVector2 x=".." y=".."/&gt;, the element Deserialize searches for.
-        /// </summary>
-        public static void Serialize(XmlWriter writer, IntVector2 vec) {
-            writer.WriteStartElement("IntVector2");
-            
-            writer.WriteStartAttribute("x");
-            writer.WriteValue(vec.x);
-            writer.WriteEndAttribute();
-
-            writer.WriteStartAttribute("y");
-            writer.WriteValue(vec.y);
-            writer.WriteEndAttribute();
-
-            writer.WriteEndElement();
-        }
-
-        public static void Deserialize(XmlReader reader, out IntVector2 vec)
-        {
-            vec = new IntVector2();
-
-            // Skips forward to the next IntVector2 element. If none is found, or an attribute is
-            // absent, that part keeps its default.
-            if (reader.ReadToFollowing("IntVector2"))
-            {
-                if (reader.MoveToAttribute("x")) {
-                    vec.x = int.Parse(reader.Value);
-                }
-
-                if (reader.MoveToAttribute("y")) {
-                    vec.y = int.Parse(reader.Value);
-                }
-            }
-        }
-    }
-
-    public class IntVector2Comparer : IComparer<IntVector2>
+namespace Refugees.Common.Types
+{
+    /// <summary>
+    /// Grid location. Written as text in the form "x,y", for example "12,7".
+    /// </summary>
+    [System.Serializable]
+    public struct IntVector2 : IFSSerializable
     {
+        public static readonly IntVector2 zero = new IntVector2(0, 0);
+        public static readonly IntVector2 one = new IntVector2(1, 1);
+        public static readonly IntVector2 max = new IntVector2(int.MaxValue, int.MaxValue);
 
-        public IntVector2Comparer() {}
+        public int x;
+        public int y;
+
+        public IntVector2(int x, int y)
+        {
+            this.x = x;
+            this.y = y;
+        }
 
         /// <summary>
-        /// Orders by x + y, so (1, 2) sorts before (2, 2).
+        /// Number of cells in an x by y block.
         /// </summary>
-        public int Compare(IntVector2 x, IntVector2 y)
+        public int GetLength()
         {
-            if (x == y)
-                return 0;
-            else if (x.x + x.y > y.x + y.y)
-                return 1;
-            else if (x.x + x.y < y.x + y.y)
-                return -1;
-            else if (x.x != y.x)
-                return x.x > y.x ? 1 : -1;
-            else
-                return x.y > y.y ? 1 : -1;
+            return x * y;
         }
-    }
 
-    /// <summary> List of 2 objects mixed </summary>
-    public class List2D<T1, T2>
-    {
         /// <summary>
-        /// Both lists grow only together through Add, so one index names the same pair in each.
+        /// Squared distance: 1 to a side neighbour, 2 to a diagonal one.
         /// </summary>
-        private List<T1> listA; //list of T1
-        private List<T2> listB; //list of T2
-
-        public List2D()
+        public static int Distance2(IntVector2 a, IntVector2 b)
         {
-            listA = new List<T1>();
-            listB = new List<T2>();
+            int dx = a.x - b.x;
+            int dy = a.y - b.y;
+            return dx * dx + dy * dy;
         }
 
-        public void Add(T1 a, T2 b)
+        public List<IntVector2> FindAtDistanceInDirection(Range distRange, List<TileInfo> tiles)
         {
-            listA.Add(a);
-            listB.Add(b);
+            return LocationsUtility.FindAtDistanceInDirection(this, distRange, tiles);
         }
 
-        public T1 GetItemA(int pos)
-        { return listA[pos]; }
-        public T2 GetItemB(int pos)
-        { return listB[pos]; }
+        /// <summary>
+        /// A string that does not parse gives zero.
+        /// </summary>
+        public static IntVector2 Parse(string str)
+        {
+            IntVector2 vec;
+            TryParse(str, out vec);
+            return vec;
+        }
+
+        public static bool TryParse(string str, out IntVector2 vec)
+        {
+            vec = zero;
+            if (str == null) return false;
+
+            string[] ss = str.Split(',');
+            int vx, vy;
+            if (ss.Length != 2 || !int.TryParse(ss[0], out vx) || !int.TryParse(ss[1], out vy))
+                return false;
+
+            vec = new IntVector2(vx, vy);
+            return true;
+        }
+
+        public override string ToString()
+        {
+            return string.Format("{0},{1}", x, y);
+        }
+
+        public void OnSerialize(SMAP map)
+        {
+            map.Ints["x"] = x;
+            map.Ints["y"] = y;
+        }
+
+        public void OnDeserialize(SMAP map)
+        {
+            x = map.Ints["x"];
+            y = map.Ints["y"];
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is IntVector2 && this == (IntVector2)obj;
+        }
+
+        public override int GetHashCode()
+        {
+            return x * 397 ^ y;
+        }
+
+        public static IntVector2 operator +(IntVector2 a, IntVector2 b)
+        {
+            return new IntVector2(a.x + b.x, a.y + b.y);
+        }
+
+        public static IntVector2 operator -(IntVector2 a, IntVector2 b)
+        {
+            return new IntVector2(a.x - b.x, a.y - b.y);
+        }
+
+        public static IntVector2 operator -(IntVector2 a)
+        {
+            return new IntVector2(-a.x, -a.y);
+        }
+
+        public static Vector3 operator +(IntVector2 a, Vector3 b)
+        {
+            return (Vector3)a + b;
+        }
+
+        public static bool operator ==(IntVector2 a, IntVector2 b)
+        {
+            return a.x == b.x && a.y == b.y;
+        }
+
+        public static bool operator !=(IntVector2 a, IntVector2 b)
+        {
+            return !(a == b);
+        }
+
+        public static explicit operator Vector3(IntVector2 a)
+        {
+            return new Vector3(a.x, a.y, 0);
+        }
     }
 }
