@@ -122,7 +122,7 @@ public class PlayerInventories : MonoBehaviour, IWindow {
         var current = group.inventory.GetFilledCellsAmount();
         // Integer division drops remainders, so a grid under 5 cells allows 0 per member and any
         // filled cell triggers the warning.
-        var usefulSize = (max / 5) * group.pawns.Count;
+        var usefulSize = (max / CONSTANTS.GROUP_MAX_PAWNS) * group.pawns.Count;
         if(usefulSize < current) {
             overdrawText.localizationID = new LText(false, "{0}/{1}", current, max);
             overdrawText.gameObject.SetActive(true);

@@ -4,6 +4,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
+using Refugees.Game;
 using Refugees.Game.Entities;
 
 /// <summary>
@@ -113,7 +114,7 @@ public class UICharacterSelection : MonoBehaviour
 			EntityManager.UnloadEntity(loadedPawns[i].dataID);
 		}
 
-		selection = new CharactersSelection(5, allPawns);
+		selection = new CharactersSelection(CONSTANTS.GROUP_MAX_PAWNS, allPawns);
 
 		buttonsIndexMap = new Dictionary<UIButton, int>();
 
@@ -183,7 +184,7 @@ public class UICharacterSelection : MonoBehaviour
 			pawnImage.obj = null;
 			selection.DeselectPawn(pawnIndex);
 		}
-		else if( selection.PawnsSelected() < 5 )
+		else if( selection.PawnsSelected() < CONSTANTS.GROUP_MAX_PAWNS )
 		{
 			pawnImage.obj = selection.AllPawns[pawnIndex];
 			selection.SelectPawn(pawnIndex);
