@@ -239,14 +239,14 @@ public class WorldNavigationPointers : MonoBehaviour
         Vector2 res;
         if (RectTransformUtility.ScreenPointToLocalPointInRectangle(m_viewRT, uiPoint, null, out res))
         {
-            float mostLeftPtX = m_viewRT.rect.width;
-            float mostRigthPtX = m_viewRT.rect.height;
+            float viewWidth = m_viewRT.rect.width;
+            float viewHeight = m_viewRT.rect.height;
 
             // The point is clamped to half the view's size on each axis, so off-screen targets
             // leave the marker at the view's edge, e.g. a 800x600 view keeps x within ±400 and y
             // within ±300.
-            res.x = Mathf.Clamp(res.x, -mostLeftPtX / 2f, mostLeftPtX / 2f);
-            res.y = Mathf.Clamp(res.y, -mostRigthPtX / 2f, mostRigthPtX / 2f);
+            res.x = Mathf.Clamp(res.x, -viewWidth / 2f, viewWidth / 2f);
+            res.y = Mathf.Clamp(res.y, -viewHeight / 2f, viewHeight / 2f);
 
             pointer.mainRT.anchoredPosition = res;
         }
