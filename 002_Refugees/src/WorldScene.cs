@@ -48,7 +48,7 @@ public class WorldScene : MonoBehaviour
 		MessageSystem.Notify(EVENT_GROUPS.WORLD_EVENT_GROUP, EVENTS.MAP_UPDATE);
 		
 		// hud
-		GameObject o = (GameObject)Instantiate(Resources.Load<GameObject>("Prefabs/UI/HUD"));
+		GameObject o = Instantiate(Resources.Load<GameObject>("Prefabs/UI/HUD"));
 
 		MessageSystem.Notify(EVENT_GROUPS.WORLD_EVENT_GROUP, EVENTS.ENTER_WORLD);
 

@@ -33,7 +33,7 @@ namespace Refugees.Game.Controllers
 
         public WPGController CreateController(PawnsGroup group, GameObject prefab)
         {
-            GameObject controllerGameObj = (GameObject)Instantiate(prefab);
+            GameObject controllerGameObj = Instantiate(prefab);
             WPGController controller = controllerGameObj.GetComponent<WPGController>();
             controller.Target = group;
             // Throws if the group already has a controller.
