@@ -30,7 +30,6 @@ public class WorldPathRenderer : MonoBehaviour {
 	private Mesh pathStartMesh;
 	private Mesh pathEndMesh;
 	private Mesh pathPointMesh;
-	private Refugees.Pathfinding.Path lastPath = default(Refugees.Pathfinding.Path);
 
 	private static Color _fog_overlay_color = new Color(1, 0, 0, 1);
 
@@ -130,8 +129,6 @@ public class WorldPathRenderer : MonoBehaviour {
 		}
 
 		lineRenderer.SetPosition(lineRenderer.Points.Length - 1, end + offset);
-
-		lastPath = path;
 	}
 
 	public void UpdateLineRenderer(Tile startTile, Refugees.Pathfinding.Path path) {

@@ -18,7 +18,6 @@ namespace Refugees.Util
         public static int refreshPerfomanceFrequency = 2000;
 
 
-        static float _cpuLastUsage;
         static double _cpuLastMiliseconds;
         static float _cpuUsage;
         static float _ramUsage;
@@ -110,8 +109,6 @@ namespace Refugees.Util
 
         private static void _refreshCPU()
         {
-            _cpuLastUsage = _cpuUsage;
-
             double totalMs = _unityProcess.TotalProcessorTime.TotalMilliseconds;
 
             // CPU milliseconds per wall-clock millisecond over the period, so values above 1 mean
