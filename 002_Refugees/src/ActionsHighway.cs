@@ -96,12 +96,11 @@ public class ActionsHighway
             // The items keep their order at the front of the queue. For example, with queue [X]
             // and input [A,B], the queue becomes [A,B,X].
             actions.Insert(u++, itr.Current);
-
-            // If the queue is idle, the first item starts at once and is removed. The next item
-            // then goes in at index 1, behind anything already queued, rather than at the front.
-            if (currentAction == null)
-                next(key);
         }
+
+        // If the queue is idle, the first item starts once all of them are in place.
+        if (currentAction == null)
+            next(key);
     }
 
     public bool hasAction(_HighwayAction action)
@@ -177,10 +176,10 @@ public class ActionsHighway
         while (itr.MoveNext())
         {
             instance.actions.Insert(u++, itr.Current);
-
-            if (instance.currentAction == null)
-                instance.next(key);
         }
+
+        if (instance.currentAction == null)
+            instance.next(key);
     }
 
     public static void InsertRangeNext<T>(IEnumerable<T> arr, object key = null) where T : _HighwayAction
@@ -193,10 +192,10 @@ public class ActionsHighway
         while (itr.MoveNext())
         {
             instance.actions.Insert(u++, itr.Current);
-
-            if (instance.currentAction == null)
-                instance.next(key);
         }
+
+        if (instance.currentAction == null)
+            instance.next(key);
     }
 
     public static bool HasAction(_HighwayAction action)

@@ -126,6 +126,18 @@ namespace Refugees.Tests
             lockAction.Unlock();
             EngineHost.Wait(0.1f);
             Assert.Equal(trace, Trace);
+
+            // A range given to the idle highway starts its first action and queues the rest.
+            var ranges = new System.Action<ActionsHighway._HighwayAction[]>[] { a => ActionsHighway.InsertRangeNext(a),
+                a => ActionsHighway.InsertRangeNext<ActionsHighway._HighwayAction>(a), a => ActionsHighway.instance.insertRangeNext(a) };
+            foreach (var range in ranges)
+            {
+                var held = new LockAction();
+                range(new[] { held, Action(Append("r")) });
+                held.Unlock();
+                EngineHost.Wait(0.1f);
+            }
+            Assert.Equal(trace + "+r+r+r", Trace);
         }
 
         [Fact]
