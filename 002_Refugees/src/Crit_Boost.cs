@@ -28,7 +28,7 @@ public class Crit_Boost : Item_Passive_Action
         {
             foreach (string weaponID in weaponIDs)
             {
-                if (weaponID == type)
+                if (weaponID == cast_obj<TextBattle.DamageInfo>(value).from.pawn.GetWeaponHelper().item.dataID)
                 {
                     enough = true;
                     break;

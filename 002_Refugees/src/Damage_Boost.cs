@@ -29,7 +29,7 @@ public class Damage_Boost : Item_Passive_Action
         {
             foreach (string weaponID in weaponIDs)
             {
-                if (weaponID == type)
+                if (weaponID == cast_obj<TextBattle.DamageInfo>(value).from.pawn.GetWeaponHelper().item.dataID)
                 {
                     enough = true;
                     break;
@@ -45,9 +45,9 @@ public class Damage_Boost : Item_Passive_Action
         int damage_boost = item.properties.GetPropertyValue<int>(PT.DAMAGE_ID);
 
         TextBattle.DamageInfo DamageInfo = cast_obj<TextBattle.DamageInfo>(value);
-        // The bonus is a percentage of the hit's crit damage, added to base damage. For example,
-        // crit 40 with boost 25 adds 10.
-        DamageInfo.hit.damage += (int)((float)DamageInfo.hit.critDamage / 100f * damage_boost);
+        // Raises base damage by a percentage of itself. For example, damage 40 with boost 25
+        // becomes 50.
+        DamageInfo.hit.damage += (int)((float)DamageInfo.hit.damage / 100f * damage_boost);
 
         value = cast_obj<T>(DamageInfo);
     }

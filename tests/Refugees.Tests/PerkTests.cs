@@ -185,6 +185,23 @@ namespace Refugees.Tests
         }
 
         [Fact]
+        public void CritAndDamageBoostItemsRaiseTheHitsOfTheirWeaponsOnly()
+        {
+            Pawn attacker = New();
+            attacker.weapon = EntityManager.Instantiate<Item>("bat");
+            Func<Item_Passive_Action, string, WeaponHit> boosted = (boost, type) =>
+            {
+                var info = new DamageInfo { from = new BattlepawnController { pawn = attacker }, hit = new WeaponHit(40, 20) };
+                boost.Apply(NewItem(TAGS.WEAPON, new Property(type, 25)), null, type, ref info);
+                return info.hit;
+            };
+
+            Assert.Equal(new WeaponHit(40, 25), boosted(new Crit_Boost { weaponIDs = new[] { "bat" } }, PROPERTIES.CRIT_DAMAGE_ID));
+            Assert.Equal(new WeaponHit(50, 20), boosted(new Damage_Boost { weaponIDs = new[] { "bat" } }, PROPERTIES.DAMAGE_ID));
+            Assert.Equal(new WeaponHit(40, 20), boosted(new Damage_Boost { weaponIDs = new[] { "rifle" } }, PROPERTIES.DAMAGE_ID));
+        }
+
+        [Fact]
         public void BuyerAndSellerPerksChangeTradePrices()
         {
             var item = NewItem(TAGS.FOOD, new Property(PROPERTIES.COST_ID, 40));
