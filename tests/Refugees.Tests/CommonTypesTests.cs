@@ -121,6 +121,15 @@ namespace Refugees.Tests
         }
 
         [Fact]
+        public void SpritePropertyLoadsTheSpriteOfItsCurrentPath()
+        {
+            var property = new SSpriteProperty(new SSPrite("Sprites/Marks/loot_icon"));
+            Assert.NotNull(property.Sprite.sprite);
+            property.Value = "Sprites/Marks/trade_icon";
+            Assert.Same(Refugees.Common.ResourcesLibrary.LoadSprite("ResourcesLib", "Sprites/Marks/trade_icon"), property.Sprite.sprite);
+        }
+
+        [Fact]
         public void RandomLocationCommand_AvoidsLocationGivenAsText()
         {
             ValuesStorage mainStorage = ValuesStorage.Main;

@@ -16,7 +16,7 @@ namespace Refugees.Common.Types
     {
         /// <summary>
         /// Backing object reused by GetSSprite, so every read of Sprite hands out the same SSPrite
-        /// instance rather than a new one.
+        /// instance while the path stays the same.
         /// </summary>
         private SSPrite m_sprite;
 
@@ -48,13 +48,13 @@ namespace Refugees.Common.Types
         }
 
         /// <summary>
-        /// The stored string Value is the single source of truth; the cached SSPrite is overwritten
-        /// with it on every call, so edits made through a returned SSPrite are lost on the next
+        /// The stored string Value is the single source of truth; the cached SSPrite is replaced
+        /// when its path differs, so edits made through a returned SSPrite are lost on the next
         /// read.
         /// </summary>
         public SSPrite GetSSprite()
         {
-            if (this.m_sprite == null)
+            if (this.m_sprite == null || this.m_sprite.spritePath != this.Value)
                 this.m_sprite = new SSPrite();
 
             this.m_sprite.spritePath = this.Value;
