@@ -307,9 +307,8 @@ namespace Refugees.Game.Entities
             if (this.group)
                 this.group.GetValue().ApplyPassiveItems<int>(PROPERTIES.AGILITY_ID, ref agility);
 
-            // The same perk hook as for attack.
             foreach (Perk item in perks)
-                item.OnGetAttackParameter(ref agility);
+                item.OnGetAgilityParameter(ref agility);
 
             return agility;
         }

@@ -94,6 +94,7 @@ namespace Refugees.Game.Perks
         public virtual void OnGetEnergy(ref int value) { }
         public virtual void OnGetGroupLuck(ref int luck) { }
         public virtual void OnGetAttackParameter(ref int value) { }
+        public virtual void OnGetAgilityParameter(ref int value) { }
         public virtual void OnGetDefenseParameter(ref int value) { }
 
         public virtual void OnAddHunger(ref HungerChangeInfo info) { }
