@@ -55,6 +55,7 @@ namespace Refugees.Game.UI {
         public Image avatar;
         public UIText pawnInfo;
         private UISceneMode<UITextBattle> mode;
+        private Action onShow;
         public UIGroupCondition conditionA;
         public UIGroupCondition conditionB;
 
@@ -74,7 +75,7 @@ namespace Refugees.Game.UI {
         /// Showing the window switches it to the active mode.
         /// </summary>
         public void BindOnShow(Action action) {
-            SetMode(new UITextBattleActiveMode());
+            onShow += action;
         }
 
         public void Setup(BattlepawnController controller, ScenarioRunner runner, IQuery<int> callback) {
@@ -119,14 +120,17 @@ namespace Refugees.Game.UI {
         }
 
         public void Show() {
+            SetMode(new UITextBattleActiveMode());
+            if (onShow != null)
+                onShow();
         }
 
         public void SetMode(UISceneMode<UITextBattle> mode) {
             // Ends the previous mode before the new one begins; passing null just ends the current
             // mode.
             if (this.mode != null) {
-                this.mode.target = null;
                 this.mode.End();
+                this.mode.target = null;
             }
             this.mode = mode;
             if (this.mode != null) {
