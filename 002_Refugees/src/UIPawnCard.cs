@@ -172,9 +172,9 @@ public class UIPawnCard : UIButton
 		{
 			if(nameTextComponent != null) { nameTextComponent.localizationID = associatedPawn.name; }
 			if(avatarImageComponent != null) { avatarImageComponent.sprite = (Sprite)associatedPawn.sprite; if (ignoreLock) { avatarImageComponent.color = Color.white; } }
-			if(healthTextComponent != null) { healthTextComponent.localizationID.SetValues(associatedPawn.health.GetValue(), associatedPawn.health.maxValue); }
-			if(energyTextComponent != null) { energyTextComponent.localizationID.SetValues(associatedPawn.stress.GetValue(), associatedPawn.stress.maxValue); }
-			if(satietyTextComponent != null) { satietyTextComponent.localizationID.SetValues(associatedPawn.hunger.GetValue(), associatedPawn.hunger.maxValue); }
+			if(healthTextComponent != null) { if (healthTextComponent.localizationID == null) { healthTextComponent.localizationID = new LText(false, "{0}/{1}"); } healthTextComponent.localizationID.SetValues(associatedPawn.health.GetValue(), associatedPawn.health.maxValue); }
+			if(energyTextComponent != null) { if (energyTextComponent.localizationID == null) { energyTextComponent.localizationID = new LText(false, "{0}/{1}"); } energyTextComponent.localizationID.SetValues(associatedPawn.stress.GetValue(), associatedPawn.stress.maxValue); }
+			if(satietyTextComponent != null) { if (satietyTextComponent.localizationID == null) { satietyTextComponent.localizationID = new LText(false, "{0}/{1}"); } satietyTextComponent.localizationID.SetValues(associatedPawn.hunger.GetValue(), associatedPawn.hunger.maxValue); }
 			if(bioTextComponent != null) { bioTextComponent.localizationID = associatedPawn.description; }
 			if (healthBar != null) 
 			{

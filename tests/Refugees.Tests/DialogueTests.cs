@@ -225,9 +225,14 @@ namespace Refugees.Tests
                 Assert.Equal(6, ui.selection.AllPawns.Length);
 
                 string[] chosen = { "Jude", "Adam", "AdelParker", "Joel", "MaxSmith" };
+                // A card that blanks a locked pawn's stats shows them again for the next pawn.
+                ui.pawnInfo.ignoreLock = true;
+                ui.pawnInfo.healthTextComponent = new GameObject("Health").AddComponent<UIText>();
                 Choose("Victor");   // locked
                 Assert.Equal(0, ui.selection.PawnsSelected());
                 foreach (string id in chosen) Choose(id);
+                Pawn shown = ui.pawnInfo.associatedPawn;
+                Assert.Equal(shown.health.GetValue() + "/" + shown.health.maxValue, ui.pawnInfo.healthTextComponent.text);
                 PawnUnlockersManager.unlockedCharacters.Add("Victor");
                 Choose("Victor");   // a sixth
                 Assert.Equal(chosen, ui.selection.selectedPawns.Select(i => ui.selection.AllPawns[i].dataID));
