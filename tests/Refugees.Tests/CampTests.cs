@@ -68,6 +68,7 @@ namespace Refugees.Tests
 
             Assert.Equal(40 + bandage.properties.GetPropertyValue<int>(PROPERTIES.HEAL_ID), pawn.health.value);
             Assert.False(group.inventory.ContainsItem("bandage"));
+            Assert.False(RefugeesGame.GetPlayer().TakeItemsFromPlayerByID(bandage)); // it is no longer there to take
         }
 
         [Fact]

@@ -34,8 +34,8 @@ namespace Refugees.Entities
         }
 
         /// <summary>
-        /// Moves on after the first inventory that yields the item. The result is true whenever the
-        /// loop finishes, even if some items were never found.
+        /// Moves on after the first inventory that yields the item. It stops at the first item that no
+        /// inventory yields and returns false; the items taken before it stay taken.
         /// </summary>
         public static bool TakeItemsFromInventories(this GridInventory[] inventories, params Item[] items)
         {
@@ -43,12 +43,15 @@ namespace Refugees.Entities
 
             for (i = 0; i < items.Length; i++)
             {
-                for (int j = 0; j < inventories.Length; j++)
+                int j;
+                for (j = 0; j < inventories.Length; j++)
                 {
                     var item = inventories[j].TakeItem(items[i]);
                     if (item != null)
                         break;
                 }
+                if (j == inventories.Length)
+                    break;
             }
             return i == items.Length;
         }
@@ -60,12 +63,15 @@ namespace Refugees.Entities
             int i;
             for (i = 0; i < items.Length; i++)
             {
-                for (int j = 0; j < inventories.Length; j++)
+                int j;
+                for (j = 0; j < inventories.Length; j++)
                 {
                     var item = inventories[j].TakeItem(items[i].dataID);
                     if (item != null)
                         break;
                 }
+                if (j == inventories.Length)
+                    break;
             }
             return i == items.Length;
         }
@@ -75,12 +81,15 @@ namespace Refugees.Entities
 
             for (removed = 0; removed < items.Length; removed++)
             {
-                for (int j = 0; j < inventories.Length; j++)
+                int j;
+                for (j = 0; j < inventories.Length; j++)
                 {
                     var item = inventories[j].TakeItem(items[removed]);
                     if (item != null)
                         break;
                 }
+                if (j == inventories.Length)
+                    break;
             }
 
             return removed == items.Length;
