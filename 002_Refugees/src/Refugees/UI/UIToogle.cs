@@ -7,10 +7,6 @@ namespace Refugees.UI
     {
         bool m_toggle = false;
 
-        /// <summary>
-        /// The setter ignores value and always flips the state. Assigning the current value still
-        /// inverts it.
-        /// </summary>
         public bool ToggleOn
         {
             get
@@ -19,7 +15,7 @@ namespace Refugees.UI
             }
             set
             {
-                Toggle();
+                Toggle(value);
             }
         }
 
