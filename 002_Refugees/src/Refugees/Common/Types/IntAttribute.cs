@@ -86,6 +86,10 @@ namespace Refugees.Common.Types
                 {
                     baseMinValue = int.Parse(reader.Value);
                 }
+                if(reader.MoveToAttribute("base"))
+                {
+                    baseValue = int.Parse(reader.Value);
+                }
                 if(reader.MoveToAttribute("baseMax"))
                 {
                     baseMaxValue = int.Parse(reader.Value);
@@ -118,6 +122,9 @@ namespace Refugees.Common.Types
         {
             if (baseMinValue != 0)
                 writer.WriteAttributeFast("baseMin", baseMinValue);
+
+            if (baseValue != 0)
+                writer.WriteAttributeFast("base", baseValue);
 
             if (baseMaxValue != 0)
                 writer.WriteAttributeFast("baseMax", baseMaxValue);
