@@ -83,6 +83,13 @@ namespace Refugees.Tests
             Assert.Same(group, hud.m_wpgController.Target);
             Assert.Equal("Day 1", hud.dayText.text);
             Assert.Equal(5, hud.pawnCards.Count(c => c.gameObject.activeSelf && c.associatedPawn != null));
+
+            // Groups made from one template each have their own energy and currency.
+            PawnsGroup first = EntityManager.Instantiate<PawnsGroup>("group_template");
+            first.energy.SetValue(1);
+            first.currency.SetValue(1);
+            PawnsGroup second = EntityManager.Instantiate<PawnsGroup>("group_template");
+            Assert.Equal((100, 10), (second.energy.value, second.currency.value));
         }
 
         [Fact]

@@ -376,12 +376,16 @@ namespace Refugees.Game.Entities
         public override Entity Copy()
         {
             // The memberwise clone shares every field that is not replaced below. That includes
-            // energy, currency, sprite, listeners and hiddenItems, which stay the same objects as
-            // in the source.
+            // sprite and hiddenItems, which stay the same objects as in the source.
             PawnsGroup pgroup = (PawnsGroup)MemberwiseClone();
 
             if (properties != null)
                 pgroup.properties = properties.Copy();
+            if (energy != null)
+                pgroup.energy = energy.Copy();
+            if (currency != null)
+                pgroup.currency = currency.Copy();
+            pgroup.listeners = new Subject<PawnsGroup, Properties>();
 
             pgroup.pawns = new List<EntityPtr<Pawn>>();
             for (int i = 0; i < pawns.Count; i++)
