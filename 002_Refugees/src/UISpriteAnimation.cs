@@ -24,10 +24,11 @@ public class UISpriteAnimation : MonoBehaviour
         {
             currentStep++;
 
-            // Wraps back to the first sprite. An empty sequence still throws in UpdateSprite.
+            // Wraps back to the first sprite, or holds the last one when played once. An empty
+            // sequence still throws in UpdateSprite.
             if (currentStep >= sequence.Length)
             {
-                currentStep = 0;
+                currentStep = animationType == UISpriteAnimationType.once ? sequence.Length - 1 : 0;
             }
 
             UpdateSprite(currentStep);
