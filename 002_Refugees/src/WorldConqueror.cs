@@ -105,12 +105,8 @@ public class WorldConqueror : Rule, IFSSerializable, IListener
             // Resetting here lets the player's current tile fire a trigger again on the new day,
             // even if the player has not moved.
             lastPlayerLocation = new IntVector2(-1, -1);
-
-            return;
         }
 
-        // NEW_DAY already returned above, so only the move events reach this block, and the
-        // NEW_DAY checks below are never true here.
         if (ev == EVENTS.PAWNS_GROUP_MOVED 
             || ev == EVENTS.NEW_DAY
             || ev == EVENTS.PLAYER_MOVED)

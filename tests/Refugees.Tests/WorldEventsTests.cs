@@ -101,13 +101,15 @@ namespace Refugees.Tests
         [Fact]
         public void DangerZoneGrowsOnANewDay()
         {
-            Start(0);
+            PawnsGroup other = Others(Start(0))[0].Target;
+            other.woldLocation = new SIntVector2(new IntVector2(5, 0));
             WorldFraction zone = RefugeesGame.GetWorld().conquere.fractions[0];
             GameSession session = RefugeesGame.GetCurrentSession();
             Assert.Empty(zone.locations);
 
             session.NewDay();
             Assert.Equal(new[] { new IntVector2(5, 0) }, zone.locations);
+            Assert.All(other.GetPawns(), p => Assert.True((int)p.health <= 0)); // a group that the zone takes is wiped out
             for (int day = 0; day < 30 && zone.locations.Count == 1; day++) session.NewDay();
             Assert.True(zone.locations.Count > 1);
             Assert.All(zone.locations, l => Assert.NotNull(Map.GetInstance().GetTileByLocation(l)));
